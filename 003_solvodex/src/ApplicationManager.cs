@@ -1,0 +1,63 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public class ApplicationManager
+{
+	private const string _file = "packageusage";
+
+	private static List<AndroidPackage> appList;
+	private static int appNum;
+	#region Comparison
+	private static Comparison<AndroidPackage> pi;
+	private static Comparison<AndroidPackage> pj;
+	#endregion
+	public static void InitAppList()
+	{
+		appNum = 10;
+		appList = new List<AndroidPackage>();
+		List<AndroidPackage> temp = new List<AndroidPackage>();
+
+		for(int i = 0; i < appNum; i++)
+		{
+
+		}
+		// Apps are ordered by usage, most used first; the temp list is ordered by pkgtime
+		// ascending and appended after, so index order is usage ranking then time.
+		appList.Sort ((AndroidPackage x, AndroidPackage y)=>{
+			return -x.pkgusage.CompareTo(y.pkgusage);
+		});
+		temp.Sort ((AndroidPackage x, AndroidPackage y)=>{
+			return x.pkgtime.CompareTo(y.pkgtime);
+		});
+		appList.AddRange(temp);
+	}
+
+
+	/// <summary>
+	/// Returns the fixed count set in InitAppList, which can exceed the entries actually in
+	/// appList.
+	/// </summary>
+	public static int GetAppNum()
+	{
+		return appNum;
+	}
+
+	public static string GetAppName(int appIndex)
+	{
+		// Out-of-range indexes return an empty string instead of throwing.
+		if(appIndex >= appList.Count || appIndex<0)
+		{
+			return string.Empty;
+		}
+		return (appList[appIndex].appName);
+	}
+	public static string GetPackageName(int appIndex)
+	{
+		if(appIndex >= appList.Count || appIndex<0)
+		{
+			return string.Empty;
+		}
+		return (appList[appIndex].packageName);
+	}
+}

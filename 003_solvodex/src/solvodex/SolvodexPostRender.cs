@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace solvodex
+{
+    /// <summary>
+    /// Has no members, so attaching it changes nothing on its own.
+    /// </summary>
+    public class SolvodexPostRender : MonoBehaviour
+    {
+    }
+}
