@@ -17,7 +17,7 @@ namespace solvodex {
 		public void Elapsed()
 		{
 			_timer.Stop();
-			Debug.Log(_tag + ": " + _timer.ElapsedMilliseconds + " ms");
+			UnityEngine.Debug.Log(_tag + ": " + _timer.ElapsedMilliseconds + " ms");
 		}
 	}
 }
