@@ -2,9 +2,11 @@
 // name, adds the project's components to them, runs the player loop and reads host input from standard input:
 //   frames N   run N frames (60 a second)
 //   key K      press the key K (a UnityEngine.KeyCode name, e.g. Escape) and run the two frames it is seen in
+//   click PATH click the active object at PATH (as GameObject.Find takes it) and run one frame
 //   quit       end the program (so does the end of input, and Application.Quit)
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public static class LauncherStart
 {
@@ -25,9 +27,16 @@ public static class LauncherStart
     // The main scene's hierarchy as the code looks it up (GameObject.Find and FindObjectOfType).
     public static GameObject BuildMainScene()
     {
+        GameObject eventSystem = new GameObject("EventSystem");
+        eventSystem.AddComponent<EventSystem>();
+        eventSystem.AddComponent<solvodex.SolvodexPointerInputModule>();
         GameObject ui = new GameObject("UI");
-        Camera eye = Child(ui, "SolvodexCameraRig/TrackingSpace/CenterEyeAnchor").AddComponent<Camera>();
-        eye.gameObject.name = "CenterEyeAnchor";
+        GameObject rig = Child(ui, "SolvodexCameraRig");
+        rig.AddComponent<solvodex.SolvodexCameraRig>();
+        rig.AddComponent<solvodex.GazeCursor>();
+        Child(rig, "TrackingSpace/CenterEyeAnchor").AddComponent<Camera>();
+        ui.AddComponent<solvodex.InputAdaptor>();
+        ui.AddComponent<InputMessageCenter>();
         GameObject launcherApp = Child(ui, "ViewCalibrator/LauncherApp");
         Child(launcherApp, "MenuLayer/Home");
         Child(launcherApp, "MenuLayer/Video/ListWindow/SearchEntry");
@@ -75,6 +84,19 @@ public static class LauncherStart
                 }
                 Input.HostPressKey(key);
                 RunFrames(2);
+                break;
+            case "click":
+                GameObject target = GameObject.Find(argument);
+                if (target == null)
+                {
+                    Console.Out.WriteLine("not found: " + argument);
+                    break;
+                }
+                if (!EventSystem.HostClick(target))
+                {
+                    Console.Out.WriteLine("nothing to click at: " + argument);
+                }
+                RunFrames(1);
                 break;
             case "quit":
                 Application.Quit();

@@ -196,6 +196,10 @@ namespace UnityEngine
             _height = height;
         }
 
+        public RenderTexture(int width, int height, int depth) : this(width, height)
+        {
+        }
+
         public static RenderTexture GetTemporary(int width, int height)
         {
             return new RenderTexture(width, height);
@@ -279,23 +283,50 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
 
+        public Rect textureRect { get; private set; }
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite sprite = new Sprite();
             sprite.texture = texture;
+            sprite.textureRect = rect;
             return sprite;
         }
     }
 
+    // The glyph's box around the pen position on the baseline, and where its corners sit in the font's texture.
     public struct CharacterInfo
     {
         public int advance;
         public int glyphHeight;
+        public int minX;
+        public int maxX;
+        public int minY;
+        public int maxY;
+        public Vector2 uvBottomLeft;
+        public Vector2 uvBottomRight;
+        public Vector2 uvTopRight;
+        public Vector2 uvTopLeft;
     }
 
     // A font of plain metrics: half the size for a narrow character, the full size for a wide one.
     public sealed class Font : Object
     {
+        private Material _material;
+
+        // The material that holds the font's texture; a font always has one.
+        public Material material
+        {
+            get
+            {
+                if (_material == null)
+                {
+                    _material = new Material(Shader.Find("UI/Default Font"));
+                }
+                return _material;
+            }
+        }
+
         public void RequestCharactersInTexture(string characters, int size)
         {
         }
@@ -306,9 +337,17 @@ namespace UnityEngine
 
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
         {
+            return GetCharacterInfo(ch, out info, size, FontStyle.Normal);
+        }
+
+        // The glyph's box fills its advance and the size; the font's texture holds no glyphs here.
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
+        {
             info = new CharacterInfo();
             info.advance = ch < 0x2E80 ? (size + 1) / 2 : size;
             info.glyphHeight = size;
+            info.maxX = info.advance;
+            info.maxY = size;
             return true;
         }
     }

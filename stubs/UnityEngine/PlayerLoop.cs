@@ -2,9 +2,11 @@
 // Start, Update, LateUpdate, OnDisable, OnDestroy), steps coroutines and runs deferred Destroy. The host (the
 // program's start, or a test) drives it one frame at a time and feeds it input.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -64,8 +66,38 @@ namespace UnityEngine
         }
     }
 
+    // The main thread's synchronization context, as the engine installs one: work posted to it from other threads
+    // runs on the main loop at the start of the next frame.
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        private readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> _queue = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            _queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+        }
+
+        internal void RunPosted()
+        {
+            int count = _queue.Count;
+            KeyValuePair<SendOrPostCallback, object> work;
+            while (count-- > 0 && _queue.TryDequeue(out work))
+            {
+                try
+                {
+                    work.Key(work.Value);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+
     public static class PlayerLoop
     {
+        private static readonly MainThreadContext _context = new MainThreadContext();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> _pendingDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly Stopwatch _clock = Stopwatch.StartNew();
@@ -82,6 +114,8 @@ namespace UnityEngine
             Time.Advance(frameCount == 0 ? 0f : (float)(now - _lastFrameTime));
             _lastFrameTime = now;
             Input.BeginFrame();
+            EnsureContext();
+            _context.RunPosted();
             List<Behaviour> behaviours = LiveBehaviours();
             foreach (Behaviour b in behaviours)
             {
@@ -95,6 +129,7 @@ namespace UnityEngine
             SendToLive(behaviours, "Update");
             StepCoroutines(false);
             SendToLive(behaviours, "LateUpdate");
+            UI.Graphic.RebuildDirty();
             StepCoroutines(true);
             Input.EndFrame();
             RunPendingDestroy();
@@ -220,8 +255,18 @@ namespace UnityEngine
             }
         }
 
+        // The thread that runs the loop is the main thread.
+        private static void EnsureContext()
+        {
+            if (SynchronizationContext.Current != _context)
+            {
+                SynchronizationContext.SetSynchronizationContext(_context);
+            }
+        }
+
         internal static void AwakeAndEnable(Component c)
         {
+            EnsureContext();
             if (c._destroyed)
             {
                 return;

@@ -71,6 +71,10 @@ namespace UnityEngine
 
     public static class GL
     {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
+        {
+        }
+
         public static void PushMatrix()
         {
         }

@@ -54,7 +54,7 @@ namespace solvodex
         /// </summary>
         public static Vector3 Solvodex_EventPointerWorldPosition2Local(Transform transform)
         {
-            PointerEventData pointerData = solvodex.InputManager.GetCurrentPointerData();
+            PointerEventData pointerData = InputManager.GetCurrentPointerData();
 
             if (pointerData == null)
                 return new Vector3();
@@ -124,7 +124,7 @@ namespace solvodex
         }
 
         #region 数值区间变换工具
-        public static float Solvodex_AdjustRange(float value, int from, int to)
+        public static float Solvodex_AdjustRange(this float value, int from, int to)
         {
             value = Mathf.Clamp(value, 0, from);
 
@@ -135,7 +135,7 @@ namespace solvodex
             return res;
         }
 
-        public static int Solvodex_AdjustRange(int value, int from, int to)
+        public static int Solvodex_AdjustRange(this int value, int from, int to)
         {
             return (int)(Solvodex_AdjustRange(value * 1f, from, to));
         }

@@ -1,0 +1,9 @@
+using solvodex;
+
+/// <summary>
+/// The Wi-Fi connection changed to state.
+/// </summary>
+public class WifiMessage : MessageBase
+{
+    public WifiState state;
+}

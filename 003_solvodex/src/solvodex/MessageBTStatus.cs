@@ -1,0 +1,10 @@
+namespace solvodex
+{
+    /// <summary>
+    /// The device's Bluetooth status callback: a BluetoothActions state.
+    /// </summary>
+    public class MessageBTStatus : MessageBase
+    {
+        public int state;
+    }
+}
