@@ -119,6 +119,8 @@ public class TextureManager
         handle.Free();
     }
 
+    private OnCompleteCallback _onComplete;
+
     public unsafe void LoadTexture(byte[] data, int bytes, OnTextureCallback cb)
     {
         if (cb == null)
@@ -134,9 +136,9 @@ public class TextureManager
         fixed(byte *pData = data)
         {
             System.IntPtr idata = new System.IntPtr(pData);
-            // The delegate is created inline, so it can be garbage collected before the native
-            // side calls it back.
-            RequestTextureFromMem(idata, bytes, new OnCompleteCallback(OnComplete), GCHandle.ToIntPtr(handle));
+            // The delegate is kept in a field, so it lives until the native side calls it back.
+            if (_onComplete == null) _onComplete = new OnCompleteCallback(OnComplete);
+            RequestTextureFromMem(idata, bytes, _onComplete, GCHandle.ToIntPtr(handle));
         }
     }
 

@@ -1,5 +1,7 @@
-// Part of the Unity engine stand-in: Instantiate copies an object and its children, and points the copied
-// components' references to objects inside the original at their copies.
+// Part of the Unity engine stand-in: Instantiate copies an object and its children as the engine does: each
+// component is made anew and its serialized fields (public or [SerializeField], of serializable types) are
+// copied, serializable classes and lists deeply, with references to objects inside the original pointed at their
+// copies. The stand-in's own components keep all their fields but the engine state marked [NonSerialized].
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +20,7 @@ namespace UnityEngine
             {
                 if (pair.Value is Component && !(pair.Value is Transform))
                 {
-                    Remap(pair.Value, map);
+                    CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
                 }
             }
             GameObject._roots.Add(copy);
@@ -48,16 +50,8 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Component clone = (Component)c.ShallowCopy();
+                Component clone = (Component)Activator.CreateInstance(c.GetType(), true);
                 clone._gameObject = copy;
-                clone._awoken = false;
-                clone._started = false;
-                clone._enableSent = false;
-                MonoBehaviour mb = clone as MonoBehaviour;
-                if (mb != null)
-                {
-                    mb._coroutines = new List<Coroutine>();
-                }
                 copy._components.Add(clone);
                 map[c] = clone;
             }
@@ -69,43 +63,87 @@ namespace UnityEngine
             return copy;
         }
 
-        private static void Remap(Object target, Dictionary<Object, Object> map)
+        private static bool IsSerialized(FieldInfo field)
         {
-            for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            if (field.IsStatic || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
+            {
+                return false;
+            }
+            return field.IsPublic || field.IsDefined(typeof(SerializeField), false) || field.DeclaringType.Assembly == typeof(Object).Assembly;
+        }
+
+        private static void CopyFields(object source, object target, Type type, Dictionary<Object, Object> map)
+        {
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object value = field.GetValue(target);
-                    Object obj = value as Object;
-                    if (obj != null && map.ContainsKey(obj))
+                    if (IsSerialized(field) && IsSerializable(field.FieldType))
                     {
-                        field.SetValue(target, map[obj]);
-                    }
-                    else if (value is Array && typeof(Object).IsAssignableFrom(value.GetType().GetElementType()))
-                    {
-                        Array array = (Array)((Array)value).Clone();
-                        for (int i = 0; i < array.Length; i++)
-                        {
-                            Object item = array.GetValue(i) as Object;
-                            if (item != null && map.ContainsKey(item))
-                            {
-                                array.SetValue(map[item], i);
-                            }
-                        }
-                        field.SetValue(target, array);
-                    }
-                    else if (value is IList && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-                    {
-                        IList list = (IList)Activator.CreateInstance(value.GetType());
-                        foreach (object item in (IList)value)
-                        {
-                            Object o = item as Object;
-                            list.Add(o != null && map.ContainsKey(o) ? map[o] : item);
-                        }
-                        field.SetValue(target, list);
+                        field.SetValue(target, CopyValue(field.GetValue(source), map));
                     }
                 }
             }
+        }
+
+        private static bool IsSerializable(Type type)
+        {
+            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type))
+            {
+                return true;
+            }
+            if (type.IsArray)
+            {
+                return IsSerializable(type.GetElementType());
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return IsSerializable(type.GetGenericArguments()[0]);
+            }
+            return type.IsValueType || (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type));
+        }
+
+        private static object CopyValue(object value, Dictionary<Object, Object> map)
+        {
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum)
+            {
+                return value;
+            }
+            Object obj = value as Object;
+            if (obj != null)
+            {
+                Object mapped;
+                return map.TryGetValue(obj, out mapped) ? mapped : value;
+            }
+            if (value is Array)
+            {
+                Array source = (Array)value;
+                Array copy = Array.CreateInstance(value.GetType().GetElementType(), source.Length);
+                for (int i = 0; i < source.Length; i++)
+                {
+                    copy.SetValue(CopyValue(source.GetValue(i), map), i);
+                }
+                return copy;
+            }
+            if (value is IList && value.GetType().IsGenericType)
+            {
+                IList list = (IList)Activator.CreateInstance(value.GetType());
+                foreach (object item in (IList)value)
+                {
+                    list.Add(CopyValue(item, map));
+                }
+                return list;
+            }
+            if (value.GetType().IsValueType)
+            {
+                return value;
+            }
+            Type type = value.GetType();
+            object instance = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            CopyFields(value, instance, value.GetType(), map);
+            return instance;
         }
     }
 }

@@ -7,10 +7,11 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        internal GameObject _gameObject;
-        internal bool _awoken;
-        internal bool _started;
-        internal bool _enableSent;
+        // The engine's own state of the component; Instantiate does not copy it.
+        [NonSerialized] internal GameObject _gameObject;
+        [NonSerialized] internal bool _awoken;
+        [NonSerialized] internal bool _started;
+        [NonSerialized] internal bool _enableSent;
 
         public GameObject gameObject
         {
@@ -132,7 +133,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal List<Coroutine> _coroutines = new List<Coroutine>();
+        [NonSerialized] internal List<Coroutine> _coroutines = new List<Coroutine>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

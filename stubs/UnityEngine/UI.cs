@@ -110,11 +110,11 @@ namespace UnityEngine.UI
 
         private Color _color = Color.white;
         private Material _material;
-        private Canvas _canvas;
-        private bool _vertsDirty;
-        private bool _materialDirty;
+        [NonSerialized] private Canvas _canvas;
+        [NonSerialized] private bool _vertsDirty;
+        [NonSerialized] private bool _materialDirty;
 
-        internal readonly List<UIVertex> _mesh = new List<UIVertex>();
+        [NonSerialized] internal readonly List<UIVertex> _mesh = new List<UIVertex>();
 
         public bool raycastTarget = true;
 

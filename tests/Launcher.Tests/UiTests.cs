@@ -85,3 +85,65 @@ public class UiTests : System.IDisposable
         Assert.Empty(hits);
     }
 }
+
+// The category bar: a scroller of tags that asks its delegate only for the tags in view.
+public class ScrollerTests : System.IDisposable
+{
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+    }
+
+    private static GameObject Child(GameObject parent, string name, float width, float height)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void TagBarMakesViewsOnlyForTheTagsInViewAndReportsTheClickedOne()
+    {
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.AddComponent<Canvas>();
+        GameObject bar = Child(canvas, "ClassBar", 250, 40);
+        EnhancedUI.EnhancedScroller.EnhancedScroller scroller = bar.AddComponent<EnhancedUI.EnhancedScroller.EnhancedScroller>();
+        scroller.scrollDirection = EnhancedUI.EnhancedScroller.EnhancedScroller.ScrollDirectionEnum.Horizontal;
+        GameObject pager = Child(bar, "PageTurn", 250, 40);
+        Child(pager, "Prev", 20, 40).AddComponent<SolvodexUISimpleButton>();
+        Child(pager, "Next", 20, 40).AddComponent<SolvodexUISimpleButton>();
+        pager.AddComponent<PageTurn>();
+        GameObject template = Child(canvas, "TagTemplate", 82, 40);
+        Tag tagTemplate = template.AddComponent<Tag>();
+        template.SetActive(false);
+        ClassScrollList list = bar.AddComponent<ClassScrollList>();
+        list.myScroller = scroller;
+        list.cellview = tagTemplate;
+        List<string> selected = new List<string>();
+        list.OnSelectTag = url => selected.Add(url);
+        PlayerLoop.RunFrame();
+
+        List<TagData> tags = new List<TagData>();
+        for (int i = 0; i < 20; i++)
+        {
+            TagData tag = new TagData();
+            tag.title = "tag" + i;
+            tag.url = "class/" + i;
+            tags.Add(tag);
+        }
+        list.AddTags(tags);
+        PlayerLoop.RunFrame();
+        List<string> shown = new List<string>();
+        Tag[] views = bar.GetComponentsInChildren<Tag>();
+        foreach (Tag view in views)
+        {
+            shown.Add(view.TagText);
+        }
+        Assert.Equal(new[] { "tag0", "tag1", "tag2", "tag3" }, shown);
+
+        UnityEngine.EventSystems.EventSystem.HostClick(views[2].gameObject);
+        Assert.Equal(new[] { "class/2" }, selected);
+    }
+}

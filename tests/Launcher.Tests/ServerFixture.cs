@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+
+// The stand-in server, started once for the test run on a free port, with HttpClient pointed at it as a run's
+// proxy variables would.
+public static class ServerFixture
+{
+    private static readonly object _lock = new object();
+    private static StandInServer _server;
+
+    public static string DataFolder
+    {
+        get { return Path.Combine(AppContext.BaseDirectory, "data", "server"); }
+    }
+
+    public static void EnsureStarted()
+    {
+        lock (_lock)
+        {
+            if (_server != null)
+            {
+                return;
+            }
+            _server = new StandInServer();
+            int port = _server.Start(DataFolder, 0, Path.Combine(Path.GetTempPath(), "standin-tests-ca.pem"));
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+        }
+    }
+}
