@@ -57,6 +57,14 @@ public class AccountManager
 
     public void Refresh()
     {
+        // The account the device keeps (saved by UserLogin through the Save* calls).
+        _islogin = IsUserLogin();
+        _id = GetUserID();
+        _name = GetUserName();
+        _password = GetPassword();
+        _nickname = GetUserNickname();
+        _avatar = GetUserAvatar();
+        _serialno = GetSerialNo();
     }
 
     /// <summary>

@@ -149,7 +149,7 @@ public class AppInfoWindow : PosterWindow {
     {
         Debug.Log("OnLoaddAppInfoRespose return code: " + code);
 
-        if (code != ResourceManager.HttpResponseCode.Success)
+        if (code != ResourceManager.HttpResponseCode.R_OK)
         {
             SetButtonState(ButtonState.NORMAL);
         }
@@ -594,7 +594,7 @@ public class AppInfoWindow : PosterWindow {
     {
         Debug.Log("OnGetBuyInfoResponse code:" + code);
         bLoading = false;
-        if (code != ResourceManager.HttpResponseCode.Success)
+        if (code != ResourceManager.HttpResponseCode.R_OK)
         {
             SetButtonState(ButtonState.NORMAL);
         }

@@ -48,7 +48,7 @@ public class CinemaAmbientLightManager : MonoBehaviourSingleton<CinemaAmbientLig
         {
             // Dimming only applies on the video detail preview screen, and only while the light is
             // fully on and not switching.
-            bool isVideoScreen = MonoBehaviourSingleton<MediaPlayerAdapter>.Instance.OverviewType == MediaOverviewType.VIDEODETAIL_PREVIEW;
+            bool isVideoScreen = MonoBehaviourSingleton<MediaPlayerAdapter>.Instance.OverviewType == VideoOverviewType.VIDEODETAIL_PREVIEW;
             return isVideoScreen
                 && ViewLockProcess.IsLocking == false
                 && MonoBehaviourSingleton<SwitchLight>.Instance.IsTurningOff == false

@@ -18,7 +18,8 @@ public class M3U8DownloadManager
         UnDownloaded,
         WaitToBeDownload,
         Downloading,
-        Downloaded
+        Downloaded,
+        Error = UnDownloaded    // the name VideoInfoWindow tests for a video not yet queued
     }
 
     private string m_m3u8cfgfile;

@@ -25,7 +25,7 @@ public class M3U8Downloader
     private M3U8DownloadCallback _downloadCallback;
 
     //下载视频存放目录
-    private const string _saveFolder = @"media\";
+    private const string _saveFolder = "media/";
 
     private int fragmentSize = 1024 * 512;
 
@@ -291,6 +291,7 @@ public class M3U8Downloader
             // total. An empty playlist ends silently.
             if (_downloadCallback != null && _fileInfo.downloadnum > 0 && _fileInfo.downloadnum >= _fileInfo.totalnum)
             {
+                ReNameFile(_fileInfo.name);
                 _downloadCallback(_fileInfo, M3U8DownloadAction.DOWNLOAD_ALL_FINISHED);
             }
             cleanFragmentFileAndRequest();

@@ -29,6 +29,9 @@ class PersonalCenter : PosterWindow
         {
             LoginServer();
         }
+
+        _personalaccount = GetComponentInChildren<PersonalAccount>();
+        _personalaccount.OnClick = OnQuit;
     }
 
     protected override void Update()
@@ -76,6 +79,13 @@ class PersonalCenter : PosterWindow
     }
 
     public void UpdatePersonData() {
+        AccountManager.Instance.Refresh();
+
+        PersonalData data = new PersonalData();
+        data.login = AccountManager.Instance._islogin;
+        data.name = AccountManager.Instance._nickname;
+        data.avatar = AccountManager.Instance._avatar;
+        _personalaccount.Data = data;
     }
 
     /// <summary>

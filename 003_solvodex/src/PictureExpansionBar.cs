@@ -100,7 +100,7 @@ public class PictureExpansionBar : MonoBehaviourSingleton<PictureExpansionBar>
 		}
 		else
 		{
-			ExpansionBar.SetForwardAndFaceRotation(CameraCenter, Vector3.zero, -1f);
+			SolvodexUIUtils.SetForwardAndFaceRotation(ExpansionBar, CameraCenter, Vector3.zero, -1f);
 		}
 		reCountdownCloseFoldUnfoldSet();
 		GameObject.Find("UI/SolvodexCameraRig").GetComponent<GazeCursor>().enabled = true;

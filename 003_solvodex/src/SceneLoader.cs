@@ -268,6 +268,7 @@ public class SceneLoader : MonoBehaviour {
         }
         else
         {
+            PlayerPrefs.SetString("VideoFile", path);
             return Load(PIC_BROWSER_SCENE);
         }
     }

@@ -40,7 +40,7 @@ public class SearchManager : MonoBehaviourSingleton<SearchManager> {
             return false;
         }
 
-        keyboard.AwakeKeyboard();
+        keyboard.AwakeKeyboard(null);
         keyboard.keyboardInputManager.ClearInputPanel();
         keyboard.keyboardInputManager.DefaultText = LocalStrings.Instance().Get(51457);
 
@@ -151,7 +151,7 @@ public class SearchResultListController : MonoBehaviourSingleton<SearchResultLis
         Debug.Log("requestUrl is" + requestUrl);
 
             _strReq = ResourceManager.Instance.LoadString (requestUrl, delegate(string resultJsonString, ResourceManager.HttpResponseCode ret) {
-            if (ret == ResourceManager.HttpResponseCode.SUCCESS) {
+            if (ret == ResourceManager.HttpResponseCode.R_OK) {
                     ParseSearchResultList (resultJsonString);
             }
             else if (ret == ResourceManager.HttpResponseCode.R_NET_WORK_ERR) {

@@ -88,7 +88,7 @@ public class SettingEntry : SolvodexUISlate, IPointerClickHandler,  IPointerEnte
 		
 		if(str ==  popWindowName){
 			FHScrollControl scrolcontrol = popObject.GetComponentInChildren<FHScrollControl>();
-			if(scrolcontrol.FHWindowType == FHScrollControl.HistoryWindowType.FavoriteWindow){
+			if(scrolcontrol.FHWindowType == FHScrollControl.EN_FHWindowType.EN_FAVORITE){
 				popWindowName = "FavoriteEntry";
 			}
 			else{

@@ -224,7 +224,7 @@ public class SolvodexControllerItem : EnhancedScrollerCellView, IPointerEnterHan
         base.OnEnable();
         _hoverCount = 0;
         // The click handler is assigned again on each enable so it is replaced, not stacked.
-        _unpairButton.GetComponent<SolvodexUISimpleButton>().OnClick = () => { DayDreamControllerAdaptor.ResetMacAddress(); };
+        _unpairButton.GetComponent<SolvodexUISimpleButton>().OnClick = () => { DayDreamControllerAdaptor.ResetMacAddress(0, string.Empty, string.Empty); };
         MarkContentDirty(true);
     }
 }

@@ -205,7 +205,7 @@ public class SolvodexControllerScroll : PosterWindow, IEnhancedScrollerDelegate
             for (int i = 0; i < _appnum; i++)
             {
                 // Steps through the native buffer one struct size at a time.
-                IntPtr dlgItem = new IntPtr(pIntArray.ToInt32() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(Bluetooth_Item)) * i);
+                IntPtr dlgItem = new IntPtr(pIntArray.ToInt64() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(Bluetooth_Item)) * i);
                 //从指针到结构体
                 Bluetooth_Item item = new Bluetooth_Item();
                 item = (Bluetooth_Item)System.Runtime.InteropServices.Marshal.PtrToStructure(dlgItem, typeof(Bluetooth_Item));

@@ -8,6 +8,8 @@ public abstract class UserManagerBase : MonoBehaviour
         EN_MOBILE = 0,
         EN_PASSWORD = 1,
         EN_AUTHCODE = 2,
+        // UserLogin and PasswordRetrieval name the first step (account / mobile number) this way.
+        EN_NICKNAME = EN_MOBILE,
     }
 
     private InputType _currRegStep = InputType.EN_MOBILE;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using solvodex;
-using ReadDataBase1;
 
 public class VideoClaritySet : VideoSetBtns
 {

@@ -112,7 +112,7 @@ public class VideoUIManager : MonoBehaviourSingleton<VideoUIManager>
 
 	private void Update()
 	{
-		if (SceneLoader.Instance.State !=CinemaEnum.SceneState.InCinema)
+		if (SceneLoader.Instance.State !=SceneLoader.SceneState.Cinema)
 		{
 			return;
 		}
@@ -465,7 +465,7 @@ public class VideoUIManager : MonoBehaviourSingleton<VideoUIManager>
 
 	public void SetUIFaceUser()
 	{
-		if (MediaPlayerAdapter.Instance.OverviewType == OverviewType.None)
+		if (MediaPlayerAdapter.Instance.OverviewType == VideoOverviewType.None)
 		{
 			// Landscape has no segment subdivision, so re-aiming the UI gains nothing and causes
 			// jitter.
@@ -485,7 +485,7 @@ public class VideoUIManager : MonoBehaviourSingleton<VideoUIManager>
 
 	public void InitUIPosition()
 	{
-		if (MediaPlayerAdapter.Instance.OverviewType != OverviewType.None)
+		if (MediaPlayerAdapter.Instance.OverviewType != VideoOverviewType.None)
 		{
 			return;
 		}

@@ -36,7 +36,7 @@ public class ViewLockProcess : MonoBehaviourSingleton<ViewLockProcess>
 	/// The original pose is saved inside MakeScreenFollowCamera, so StopLock can put the screen
 	/// back exactly.
 	/// </summary>
-	public void StartLock(Vector3 offset)
+	public void StartLock(Vector3 offset = default(Vector3))
 	{
 		CinemaAmbientLightManager.Instance.StopAllAnimation();
 

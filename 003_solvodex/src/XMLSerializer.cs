@@ -15,7 +15,7 @@ public static class XmlSerializer
     /// An empty xmlRootName keeps the type's default root; errors are only logged, so callers
     /// cannot tell whether the write succeeded.
     /// </summary>
-    public static void SaveToXml(string filePath, System.Object sourceObj, Type type, string xmlRootName)
+    public static void SaveToXml(string filePath, System.Object sourceObj, Type type, string xmlRootName = "")
     {
         try
         {

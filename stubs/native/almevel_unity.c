@@ -8,6 +8,7 @@
  * IntPtr is allocated with malloc; the callers free it with E3_Backend's ReleasePointerMemory,
  * which calls free() from the same C library.
  */
+#include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -161,7 +162,7 @@ void SystemVolumeDown(void)
     }
 }
 
-/* ---- battery: nothing changes it here, so the stored callback is never called ---- */
+/* ---- battery: the host changes it with StandIn_SetBattery, and the device calls back from its own thread ---- */
 
 int GetBatteryLevel(void)
 {
@@ -371,7 +372,21 @@ int WifiForget(const char *Label)
     return 1;
 }
 
-/* ---- Bluetooth: no radio here, so no device is ever found ---- */
+/* ---- Bluetooth: no radio here; the devices found are those the host added with StandIn_AddBluetoothDevice ---- */
+
+/* The callers' buffers hold 50 entries. */
+#define MAX_BLUETOOTH_DEVICES 50
+
+/* One entry of the scan list, laid out as Bluetooth_Item.cs reads it: NUL-terminated UTF-8 strings, then the state. */
+typedef struct
+{
+    char name[256];
+    char addr[32];
+    int state;
+} BluetoothItem;
+
+static BluetoothItem _bluetoothDevices[MAX_BLUETOOTH_DEVICES];
+static int _bluetoothDeviceCount;
 
 int IsBluetoothEnable(void)
 {
@@ -388,10 +403,29 @@ void RestartBluetoothDiscovery(void)
 {
 }
 
-/* Writes nothing into buffer and answers the number of devices found: none. */
+/* Writes the known devices into buffer, back to back, and answers their number; none while Bluetooth is off. */
 int GetBluetoothScannedDev(void *buffer)
 {
-    return 0;
+    if (!_bluetoothEnabled)
+    {
+        return 0;
+    }
+    memcpy(buffer, _bluetoothDevices, sizeof(BluetoothItem) * _bluetoothDeviceCount);
+    return _bluetoothDeviceCount;
+}
+
+/* The host's side: a run or a test adds a device that the scan then finds; state is a BluetoothActions STATE_ value. */
+void StandIn_AddBluetoothDevice(const char *name, const char *addr, int state)
+{
+    if (_bluetoothDeviceCount == MAX_BLUETOOTH_DEVICES)
+    {
+        return;
+    }
+    BluetoothItem *item = &_bluetoothDevices[_bluetoothDeviceCount++];
+    memset(item, 0, sizeof(BluetoothItem));
+    strncpy(item->name, name != NULL ? name : "", sizeof(item->name) - 1);
+    strncpy(item->addr, addr != NULL ? addr : "", sizeof(item->addr) - 1);
+    item->state = state;
 }
 
 int BluetoothConnect(const char *name)
@@ -546,4 +580,38 @@ void *EncryptPassword(const char *password)
 void *DecryptPassword(const char *password)
 {
     return CopyString(password);
+}
+
+/* ---- the host's side: a run or a test changes the device's state through these, and the device reports the change
+ * through the callback it was given, from a thread of its own as the real device does ---- */
+
+typedef struct
+{
+    int level;
+    int status;
+    int plugged;
+} BatteryEvent;
+
+static void *FireBattery(void *arg)
+{
+    BatteryEvent *event = (BatteryEvent *)arg;
+    if (_batteryCallback != NULL)
+    {
+        _batteryCallback(event->level, event->status, event->plugged);
+    }
+    free(event);
+    return NULL;
+}
+
+void StandIn_SetBattery(int level, int status, int plugged)
+{
+    pthread_t thread;
+    BatteryEvent *event = (BatteryEvent *)malloc(sizeof(BatteryEvent));
+    _batteryLevel = level;
+    _batteryStatus = status;
+    event->level = level;
+    event->status = status;
+    event->plugged = plugged;
+    pthread_create(&thread, NULL, FireBattery, event);
+    pthread_join(thread, NULL);
 }

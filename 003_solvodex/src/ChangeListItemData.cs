@@ -1,0 +1,7 @@
+/// <summary>
+/// The text a release-notes row shows.
+/// </summary>
+public class ChangeListItemData
+{
+    public string name;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a row of CinemaBrightVolumeSetBtns sets.
+/// </summary>
+public enum CinemaWindowType
+{
+    Brightness,
+    Volume
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The way MoveSelf moves its object.
+/// </summary>
+public enum Direction
+{
+    Up,
+    Down,
+    Left,
+    Right
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a setting bar that has the function entries (CinemaFunctionEntry).
+/// </summary>
+public interface ICinemaFunctionEntry
+{
+}

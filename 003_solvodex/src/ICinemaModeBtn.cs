@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a setting bar that has the play mode buttons (CinemaModeBtn).
+/// </summary>
+public interface ICinemaModeBtn
+{
+}

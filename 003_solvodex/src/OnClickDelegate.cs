@@ -1,0 +1,4 @@
+/// <summary>
+/// A yes/no popup's answer.
+/// </summary>
+public delegate void OnClickDelegate(bool yes);

@@ -1,0 +1,7 @@
+/// <summary>
+/// How an order was paid.
+/// </summary>
+public enum PaySource
+{
+    EN_ALIPAY
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Source quality; the names are also the names of the clarity buttons.
+/// </summary>
+public enum VideoClarityType
+{
+    SD,
+    HD,
+    UD
+}
