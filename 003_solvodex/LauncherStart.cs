@@ -3,14 +3,21 @@
 //   frames N   run N frames (60 a second)
 //   key K      press the key K (a UnityEngine.KeyCode name, e.g. Escape) and run the two frames it is seen in
 //   click PATH click the active object at PATH (as GameObject.Find takes it) and run one frame
+//   battery L S P  the device reports battery level L, status S (2 charging) and plugged P
 //   quit       end the program (so does the end of input, and Application.Quit)
 using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 public static class LauncherStart
 {
     private const int FrameMilliseconds = 1000 / 60;
+
+    // The device stand-in's host side: the device's state changes as a run says.
+    [DllImport("almevel_unity")]
+    private static extern void StandIn_SetBattery(int level, int status, int plugged);
 
     public static void Main(string[] args)
     {
@@ -24,23 +31,71 @@ public static class LauncherStart
         Console.Out.WriteLine("quit");
     }
 
-    // The main scene's hierarchy as the code looks it up (GameObject.Find and FindObjectOfType).
+    // The main scene as the code looks it up (GameObject.Find, Transform.Find, FindObjectOfType and the singletons),
+    // with the objects and templates its components' fields would hold. As a scene loads, the objects are built
+    // inactive with their fields set, then woken up together.
     public static GameObject BuildMainScene()
     {
+        GameObject services = new GameObject("Services");
         GameObject eventSystem = new GameObject("EventSystem");
+        GameObject ui = new GameObject("UI");
+        GameObject templates = new GameObject("Templates");
+        foreach (GameObject root in new GameObject[] { eventSystem, ui, services, templates })
+        {
+            root.SetActive(false);
+        }
         eventSystem.AddComponent<EventSystem>();
         eventSystem.AddComponent<solvodex.SolvodexPointerInputModule>();
-        GameObject ui = new GameObject("UI");
+
         GameObject rig = Child(ui, "SolvodexCameraRig");
-        rig.AddComponent<solvodex.SolvodexCameraRig>();
-        rig.AddComponent<solvodex.GazeCursor>();
-        Child(rig, "TrackingSpace/CenterEyeAnchor").AddComponent<Camera>();
+        GameObject eye = Child(rig, "TrackingSpace/CenterEyeAnchor");
+        Camera camera = eye.AddComponent<Camera>();
+        GameObject launcher = Panel(Child(ui, "ViewCalibrator"), "LauncherApp", 1920, 1080);
+        GameObject menu = Panel(launcher, "MenuLayer", 1920, 1080);
+        GameObject home = Panel(menu, "Home", 1920, 1080);
+        foreach (string page in new string[] { "Video", "Activation", "UserManager", "Search" })
+        {
+            Panel(menu, page, 1920, 1080).SetActive(false);
+        }
+        Panel(menu.transform.Find("Video").gameObject, "ListWindow/SearchEntry", 120, 60);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject handle = Panel(home, "Cover#" + i + "Handle", 400, 300);
+            Panel(handle, "Cover#" + i, 400, 300).AddComponent<Cover>();
+            Panel(handle, "Effect", 400, 300).AddComponent<solvodex.SolvodexUIRawImage>();
+            handle.AddComponent<CoverHandle>();
+        }
+        Panel(home, "Cover#Fota", 200, 150).AddComponent<StaticCover>();
+        Panel(home, "Cover#Tutorial", 200, 150).AddComponent<StaticCover>();
+
         ui.AddComponent<solvodex.InputAdaptor>();
         ui.AddComponent<InputMessageCenter>();
-        GameObject launcherApp = Child(ui, "ViewCalibrator/LauncherApp");
-        Child(launcherApp, "MenuLayer/Home");
-        Child(launcherApp, "MenuLayer/Video/ListWindow/SearchEntry");
-        ui.AddComponent<BackendDebuger>();
+        rig.AddComponent<solvodex.SolvodexCameraRig>();
+        rig.AddComponent<solvodex.GazeCursor>();
+        ui.transform.Find("ViewCalibrator").gameObject.AddComponent<VRViewCalibrator>();
+        launcher.AddComponent<Canvas>().worldCamera = camera;
+        launcher.AddComponent<solvodex.SolvodexUIRaycaster>().RayEmitter = eye;
+        launcher.AddComponent<solvodex.SolvodexUISlateBatch>();
+        launcher.AddComponent<LauncherApp>();
+        PopupManager popups = launcher.AddComponent<PopupManager>();
+        popups.CenterAnchor = eye.transform;
+        Assign(popups, "_anchor", menu.transform);
+        GameObject statusBar = Panel(launcher, "StatusBar", 300, 80);
+        statusBar.AddComponent<SystemCenterUI>();
+        statusBar.AddComponent<SystemCenter>();
+        home.AddComponent<HomeTypeWindow>().PopTips = Panel(templates, "PopTips", 600, 200);
+        templates.transform.Find("PopTips").gameObject.AddComponent<PopupTips>();
+
+        services.AddComponent<ResourceManager>();
+        services.AddComponent<SceneTransition>();
+        SceneLoader loader = services.AddComponent<SceneLoader>();
+        loader.RayEmitter = eye.transform;
+        loader.MainUITransform = ui.transform;
+        services.AddComponent<TransitionManager>().cameras = new Camera[] { camera };
+
+        eventSystem.SetActive(true);
+        services.SetActive(true);
+        ui.SetActive(true);
         return ui;
     }
 
@@ -59,6 +114,20 @@ public static class LauncherStart
             current = next;
         }
         return current.gameObject;
+    }
+
+    // A child laid out as UI: a rect of the given size.
+    private static GameObject Panel(GameObject parent, string path, float width, float height)
+    {
+        GameObject panel = Child(parent, path);
+        panel.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
+        return panel;
+    }
+
+    // Sets a field the scene would have set in the editor, private ones too.
+    private static void Assign(Component component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
     }
 
     public static void RunCommand(string line)
@@ -96,6 +165,11 @@ public static class LauncherStart
                 {
                     Console.Out.WriteLine("nothing to click at: " + argument);
                 }
+                RunFrames(1);
+                break;
+            case "battery":
+                string[] values = argument.Split(' ');
+                StandIn_SetBattery(int.Parse(values[0]), int.Parse(values[1]), int.Parse(values[2]));
                 RunFrames(1);
                 break;
             case "quit":

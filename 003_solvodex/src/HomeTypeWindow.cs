@@ -50,10 +50,15 @@ public class HomeTypeWindow : PosterWindow
         }
     }
 
+    private SolvodexJNI.CSFotaUpdateCallback _fotaUpdateCallback;
+
     protected override void Start()
     {
         base.Start();
         launcher.addOneWifiBroadcastReceiver(this);
+        InitCoverData();
+        _fotaUpdateCallback = FotaUpdateCallbackFunc;
+        SolvodexJNI.SetFotaUpdateCallback(_fotaUpdateCallback);
     }
 
     void Update()

@@ -233,3 +233,14 @@ void SetDebugCallback(void *fp)
 {
     _debugCallback = (DebugCallback)fp;
 }
+
+/* ---- file manager events: the callback is stored as it is given ---- */
+
+typedef void (*FileManagerCallback)(int type, int success);
+
+static FileManagerCallback _fileManagerCallback;
+
+void SetFileManagerCallback(FileManagerCallback callback)
+{
+    _fileManagerCallback = callback;
+}

@@ -615,3 +615,36 @@ void StandIn_SetBattery(int level, int status, int plugged)
     pthread_create(&thread, NULL, FireBattery, event);
     pthread_join(thread, NULL);
 }
+
+/* ---- the device's other callbacks: stored as they are given; the device calls them when its state changes ---- */
+
+typedef void (*StatusCallback)(int state, const char *name);
+typedef void (*PackageCallback)(const char *package, int returnCode);
+typedef void (*IntCallback)(int value);
+typedef void (*NewDeviceCallback)(const char *mountPath, int isMounted);
+typedef void (*VoidCallback)(void);
+typedef void (*CleanedMemoryCallback)(intptr_t size);
+
+static StatusCallback _wifiStatusCallback;
+static StatusCallback _bluetoothStateCallback;
+static PackageCallback _packageInstallCallback;
+static PackageCallback _packageUnInstallCallback;
+static IntCallback _keyCodeVolumeCallback;
+static NewDeviceCallback _newDeviceCallback;
+static VoidCallback _headSetCallback;
+static VoidCallback _headSetHookCallback;
+static IntCallback _screenStateCallback;
+static CleanedMemoryCallback _cleanedMemoryCallback;
+static IntCallback _fotaUpdateCallback;
+
+void SetWifiStatusCallback(StatusCallback callback) { _wifiStatusCallback = callback; }
+void SetBluetoothStateCallback(StatusCallback callback) { _bluetoothStateCallback = callback; }
+void SetPackageInstallCallback(PackageCallback callback) { _packageInstallCallback = callback; }
+void SetPackageUnInstallCallback(PackageCallback callback) { _packageUnInstallCallback = callback; }
+void SetKeyCodeVolumeCallback(IntCallback callback) { _keyCodeVolumeCallback = callback; }
+void SetNewDeviceCallback(NewDeviceCallback callback) { _newDeviceCallback = callback; }
+void SetHeadSetCallback(VoidCallback callback) { _headSetCallback = callback; }
+void SetKeyCodeHeadSetHookCallback(VoidCallback callback) { _headSetHookCallback = callback; }
+void SetScreenStateCallback(IntCallback callback) { _screenStateCallback = callback; }
+void SetCleanedMemoryCallback(CleanedMemoryCallback callback) { _cleanedMemoryCallback = callback; }
+void SetFotaUpdateCallback(IntCallback callback) { _fotaUpdateCallback = callback; }

@@ -9,7 +9,6 @@ public class NetworkTests : IDisposable
 {
     public NetworkTests()
     {
-        ServerFixture.EnsureStarted();
     }
 
     public void Dispose()

@@ -3,10 +3,16 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 
-// The stand-in server, started once for the test run on a free port, with HttpClient pointed at it as a run's
-// proxy variables would.
+// The stand-in server, started once for the test run on a free port before any test runs, with HttpClient pointed
+// at it as a run's proxy variables would.
 public static class ServerFixture
 {
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void StartWithTheTestRun()
+    {
+        EnsureStarted();
+    }
+
     private static readonly object _lock = new object();
     private static StandInServer _server;
 
