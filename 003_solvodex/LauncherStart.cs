@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public static class LauncherStart
+public static partial class LauncherStart
 {
     private const int FrameMilliseconds = 1000 / 60;
 
@@ -86,6 +86,14 @@ public static class LauncherStart
         home.AddComponent<HomeTypeWindow>().PopTips = Panel(templates, "PopTips", 600, 200);
         templates.transform.Find("PopTips").gameObject.AddComponent<PopupTips>();
 
+        GameObject[] scene = { ui, launcher, menu, templates };
+        BuildStore(scene);
+        BuildDownloads(scene);
+        BuildAccount(scene);
+        BuildSettings(scene);
+        BuildCinema(scene);
+        BuildSdk(scene);
+
         services.AddComponent<ResourceManager>();
         services.AddComponent<SceneTransition>();
         SceneLoader loader = services.AddComponent<SceneLoader>();
@@ -98,6 +106,21 @@ public static class LauncherStart
         ui.SetActive(true);
         return ui;
     }
+
+    // Each part of the launcher adds its pages, components and templates to the scene (ui, launcher, menu layer,
+    // templates) in its own file, LauncherStart.<Part>.cs, and may answer host commands of its own.
+    static partial void BuildStore(GameObject[] scene);
+    static partial void BuildDownloads(GameObject[] scene);
+    static partial void BuildAccount(GameObject[] scene);
+    static partial void BuildSettings(GameObject[] scene);
+    static partial void BuildCinema(GameObject[] scene);
+    static partial void BuildSdk(GameObject[] scene);
+    static partial void RunStoreCommand(string command, string argument, ref bool handled);
+    static partial void RunDownloadsCommand(string command, string argument, ref bool handled);
+    static partial void RunAccountCommand(string command, string argument, ref bool handled);
+    static partial void RunSettingsCommand(string command, string argument, ref bool handled);
+    static partial void RunCinemaCommand(string command, string argument, ref bool handled);
+    static partial void RunSdkCommand(string command, string argument, ref bool handled);
 
     // Finds or creates the child at the given path of names below the parent.
     public static GameObject Child(GameObject parent, string path)
@@ -117,7 +140,7 @@ public static class LauncherStart
     }
 
     // A child laid out as UI: a rect of the given size.
-    private static GameObject Panel(GameObject parent, string path, float width, float height)
+    internal static GameObject Panel(GameObject parent, string path, float width, float height)
     {
         GameObject panel = Child(parent, path);
         panel.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
@@ -125,7 +148,7 @@ public static class LauncherStart
     }
 
     // Sets a field the scene would have set in the editor, private ones too.
-    private static void Assign(Component component, string field, object value)
+    internal static void Assign(Component component, string field, object value)
     {
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
     }
@@ -176,12 +199,22 @@ public static class LauncherStart
                 Application.Quit();
                 break;
             default:
-                Console.Out.WriteLine("unknown command: " + line);
+                bool handled = false;
+                RunStoreCommand(parts[0], argument, ref handled);
+                RunDownloadsCommand(parts[0], argument, ref handled);
+                RunAccountCommand(parts[0], argument, ref handled);
+                RunSettingsCommand(parts[0], argument, ref handled);
+                RunCinemaCommand(parts[0], argument, ref handled);
+                RunSdkCommand(parts[0], argument, ref handled);
+                if (!handled)
+                {
+                    Console.Out.WriteLine("unknown command: " + line);
+                }
                 break;
         }
     }
 
-    private static void RunFrames(int count)
+    internal static void RunFrames(int count)
     {
         for (int i = 0; i < count && !PlayerLoop.quitRequested; i++)
         {

@@ -582,7 +582,7 @@ public class ResourceManager : MonoBehaviour {
         {
             if (string.IsNullOrEmpty(_userDataFold))
             {
-                _userDataFold = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\SolvodexPlayer\userdata";
+                _userDataFold = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "SolvodexPlayer", "userdata");
             }
 
             return _userDataFold;
@@ -596,7 +596,7 @@ public class ResourceManager : MonoBehaviour {
             if (string.IsNullOrEmpty(_userFileFold))
             {
                 string strMyDocument = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
-                string prefix = strMyDocument.Substring(0, strMyDocument.LastIndexOf(@"\")) + @"\Videos\";
+                string prefix = Path.Combine(Path.GetDirectoryName(strMyDocument), "Videos");
                 _userFileFold = strMyDocument + "," + prefix;
             }
             return _userFileFold;

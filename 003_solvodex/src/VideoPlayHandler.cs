@@ -48,7 +48,42 @@ public class VideoPlayHandler : MonoBehaviourSingleton<VideoPlayHandler> {
             }
             return result.GetComponent<LauncherApp>();
         });
+
+        // The device's play controls: the callbacks post messages, and the handlers below act on them.
+        _CPlayVideoCallback = PlayVideoCallback;
+        _CPlayStopCallback = PlayStopCallback;
+        _CPlayPauseCallback = PlayPauseCallback;
+        _CPlaySeekCallback = PlaySeekCallback;
+        _CPlayerFreezeCallback = PlayerFreezeCallback;
+        _CUserControlCallback = UserControlCallback;
+        _CTokenInfoCallback = TokenInfoCallback;
+        _CPrevActivityCallback = PrevActivityCallback;
+        SolvodexJNI.SetPlayVideoCallback(_CPlayVideoCallback);
+        SolvodexJNI.SetPlayStopCallback(_CPlayStopCallback);
+        SolvodexJNI.SetPlayPauseCallback(_CPlayPauseCallback);
+        SolvodexJNI.SetPlaySeekCallback(_CPlaySeekCallback);
+        SolvodexJNI.SetPlayerFreezeCallback(_CPlayerFreezeCallback);
+        SolvodexJNI.SetUserControlCallback(_CUserControlCallback);
+        SolvodexJNI.SetTokenInfoCallback(_CTokenInfoCallback);
+        SolvodexJNI.SetPrevActivityCallback(_CPrevActivityCallback);
+        RegisterPlayControls(true);
 	}
+
+    void RegisterPlayControls(bool register)
+    {
+        GUIMessageCenter center = GUIMessageCenter.GetInstance();
+        MessageType[] types = { MessageType.MEDIA_PLAY_VIDEO, MessageType.MEDIA_STOP_PLAY, MessageType.MEDIA_PAUSE_PLAY, MessageType.MEDIA_PLAY_SEEK,
+            MessageType.MEDIA_PLAY_PREPARED, MessageType.PLAYER_FREEZE, MessageType.USER_CONTROL, MessageType.TOKEN_INFO, MessageType.PREV_ACTIVITY };
+        MessageHandler[] handlers = { PlayVideoCallbackMessage, PlayStopCallbackMessage, PlayPauseCallbackMessage, PlaySeekCallbackMessage,
+            PlayPreparedCallbackMessage, PlayerFreezeCallbackMessage, UserControlCallbackMessage, TokenInfoCallbackMessage, PrevActivityCallbackMessage };
+        for (int i = 0; i < types.Length; i++)
+        {
+            if (register)
+                center.RegisterGUIMessageHandler(types[i], handlers[i]);
+            else
+                center.UnRegisterGUIMessageHandler(types[i], handlers[i]);
+        }
+    }
   
     //callback implement
 	void PlayVideoCallback(System.IntPtr playfile, int playmode, int mtype)
@@ -545,6 +580,7 @@ public class VideoPlayHandler : MonoBehaviourSingleton<VideoPlayHandler> {
 
     protected void OnDestroy()
     {
+        RegisterPlayControls(false);
     }
     public void UmengAndBaidu(bool start)
     {

@@ -109,6 +109,7 @@ public class StandInServer
                 }
 
                 string path;
+                string query;
                 string shown;
                 if (target.StartsWith("/"))
                 {
@@ -118,11 +119,13 @@ public class StandInServer
                         host = "localhost";
                     }
                     path = target.Split('?')[0];
+                    query = target.Contains("?") ? target.Substring(target.IndexOf('?') + 1) : "";
                     shown = method + " " + scheme + "://" + host + target;
                 }
                 else
                 {
                     path = new Uri(target).AbsolutePath;
+                    query = new Uri(target).Query.TrimStart('?');
                     shown = method + " " + target;
                 }
 
@@ -136,7 +139,7 @@ public class StandInServer
                 string connection;
                 bool close = (headers.TryGetValue("Connection", out connection) && connection.Equals("close", StringComparison.OrdinalIgnoreCase))
                     || (parts.Length > 2 && parts[2] == "HTTP/1.0");
-                Answer(stream, method, Uri.UnescapeDataString(path), headers, shown);
+                Answer(stream, method, Uri.UnescapeDataString(path), query, headers, shown);
                 if (close)
                 {
                     return;
@@ -157,9 +160,15 @@ public class StandInServer
         }
     }
 
-    private void Answer(Stream stream, string method, string path, Dictionary<string, string> headers, string shown)
+    // The reply for a path is the file of that path; where one query of a path has a reply of its own, it is the
+    // file "<path>@<query>".
+    private void Answer(Stream stream, string method, string path, string query, Dictionary<string, string> headers, string shown)
     {
         string file = Path.Combine(_dataFolder, path.TrimStart('/'));
+        if (query.Length > 0 && File.Exists(file + "@" + query))
+        {
+            file = file + "@" + query;
+        }
         if (!File.Exists(file))
         {
             Write(stream, "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\n\r\n");

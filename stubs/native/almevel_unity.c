@@ -648,3 +648,27 @@ void SetKeyCodeHeadSetHookCallback(VoidCallback callback) { _headSetHookCallback
 void SetScreenStateCallback(IntCallback callback) { _screenStateCallback = callback; }
 void SetCleanedMemoryCallback(CleanedMemoryCallback callback) { _cleanedMemoryCallback = callback; }
 void SetFotaUpdateCallback(IntCallback callback) { _fotaUpdateCallback = callback; }
+
+/* ---- play controls: the callbacks of the device's media session, stored as they are given ---- */
+
+typedef void (*PlayVideoCallback)(const char *playFile, int playMode, int type);
+typedef void (*FloatCallback)(float value);
+typedef void (*TextCallback)(const char *text);
+
+static PlayVideoCallback _playVideoCallback;
+static VoidCallback _playStopCallback;
+static VoidCallback _playPauseCallback;
+static FloatCallback _playSeekCallback;
+static IntCallback _playerFreezeCallback;
+static IntCallback _userControlCallback;
+static TextCallback _tokenInfoCallback;
+static VoidCallback _prevActivityCallback;
+
+void SetPlayVideoCallback(PlayVideoCallback callback) { _playVideoCallback = callback; }
+void SetPlayStopCallback(VoidCallback callback) { _playStopCallback = callback; }
+void SetPlayPauseCallback(VoidCallback callback) { _playPauseCallback = callback; }
+void SetPlaySeekCallback(FloatCallback callback) { _playSeekCallback = callback; }
+void SetPlayerFreezeCallback(IntCallback callback) { _playerFreezeCallback = callback; }
+void SetUserControlCallback(IntCallback callback) { _userControlCallback = callback; }
+void SetTokenInfoCallback(TextCallback callback) { _tokenInfoCallback = callback; }
+void SetPrevActivityCallback(VoidCallback callback) { _prevActivityCallback = callback; }

@@ -30,7 +30,12 @@ public static class ServerFixture
                 return;
             }
             _server = new StandInServer();
-            int port = _server.Start(DataFolder, 0, Path.Combine(Path.GetTempPath(), "standin-tests-ca.pem"));
+            string certFile = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+            if (string.IsNullOrEmpty(certFile))
+            {
+                certFile = Path.Combine(Path.GetTempPath(), "standin-tests-ca.pem");
+            }
+            int port = _server.Start(DataFolder, 0, certFile);
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
         }
     }
