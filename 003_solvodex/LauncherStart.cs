@@ -29,6 +29,8 @@ public static partial class LauncherStart
             RunCommand(line.Trim());
         }
         Console.Out.WriteLine("quit");
+        // The host ends the process with the loop, as the engine does, worker threads of the launcher included.
+        Environment.Exit(0);
     }
 
     // The main scene as the code looks it up (GameObject.Find, Transform.Find, FindObjectOfType and the singletons),

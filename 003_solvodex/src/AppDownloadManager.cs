@@ -370,6 +370,8 @@ public class AppDownloadManager
 
     private bool InstallApp(string pkgPath)
     {
+        // As the file manager installs an apk: the device reports the result as PACKAGE_INSTALL_ACT.
+        SolvodexJNI.InstallAndroidApp("com.example.vrlauncher", "file://" + pkgPath);
         return true;
     }
 

@@ -97,6 +97,7 @@ public class AppDownloader {
         if (_getDownloadUrlReq != null) {
             _getDownloadUrlReq.Cancel();
         }
+        _getDownloadUrlReq = ResourceManager.Instance.LoadString("http://" + SolvodexSysCfg.Instance().GetUrlPrefix() + ResourceManager.URL_GET_APK_URI + _fileInfo.id, (text, ret) => OnGetDownloadUrl(text));
     }
 
     void OnAppPackageDownload(HTTPRequest req, HTTPResponse resp) {

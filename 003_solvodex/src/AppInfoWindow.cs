@@ -143,6 +143,7 @@ public class AppInfoWindow : PosterWindow {
         {
             _loadAppInfoReq.Cancel();
         }
+        _loadAppInfoReq = ResourceManager.Instance.LoadString(appInfoUrl, (text, ret) => { OnLoaddAppInfoRespose(ret); OnTextLoadedAppInfo(text); });
     }
 
     void OnLoaddAppInfoRespose(ResourceManager.HttpResponseCode code)

@@ -14,13 +14,22 @@ public class ApplicationManager
 	#endregion
 	public static void InitAppList()
 	{
-		appNum = 10;
+		appNum = SolvodexJNI.GetInstalledAppNum();
 		appList = new List<AndroidPackage>();
 		List<AndroidPackage> temp = new List<AndroidPackage>();
 
 		for(int i = 0; i < appNum; i++)
 		{
-
+			// The device writes each name into the buffer; apps it counted as used go first.
+			AndroidPackage app = new AndroidPackage();
+			byte[] buffer = new byte[256];
+			SolvodexJNI.GetPackageName(i, buffer);
+			app.packageName = System.Text.Encoding.UTF8.GetString(buffer).Split('\0')[0];
+			buffer = new byte[256];
+			SolvodexJNI.GetAppName(i, buffer);
+			app.appName = System.Text.Encoding.UTF8.GetString(buffer).Split('\0')[0];
+			app.pkgusage = SolvodexJNI.SharedPreferencesGetInt(_file, app.packageName);
+			(app.pkgusage > 0 ? appList : temp).Add(app);
 		}
 		// Apps are ordered by usage, most used first; the temp list is ordered by pkgtime
 		// ascending and appended after, so index order is usage ranking then time.
@@ -35,8 +44,7 @@ public class ApplicationManager
 
 
 	/// <summary>
-	/// Returns the fixed count set in InitAppList, which can exceed the entries actually in
-	/// appList.
+	/// Returns the number of installed apps read in InitAppList.
 	/// </summary>
 	public static int GetAppNum()
 	{

@@ -68,16 +68,16 @@ public class ControllerStates : MonoBehaviour {
 		{
 			case State.state_pbm_default:
 				// Uses the first RawImage found under _state_pbm_ui.
-				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>().texture = tDefault;
+				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture = tDefault;
 				break;
 			case State.state_pbm_speed:
-				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>().texture = tSpeed;
+				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture = tSpeed;
 				break;
 			case State.state_pbm_require_default:
-				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>().texture = tRequireDefault;
+				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture = tRequireDefault;
 				break;
 			case State.state_pbm_require_speed:
-				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>().texture = tRequireSpeed;
+				_state_pbm_ui.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture = tRequireSpeed;
 				break;
 			default:
 				break;

@@ -10,9 +10,9 @@ public class DataService  {
 
 	public DataService(string DatabaseName)
 	{
-		// Uses Windows-style separators under the application data folder; the directory must
-		// already exist for the open to succeed.
-		string Path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\SolvodexPlayer\\userdata\\Database\\" + DatabaseName;
+		// Under the application data folder; the directory must already exist for the open to
+		// succeed.
+		string Path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "SolvodexPlayer", "userdata", "Database", DatabaseName);
 		_connection = new SQLiteConnection(Path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
 		Debug.Log("Final PATH: " + Path);
 

@@ -36,11 +36,11 @@ public class ExplorePicture : MonoBehaviourSingleton<ExplorePicture>{
     /// <param name="path">图片路径</param>
     private IEnumerator LoadTexture(string path)
     {
-        // A path already starting with a slash gets only one more, so both branches give a file
-        // URL with a double slash after the scheme.
+        // A path already starting with a slash keeps it after the scheme's two, as a file URL of
+        // an absolute path has it (file:///...).
         if (path[0] == '/')
         {
-            path = "file:/" + path;
+            path = "file://" + path;
         }
         else
         {

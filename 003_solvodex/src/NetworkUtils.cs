@@ -48,6 +48,11 @@ public class NetworkUtils {
     }
 
     public static List<IPAddress> GetLocalIPAddress() {
+        // SOLVODEX_LAN_ADDRESS keeps the LAN link on one address of this machine (127.0.0.1 for a run or a test).
+        var lanAddress = System.Environment.GetEnvironmentVariable("SOLVODEX_LAN_ADDRESS");
+        if (lanAddress != null) {
+            return new List<IPAddress> { IPAddress.Parse(lanAddress) };
+        }
         if (!NetworkInterface.GetIsNetworkAvailable()) {
             // Null, not an empty list, when no network is available; callers must check both.
             return null;

@@ -595,7 +595,7 @@ public class ResourceManager : MonoBehaviour {
         {
             if (string.IsNullOrEmpty(_userFileFold))
             {
-                string strMyDocument = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+                string strMyDocument = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures, System.Environment.SpecialFolderOption.DoNotVerify);
                 string prefix = Path.Combine(Path.GetDirectoryName(strMyDocument), "Videos");
                 _userFileFold = strMyDocument + "," + prefix;
             }

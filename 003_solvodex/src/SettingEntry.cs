@@ -87,7 +87,7 @@ public class SettingEntry : SolvodexUISlate, IPointerClickHandler,  IPointerEnte
 		}
 		
 		if(str ==  popWindowName){
-			FHScrollControl scrolcontrol = popObject.GetComponentInChildren<FHScrollControl>();
+			FHScrollControl scrolcontrol = popObject.GetComponentInChildren<FHScrollControl>(true);
 			if(scrolcontrol.FHWindowType == FHScrollControl.EN_FHWindowType.EN_FAVORITE){
 				popWindowName = "FavoriteEntry";
 			}

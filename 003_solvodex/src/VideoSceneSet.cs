@@ -124,7 +124,7 @@ public class VideoSceneSet : VideoSetBtns
     /// <summary>
     /// The settings file sits in the shared application data folder.
     /// </summary>
-    static string INIPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\IXDAVIO\\config.ini";
+    static string INIPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXDAVIO", "config.ini");
     [DllImport("kernel32", EntryPoint = "WritePrivateProfileString")]
     static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
     void INISetValue(int renderscene) {

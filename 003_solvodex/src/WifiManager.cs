@@ -1,5 +1,7 @@
 using UnityEngine;
+using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using solvodex;
 
 /// <summary>
@@ -236,6 +238,15 @@ public abstract class WifiManager : PosterWindow {
 
 	protected void RefreshList(string strConnectedName)
 	{
+		// The scan list is read from the device on every refresh; its entries lie back to back.
+		_listItems.Clear ();
+		_wifinum = SolvodexJNI.GetWifiScanResultNumber ();
+		int size = Marshal.SizeOf (typeof(WIFI_ITEM));
+		IntPtr buf = Marshal.AllocHGlobal (size * Math.Max (_wifinum, 1));
+		SolvodexJNI.GetWifiScanList (buf);
+		for (int i = 0; i < _wifinum; i++)
+			_listItems.Add ((WIFI_ITEM)Marshal.PtrToStructure (new IntPtr (buf.ToInt64 () + size * i), typeof(WIFI_ITEM)));
+		Marshal.FreeHGlobal (buf);
 		if (RefreshWifiList != null)
 		{
 			RefreshWifiList ();		
@@ -249,6 +260,9 @@ public abstract class WifiManager : PosterWindow {
 
 	private string GetConnectedWifiName()
 	{
-		return  "wifi name";
+		IntPtr name = SolvodexJNI.GetConnectedWifiName ();
+		string connected = Marshal.PtrToStringAnsi (name);
+		SolvodexJNI.ReleasePointerMemory (name);
+		return connected;
 	}
 }

@@ -17,7 +17,7 @@ namespace UnityEngine
         // Finds a message method by name as the engine does: public or private, declared on the type or a base.
         internal static MethodInfo Find(Type type, string name, object parameter, bool withParameter)
         {
-            string key = type.FullName + ":" + name + ":" + withParameter;
+            string key = type.AssemblyQualifiedName + ":" + name + ":" + withParameter;
             MethodInfo found;
             if (_cache.TryGetValue(key, out found))
             {
@@ -67,7 +67,8 @@ namespace UnityEngine
     }
 
     // The main thread's synchronization context, as the engine installs one: work posted to it from other threads
-    // runs on the main loop at the start of the next frame.
+    // runs on the main loop in the next frame, once the components that are new have had their Start (the engine,
+    // too, runs it only after Start).
     internal sealed class MainThreadContext : SynchronizationContext
     {
         private readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> _queue = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
@@ -107,7 +108,7 @@ namespace UnityEngine
 
         public static bool quitRequested { get; internal set; }
 
-        // Runs one frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy.
+        // Runs one frame: Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, then deferred Destroy.
         public static void RunFrame()
         {
             double now = _clock.Elapsed.TotalSeconds;
@@ -115,7 +116,6 @@ namespace UnityEngine
             _lastFrameTime = now;
             Input.BeginFrame();
             EnsureContext();
-            _context.RunPosted();
             List<Behaviour> behaviours = LiveBehaviours();
             foreach (Behaviour b in behaviours)
             {
@@ -125,11 +125,14 @@ namespace UnityEngine
                     Messages.Send(b, "Start");
                 }
             }
+            _context.RunPosted();
             SendToLive(behaviours, "FixedUpdate");
             SendToLive(behaviours, "Update");
             StepCoroutines(false);
             SendToLive(behaviours, "LateUpdate");
             UI.Graphic.RebuildDirty();
+            GUI.hostLabels.Clear();
+            SendToLive(behaviours, "OnGUI");
             StepCoroutines(true);
             Input.EndFrame();
             RunPendingDestroy();

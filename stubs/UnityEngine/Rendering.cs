@@ -115,10 +115,14 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is drawn: the labels of the last frame's OnGUI are kept for the host to read.
     public static class GUI
     {
+        public static readonly List<string> hostLabels = new List<string>();
+
         public static void Label(Rect position, string text)
         {
+            hostLabels.Add(text);
         }
     }
 

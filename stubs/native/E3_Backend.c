@@ -8,6 +8,7 @@
  * freed by ReleasePointerMemory.
  */
 #include <dirent.h>
+#include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -139,6 +140,9 @@ static int ComparePaths(const void *a, const void *b)
     return strcmp(((const LocalFile *)a)->path, ((const LocalFile *)b)->path);
 }
 
+/* In the file manager's section at the end: the device's report that a query is done. */
+static void ReportFileCount(void);
+
 /*
  * path may name several folders separated by commas (the launcher passes its pictures and
  * videos folders that way). Files directly in those folders are listed, sorted by path.
@@ -158,6 +162,7 @@ void QueryLocalFiles(const char *path, int type)
     }
     free(folders);
     qsort(_files, _fileCount, sizeof(LocalFile), ComparePaths);
+    ReportFileCount();
 }
 
 int GetTotalFileNum(void)
@@ -234,7 +239,7 @@ void SetDebugCallback(void *fp)
     _debugCallback = (DebugCallback)fp;
 }
 
-/* ---- file manager events: the callback is stored as it is given ---- */
+/* ---- file manager events: the callback as it is given, and the report of a finished query ---- */
 
 typedef void (*FileManagerCallback)(int type, int success);
 
@@ -243,4 +248,26 @@ static FileManagerCallback _fileManagerCallback;
 void SetFileManagerCallback(FileManagerCallback callback)
 {
     _fileManagerCallback = callback;
+}
+
+/*
+ * Once a query has listed its files, the device tells the launcher through the file manager callback, from a thread
+ * of its own, with the type the launcher reads as COUNT_IAMGE (MessageFileManager.optype: DELETE 0, COUNT_IAMGE 1).
+ */
+#define FILE_OPERATE_COUNT 1
+
+static void *FireFileCount(void *arg)
+{
+    if (_fileManagerCallback != NULL)
+    {
+        _fileManagerCallback(FILE_OPERATE_COUNT, 1);
+    }
+    return NULL;
+}
+
+static void ReportFileCount(void)
+{
+    pthread_t thread;
+    pthread_create(&thread, NULL, FireFileCount, NULL);
+    pthread_join(thread, NULL);
 }

@@ -95,10 +95,6 @@ void OnEvent(const char *name, const char *label)
 {
 }
 
-void OneClickRemoval(void)
-{
-}
-
 void RebootUpgrade(void)
 {
 }
@@ -196,7 +192,16 @@ void *GetReleaseNotes(void)
     return CopyString("");
 }
 
-/* ---- packages: those installed through InstallAndroidApp ---- */
+/* ---- packages: those installed through InstallAndroidApp or added by the host (StandIn_AddPackage) ---- */
+
+/* Return codes of the install and uninstall reports: 1 is success, as the launcher reads it. */
+#define PACKAGE_SUCCEEDED 1
+#define PACKAGE_FAILED -1
+
+/* In the installed packages' section at the end: the reports to the launcher, and the launch count. */
+static void ReportPackageInstall(const char *package, int returnCode);
+static void ReportPackageUnInstall(const char *package, int returnCode);
+static void CountPackageUsage(const char *package);
 
 static int FindPackage(const char *packageName)
 {
@@ -256,10 +261,13 @@ void InstallAndroidApp(const char *package, const char *dataUri)
     char *installed = GetPackageNameFromApk(path);
     if (FindPackage(installed) >= 0 || _packageCount == MAX_PACKAGES)
     {
+        /* An installed package is replaced by the new apk; a full list takes no more. */
+        ReportPackageInstall(installed, FindPackage(installed) >= 0 ? PACKAGE_SUCCEEDED : PACKAGE_FAILED);
         free(installed);
         return;
     }
     _packages[_packageCount++] = installed;
+    ReportPackageInstall(installed, PACKAGE_SUCCEEDED);
 }
 
 void DeleteAndroidApp(const char *packageName)
@@ -267,10 +275,12 @@ void DeleteAndroidApp(const char *packageName)
     int index = FindPackage(packageName);
     if (index < 0 || IsSystemApp(packageName))
     {
+        ReportPackageUnInstall(packageName, PACKAGE_FAILED);
         return;
     }
     free(_packages[index]);
     _packages[index] = _packages[--_packageCount];
+    ReportPackageUnInstall(packageName, PACKAGE_SUCCEEDED);
 }
 
 void LaunchAndroidApp(const char *packageName, const char *appName)
@@ -278,10 +288,24 @@ void LaunchAndroidApp(const char *packageName, const char *appName)
     if (FindPackage(packageName) >= 0)
     {
         ReplaceString(&_launchedPackage, packageName);
+        CountPackageUsage(packageName);
     }
 }
 
-/* ---- Wi-Fi: no radio here, so a connect succeeds whenever Wi-Fi is on ---- */
+/* ---- Wi-Fi: no radio here; the networks in range are those the host added with StandIn_AddWifiNetwork, and a
+ * connect to one succeeds when the key is the network's. The device reports its changes through the Wi-Fi status
+ * callback (with the states of WifiActions.cs) ---- */
+
+#define WIFI_STATE_CONNECTED 1
+#define WIFI_STATE_AUTH_FAILED 3
+#define WIFI_STATE_SCANING_RESULT 4
+#define WIFI_STATE_SCANING 5
+#define WIFI_STATE_DISABLE 6
+
+/* Defined with the settings at the end of the file. */
+static int WifiKeyMatches(const char *label, const char *key);
+static void ReportWifiStatus(int state, const char *label);
+static void ReportBluetoothState(int state, const char *name);
 
 static int FindWifiKey(const char *label)
 {
@@ -312,6 +336,12 @@ int WifiOnOff(void)
     {
         free(_connectedWifi);
         _connectedWifi = NULL;
+        ReportWifiStatus(WIFI_STATE_DISABLE, NULL);
+    }
+    else
+    {
+        ReportWifiStatus(WIFI_STATE_SCANING, NULL);
+        ReportWifiStatus(WIFI_STATE_SCANING_RESULT, NULL);
     }
     return 1;
 }
@@ -321,11 +351,18 @@ int IsKeySaved(const char *label)
     return FindWifiKey(label) >= 0;
 }
 
+/* A wrong key is taken, and then reported as an authentication failure, as a device does. */
 int WifiConnect(const char *Label, const char *Key, const char *capabilities)
 {
-    if (!_wifiEnabled)
+    int match = WifiKeyMatches(Label, Key);
+    if (!_wifiEnabled || match < 0)
     {
         return 0;
+    }
+    if (match == 0)
+    {
+        ReportWifiStatus(WIFI_STATE_AUTH_FAILED, Label);
+        return 1;
     }
     int index = FindWifiKey(Label);
     if (index < 0)
@@ -340,17 +377,20 @@ int WifiConnect(const char *Label, const char *Key, const char *capabilities)
     }
     ReplaceString(&_wifiKeys[index].key, Key);
     ReplaceString(&_connectedWifi, Label);
+    ReportWifiStatus(WIFI_STATE_CONNECTED, Label);
     return 1;
 }
 
 /* Connects with the key saved earlier; the Key passed in is not used. */
 int WifiConnectSaved(const char *Label, const char *Key, const char *capabilities)
 {
-    if (!_wifiEnabled || FindWifiKey(Label) < 0)
+    int index = FindWifiKey(Label);
+    if (!_wifiEnabled || index < 0 || WifiKeyMatches(Label, _wifiKeys[index].key) != 1)
     {
         return 0;
     }
     ReplaceString(&_connectedWifi, Label);
+    ReportWifiStatus(WIFI_STATE_CONNECTED, Label);
     return 1;
 }
 
@@ -372,7 +412,13 @@ int WifiForget(const char *Label)
     return 1;
 }
 
-/* ---- Bluetooth: no radio here; the devices found are those the host added with StandIn_AddBluetoothDevice ---- */
+/* ---- Bluetooth: no radio here; the devices found are those the host added with StandIn_AddBluetoothDevice. The
+ * device reports its changes through the Bluetooth state callback (with the values of BluetoothActions.cs) ---- */
+
+#define BLUETOOTH_ACTION_FOUND 2
+#define BLUETOOTH_ACTION_DEVICE_ON 3
+#define BLUETOOTH_ACTION_DEVICE_OFF 4
+#define BLUETOOTH_STATE_CONNECTED 10
 
 /* The callers' buffers hold 50 entries. */
 #define MAX_BLUETOOTH_DEVICES 50
@@ -396,6 +442,7 @@ int IsBluetoothEnable(void)
 int BluetoothOnOff(void)
 {
     _bluetoothEnabled = !_bluetoothEnabled;
+    ReportBluetoothState(_bluetoothEnabled ? BLUETOOTH_ACTION_DEVICE_ON : BLUETOOTH_ACTION_DEVICE_OFF, NULL);
     return 1;
 }
 
@@ -426,10 +473,24 @@ void StandIn_AddBluetoothDevice(const char *name, const char *addr, int state)
     strncpy(item->name, name != NULL ? name : "", sizeof(item->name) - 1);
     strncpy(item->addr, addr != NULL ? addr : "", sizeof(item->addr) - 1);
     item->state = state;
+    if (_bluetoothEnabled)
+    {
+        ReportBluetoothState(BLUETOOTH_ACTION_FOUND, item->name);
+    }
 }
 
+/* The caller passes the device's address; the device connects to it and reports it connected. */
 int BluetoothConnect(const char *name)
 {
+    for (int i = 0; i < _bluetoothDeviceCount && _bluetoothEnabled; i++)
+    {
+        if (SameString(_bluetoothDevices[i].addr, name))
+        {
+            _bluetoothDevices[i].state = BLUETOOTH_STATE_CONNECTED;
+            ReportBluetoothState(BLUETOOTH_STATE_CONNECTED, _bluetoothDevices[i].name);
+            return 1;
+        }
+    }
     return 0;
 }
 
@@ -672,3 +733,288 @@ void SetPlayerFreezeCallback(IntCallback callback) { _playerFreezeCallback = cal
 void SetUserControlCallback(IntCallback callback) { _userControlCallback = callback; }
 void SetTokenInfoCallback(TextCallback callback) { _tokenInfoCallback = callback; }
 void SetPrevActivityCallback(VoidCallback callback) { _prevActivityCallback = callback; }
+
+/* ---- the host's side of the play controls: the device's media session asks the launcher to play a file, through
+ * the callback it was given, from a thread of its own ---- */
+
+typedef struct
+{
+    char *file;
+    int mode;
+    int type;
+} PlayVideoEvent;
+
+static void *FirePlayVideo(void *arg)
+{
+    PlayVideoEvent *event = (PlayVideoEvent *)arg;
+    if (_playVideoCallback != NULL)
+    {
+        _playVideoCallback(event->file, event->mode, event->type);
+    }
+    free(event->file);
+    free(event);
+    return NULL;
+}
+
+void StandIn_PlayVideo(const char *file, int mode, int type)
+{
+    pthread_t thread;
+    PlayVideoEvent *event = (PlayVideoEvent *)malloc(sizeof(PlayVideoEvent));
+    event->file = CopyString(file);
+    event->mode = mode;
+    event->type = type;
+    pthread_create(&thread, NULL, FirePlayVideo, event);
+    pthread_join(thread, NULL);
+}
+
+/* ---- installed packages as the launcher lists them, and the device's reports of installs and uninstalls through
+ * the callbacks it was given, from a thread of its own ---- */
+
+int GetInstalledAppNum(void)
+{
+    return _packageCount;
+}
+
+/* The caller's buffer holds the longest name (it passes no size); an index out of range gives "". */
+void GetPackageName(int index, char *buffer)
+{
+    strcpy(buffer, index >= 0 && index < _packageCount ? _packages[index] : "");
+}
+
+/* No labels are kept: an app's name is its package name. */
+void GetAppName(int index, char *buffer)
+{
+    GetPackageName(index, buffer);
+}
+
+/* Each launch is counted in the shared preferences "packageusage", by package; the launcher orders its apps by it. */
+static void CountPackageUsage(const char *package)
+{
+    SharedPreferencesSetInt("packageusage", package, SharedPreferencesGetInt("packageusage", package) + 1);
+}
+
+typedef struct
+{
+    PackageCallback callback;
+    const char *package;
+    int returnCode;
+} PackageEvent;
+
+static void *FirePackage(void *arg)
+{
+    PackageEvent *event = (PackageEvent *)arg;
+    if (event->callback != NULL)
+    {
+        event->callback(event->package, event->returnCode);
+    }
+    return NULL;
+}
+
+static void ReportPackage(PackageCallback callback, const char *package, int returnCode)
+{
+    pthread_t thread;
+    PackageEvent event = { callback, package, returnCode };
+    pthread_create(&thread, NULL, FirePackage, &event);
+    pthread_join(thread, NULL);
+}
+
+static void ReportPackageInstall(const char *package, int returnCode)
+{
+    ReportPackage(_packageInstallCallback, package, returnCode);
+}
+
+static void ReportPackageUnInstall(const char *package, int returnCode)
+{
+    ReportPackage(_packageUnInstallCallback, package, returnCode);
+}
+
+/* The host's side: a package put on the device from elsewhere (a system app, or one a run brings), reported as an
+ * install is. */
+void StandIn_AddPackage(const char *package)
+{
+    if (FindPackage(package) >= 0 || _packageCount == MAX_PACKAGES)
+    {
+        return;
+    }
+    _packages[_packageCount++] = CopyString(package);
+    ReportPackageInstall(package, PACKAGE_SUCCEEDED);
+}
+
+/* ---- settings: the Wi-Fi networks in range, the device's Wi-Fi and Bluetooth reports, the volume key and storage
+ * cleaning. The host changes these through the StandIn_ functions, and the device reports each change through the
+ * callback the launcher gave it, from a thread of its own ---- */
+
+#define MAX_WIFI_NETWORKS 50
+
+/* A network's state in the scan list (WifiState.cs). */
+#define WIFI_NETWORK_DISCONNECTED 0
+#define WIFI_NETWORK_CONNECTED 1
+
+typedef struct
+{
+    char *ssid;
+    char *capabilities;
+    int rssi;
+    char *key;
+} WifiNetwork;
+
+/* One entry of the scan list, laid out as WIFI_ITEM.cs reads it: its strings point at the names kept here. */
+typedef struct
+{
+    const char *ssid;
+    const char *capabilities;
+    int state;
+    int rssi;
+} WifiItem;
+
+typedef struct
+{
+    int kind;
+    int value;
+    char *name;
+} SettingsReport;
+
+enum
+{
+    SETTINGS_WIFI,
+    SETTINGS_BLUETOOTH,
+    SETTINGS_VOLUME_KEY,
+    SETTINGS_CLEANED_MEMORY
+};
+
+static WifiNetwork _wifiNetworks[MAX_WIFI_NETWORKS];
+static int _wifiNetworkCount;
+
+/* What a clean frees, in MB. */
+static int _cleanableMemory;
+
+static void *FireSettingsReport(void *arg)
+{
+    SettingsReport *report = (SettingsReport *)arg;
+    switch (report->kind)
+    {
+    case SETTINGS_WIFI:
+        if (_wifiStatusCallback != NULL)
+        {
+            _wifiStatusCallback(report->value, report->name);
+        }
+        break;
+    case SETTINGS_BLUETOOTH:
+        if (_bluetoothStateCallback != NULL)
+        {
+            _bluetoothStateCallback(report->value, report->name);
+        }
+        break;
+    case SETTINGS_VOLUME_KEY:
+        if (_keyCodeVolumeCallback != NULL)
+        {
+            _keyCodeVolumeCallback(report->value);
+        }
+        break;
+    case SETTINGS_CLEANED_MEMORY:
+        if (_cleanedMemoryCallback != NULL)
+        {
+            _cleanedMemoryCallback((intptr_t)report->value);
+        }
+        break;
+    }
+    free(report->name);
+    free(report);
+    return NULL;
+}
+
+static void ReportSettings(int kind, int value, const char *name)
+{
+    pthread_t thread;
+    SettingsReport *report = (SettingsReport *)malloc(sizeof(SettingsReport));
+    report->kind = kind;
+    report->value = value;
+    report->name = CopyString(name);
+    pthread_create(&thread, NULL, FireSettingsReport, report);
+    pthread_join(thread, NULL);
+}
+
+static void ReportWifiStatus(int state, const char *label)
+{
+    ReportSettings(SETTINGS_WIFI, state, label);
+}
+
+static void ReportBluetoothState(int state, const char *name)
+{
+    ReportSettings(SETTINGS_BLUETOOTH, state, name);
+}
+
+/* -1 when no such network is in range, 1 when key is its key, 0 when it is not. */
+static int WifiKeyMatches(const char *label, const char *key)
+{
+    for (int i = 0; i < _wifiNetworkCount; i++)
+    {
+        if (SameString(_wifiNetworks[i].ssid, label))
+        {
+            return SameString(_wifiNetworks[i].key, key);
+        }
+    }
+    return -1;
+}
+
+/* The networks in range, none while Wi-Fi is off. */
+int GetWifiScanResultNumber(void)
+{
+    return _wifiEnabled ? _wifiNetworkCount : 0;
+}
+
+/* Writes GetWifiScanResultNumber() entries into buffer, back to back. */
+void GetWifiScanList(void *buffer)
+{
+    WifiItem *items = (WifiItem *)buffer;
+    for (int i = 0; i < GetWifiScanResultNumber(); i++)
+    {
+        items[i].ssid = _wifiNetworks[i].ssid;
+        items[i].capabilities = _wifiNetworks[i].capabilities;
+        items[i].state = _connectedWifi != NULL && SameString(_connectedWifi, _wifiNetworks[i].ssid) ? WIFI_NETWORK_CONNECTED : WIFI_NETWORK_DISCONNECTED;
+        items[i].rssi = _wifiNetworks[i].rssi;
+    }
+}
+
+void *GetConnectedWifiName(void)
+{
+    return CopyString(_connectedWifi);
+}
+
+/* The host's side: a network comes in range, with its capabilities (as "[WPA2-PSK-CCMP]"), signal strength in dBm
+ * and key ("" for an open network); while Wi-Fi is on, the device's scan finds it. */
+void StandIn_AddWifiNetwork(const char *ssid, const char *capabilities, int rssi, const char *key)
+{
+    if (_wifiNetworkCount == MAX_WIFI_NETWORKS)
+    {
+        return;
+    }
+    WifiNetwork *network = &_wifiNetworks[_wifiNetworkCount++];
+    network->ssid = CopyString(ssid);
+    network->capabilities = CopyString(capabilities);
+    network->rssi = rssi;
+    network->key = CopyString(key);
+    if (_wifiEnabled)
+    {
+        ReportWifiStatus(WIFI_STATE_SCANING_RESULT, NULL);
+    }
+}
+
+/* The host's side: the volume key is pressed, 1 up and -1 down. The launcher steps the volume. */
+void StandIn_VolumeKey(int direction)
+{
+    ReportSettings(SETTINGS_VOLUME_KEY, direction, NULL);
+}
+
+/* The host's side: what the next clean frees, in MB. */
+void StandIn_SetCleanableMemory(int megabytes)
+{
+    _cleanableMemory = megabytes;
+}
+
+void OneClickRemoval(void)
+{
+    int freed = _cleanableMemory;
+    _cleanableMemory = 0;
+    ReportSettings(SETTINGS_CLEANED_MEMORY, freed, NULL);
+}

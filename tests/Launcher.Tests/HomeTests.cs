@@ -21,15 +21,6 @@ public class HomeTests : IDisposable
         ResourceManager._instance = null;
     }
 
-    private static void RunUntil(Func<bool> done)
-    {
-        DateTime until = DateTime.Now.AddSeconds(10);
-        while (!done() && DateTime.Now < until)
-        {
-            PlayerLoop.RunFrame();
-            System.Threading.Thread.Sleep(10);
-        }
-    }
 
     [Fact]
     public void HomeScreenBuildsItsCoversFromTheServersClassesAndOpensTheirPages()
@@ -38,7 +29,7 @@ public class HomeTests : IDisposable
         PlayerLoop.RunFrames(2);
         // The home page loads its content once, and again whenever the device reports Wi-Fi connected.
         solvodex.GUIMessageCenter.GetInstance().PostGUIMessage(new solvodex.MessageWifiStatus { messageID = solvodex.MessageType.WIFI_STATUS_CALLBACK, state = 1 });
-        RunUntil(() => apps.CoverData != null && apps.CoverData.images != null && apps.BGImage.width == 40);
+        Loop.RunUntil(() => apps.CoverData != null && apps.CoverData.images != null && apps.BGImage.width == 40);
         Assert.Equal("http://img.example/img/apps.png", apps.CoverData.images);
         Assert.Equal(30, apps.BGImage.height);
         Assert.Equal(WindowGroup.WINDOW_GROUP_VIDEO, apps.CoverData.WinGroup);
@@ -64,7 +55,7 @@ public class HomeTests : IDisposable
         Assert.Equal(1, PopupManager.Instance.PopupCount);
 
         LauncherStart.RunCommand("key Escape");
-        RunUntil(() => closed && !popup);
+        Loop.RunUntil(() => closed && !popup);
         Assert.Equal(0, PopupManager.Instance.PopupCount);
         Assert.True(closed);
         Assert.False(popup);

@@ -16,15 +16,6 @@ public class NetworkTests : IDisposable
         PlayerLoop.Reset();
     }
 
-    private static void RunUntil(Func<bool> done, double seconds = 10)
-    {
-        DateTime until = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < until)
-        {
-            PlayerLoop.RunFrame();
-            System.Threading.Thread.Sleep(10);
-        }
-    }
 
     [Fact]
     public void ResourceManagerFetchesTextAndATextureFromTheServer()
@@ -36,7 +27,7 @@ public class NetworkTests : IDisposable
         manager.LoadString("http://m.api.zenbetia.com/rom/getClass", (str, ret) => { text = str; code = ret; });
         Texture2D poster = null;
         manager.LoadTexture("http://img.example/img/poster.png", tex => poster = tex);
-        RunUntil(() => text != null && poster != null);
+        Loop.RunUntil(() => text != null && poster != null);
 
         Assert.Equal(ResourceManager.HttpResponseCode.R_OK, code);
         Assert.Equal(File.ReadAllText(Path.Combine(ServerFixture.DataFolder, "rom", "getClass")), text);
@@ -51,7 +42,7 @@ public class NetworkTests : IDisposable
         PlayerLoop.RunFrame();
         bool called = false;
         ResourceManager.TextureRequest request = manager.LoadTexture("http://img.example/img/missing.png", tex => called = true, 0);
-        RunUntil(() => false, 1.5);
+        Loop.RunUntil(() => false, 1.5);
         Assert.False(called);
         Assert.False(request.Completed);
     }

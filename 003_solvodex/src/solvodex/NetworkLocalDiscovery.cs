@@ -57,7 +57,7 @@ namespace SOLVODEX
         private void ReceiveLooper()
         {
             // Binding to the broadcast port means only one listener per machine can use it.
-            m_BroadcastListener = new UdpClient(m_BroadcastPort);
+            m_BroadcastListener = new UdpClient(new IPEndPoint(LanAddress(IPAddress.Any), m_BroadcastPort));
             IPEndPoint anyIpEndpoint = new IPEndPoint(IPAddress.Any, m_BroadcastPort);
 
             while (true)
@@ -100,6 +100,13 @@ namespace SOLVODEX
             }
         }
 
+        // SOLVODEX_LAN_ADDRESS, when set, keeps discovery on that address of this machine instead of the given one.
+        private static IPAddress LanAddress(IPAddress address)
+        {
+            string lanAddress = Environment.GetEnvironmentVariable("SOLVODEX_LAN_ADDRESS");
+            return lanAddress != null ? IPAddress.Parse(lanAddress) : address;
+        }
+
         void BroadcastingLooper()
         {
             while (true)
@@ -115,9 +122,10 @@ namespace SOLVODEX
 
                         foreach (IPAddress ipAddr in ipList)
                         {
-                            IPEndPoint sendEndpoint = new IPEndPoint(ipAddr, m_BroadcastPort);
+                            IPEndPoint sendEndpoint = new IPEndPoint(ipAddr, 0);
                             // One client per local address, bound to that address, so each
-                            // broadcast leaves through its own interface.
+                            // broadcast leaves through its own interface. Its port is any free one,
+                            // so a listener on the broadcast port can run on the same machine.
                             UdpClient broadcaster = new UdpClient(sendEndpoint);
                             // Each message carries the address of the interface that sends it,
                             // which the listener parses after the prefix.
@@ -130,7 +138,7 @@ namespace SOLVODEX
                         }
 
                         // broad cast to all
-                        IPEndPoint broadCastEndpoint = new IPEndPoint(IPAddress.Broadcast, m_BroadcastPort);
+                        IPEndPoint broadCastEndpoint = new IPEndPoint(LanAddress(IPAddress.Broadcast), m_BroadcastPort);
 
                         // The address list is read only once; later interface changes are not
                         // picked up while this loop runs.

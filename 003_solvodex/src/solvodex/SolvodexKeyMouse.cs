@@ -15,6 +15,7 @@ namespace solvodex
         {
             if (null == GameObject.Find("_SolvodexKeyMouse_Device"))
             {
+                device = SolvodexPeripheral.OpenPeripheralDevice(DPNP_DEVICE_TYPE.DPNP_DEVICE_TYPE_KEYMOUSE);
                 var obj = new GameObject("_SolvodexKeyMouse_Device");
                 obj.AddComponent<SolvodexKeyMouse>();
                 // Keeps the device holder alive across scene loads, so the device is not closed by

@@ -1,0 +1,144 @@
+// The launcher's start, downloads part: the local manager on the home page (its tabs in the personal center, and its
+// windows: orders, installed apps, local files, cloud apps) and the downloads list that the settings bar opens, with
+// the templates they take their cells and popups from. Host command:
+//   package NAME  the device gets the package NAME installed from elsewhere (as a system app is), and reports it
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using EnhancedUI.EnhancedScroller;
+using UnityEngine;
+using solvodex;
+
+public static partial class LauncherStart
+{
+    [DllImport("almevel_unity")]
+    private static extern void StandIn_AddPackage(string package);
+
+    static partial void BuildDownloads(GameObject[] scene)
+    {
+        GameObject menu = scene[2];
+        GameObject templates = scene[3];
+        Font font = Resources.Load("font/SourceHanSansCN-Regular") as Font;
+
+        GameObject yesNo = Panel(templates, "DownloadsYesNoPopup", 800, 500);
+        Panel(yesNo, "yes", 200, 80).AddComponent<SolvodexUISimpleButton>();
+        Panel(yesNo, "no", 200, 80).AddComponent<SolvodexUISimpleButton>();
+        yesNo.AddComponent<PopupYesNo>();
+        GameObject waiting = Panel(templates, "DownloadsWaitingPopup", 400, 300);
+        Panel(waiting, "Spinner", 80, 80).AddComponent<SolvodexUIRawImage>();
+        waiting.AddComponent<PopupWaiting>();
+
+        // The local manager's tabs (orders, apps, files, in the order LocalWindowManager names them) sit in the
+        // personal center, which collects them.
+        GameObject center = Child(menu, "Home/PersonalCenter");
+        foreach (string tab in new string[] { "OrderTab", "AppTab", "FileTab" })
+        {
+            Panel(center, tab, 200, 80).AddComponent<LocalManager>();
+        }
+
+        // The local manager's windows as LocalWindowManager finds them; the files window is the one shown first.
+        // The orders window's content is the account part's.
+        GameObject local = Panel(menu, "Home/LocalWindowManager", 1200, 900);
+        Child(local, "OrderScrollControl").SetActive(false);
+
+        GameObject apps = Panel(local, "AppScrollControl", 1200, 800);
+        DownloadsButtons(apps, "Delete", "Cloud", "Finish");
+        AppScrollWindow appWindow = apps.AddComponent<AppScrollWindow>();
+        appWindow.myScroller = DownloadsScroller(apps, 1200, 597);
+        appWindow.cellviewPrefab = DownloadsRow<AppIconsX3, AppIcon>(templates, "AppIconsX3", 199);
+        appWindow._yesnoPopup = yesNo;
+        appWindow._waitingPopup = waiting;
+        apps.SetActive(false);
+
+        GameObject files = Panel(local, "FileScrollManager", 1200, 800);
+        DownloadsButtons(files, "ClassAll", "ClassVid", "ClassApk", "ClassPic", "Delete", "Finish");
+        Panel(files, "nodata", 300, 200).AddComponent<SolvodexUIRawImage>();
+        FileScrollManager fileWindow = files.AddComponent<FileScrollManager>();
+        fileWindow.myScroller = DownloadsScroller(files, 1200, 732);
+        LocalFileItem fileCell = Panel(templates, "LocalFileItem", 1200, 122).AddComponent<LocalFileItem>();
+        DownloadsFonts(fileCell, font);
+        fileWindow._cellPrefab = fileCell;
+        fileWindow._yesnoPopup = yesNo;
+        fileWindow._waitingPopup = waiting;
+
+        GameObject cloud = Panel(local, "CloudAppScroll", 1200, 800);
+        DownloadsButtons(cloud, "Delete", "Local", "Finish");
+        Panel(cloud, "nodata", 300, 200).AddComponent<SolvodexUIRawImage>();
+        CloudAppScrollControl cloudWindow = cloud.AddComponent<CloudAppScrollControl>();
+        cloudWindow.myScroller = DownloadsScroller(cloud, 1200, 597);
+        cloudWindow.cellviewPrefab = DownloadsRow<CloudAppIconX3, AppIcon>(templates, "CloudAppIconX3", 199);
+        cloudWindow._yesnoPopup = yesNo;
+        cloudWindow._waitingPopup = waiting;
+        cloud.SetActive(false);
+        local.AddComponent<LocalWindowManager>();
+
+        // The downloads list, a popup template: SettingsList opens it as its cacheWindow ("DownloadScrollEntry").
+        GameObject downloads = Panel(templates, "DownloadScrollWindow", 1200, 700);
+        DownloadsButtons(downloads, "EditButton", "NoEditButton");
+        Panel(downloads, "nodata", 300, 200).AddComponent<SolvodexUIRawImage>();
+        DownloadScrollControl list = downloads.AddComponent<DownloadScrollControl>();
+        list.myScroller = DownloadsScroller(downloads, 1200, 446);
+        list.cellviewPrefab = DownloadsRow<DownloadItemsX3, DownloadItem>(templates, "DownloadItemsX3", 223);
+        list.delConfirmDlg = yesNo;
+    }
+
+    private static void DownloadsButtons(GameObject parent, params string[] names)
+    {
+        foreach (string name in names)
+        {
+            Panel(parent, name, 160, 60).AddComponent<SolvodexUISimpleButton>();
+        }
+    }
+
+    // The page arrows and the scroller of a list window.
+    private static EnhancedScroller DownloadsScroller(GameObject window, float width, float height)
+    {
+        GameObject pager = Panel(window, "PageTurn", width, 60);
+        Panel(pager, "Prev", 60, 60).AddComponent<SolvodexUISimpleButton>();
+        Panel(pager, "Next", 60, 60).AddComponent<SolvodexUISimpleButton>();
+        pager.AddComponent<PageTurn>();
+        return Panel(window, "Scroller", width, height).AddComponent<EnhancedScroller>();
+    }
+
+    // A scroller row template holding three tiles.
+    private static TRow DownloadsRow<TRow, TTile>(GameObject templates, string name, float height) where TRow : Component where TTile : Component
+    {
+        GameObject row = Panel(templates, name, 1200, height);
+        for (int i = 0; i < 3; i++)
+        {
+            Panel(row, name + "Tile" + i, 380, height).AddComponent<TTile>();
+        }
+        return row.AddComponent<TRow>();
+    }
+
+    // The font the scene gives the text layers that the code measures, in the component and in the serializable
+    // parts it keeps.
+    private static void DownloadsFonts(object owner, Font font)
+    {
+        foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            object value = field.GetValue(owner);
+            SolvodexUISlate.TextLayer text = value as SolvodexUISlate.TextLayer;
+            if (text != null)
+            {
+                text.Font = font;
+                text.FontSize = 32;
+            }
+            else if (value != null && field.FieldType.IsNested && field.FieldType.IsSerializable && !(value is Delegate))
+            {
+                DownloadsFonts(value, font);
+            }
+        }
+    }
+
+    static partial void RunDownloadsCommand(string command, string argument, ref bool handled)
+    {
+        if (command != "package")
+        {
+            return;
+        }
+        handled = true;
+        StandIn_AddPackage(argument);
+        RunFrames(1);
+    }
+}

@@ -1,0 +1,4 @@
+public class TutorialPage_3 : TutorialPage
+{
+    public TutorialPage_3(App app) : base(app, PolarisController.IndicatorId.IID_3) { }
+}

@@ -1,0 +1,4 @@
+public class TutorialPage_6 : TutorialPage
+{
+    public TutorialPage_6(App app) : base(app, PolarisController.IndicatorId.IID_6) { }
+}

@@ -1,0 +1,4 @@
+public class TutorialPage_8 : TutorialPage
+{
+    public TutorialPage_8(App app) : base(app, PolarisController.IndicatorId.IID_8) { }
+}
