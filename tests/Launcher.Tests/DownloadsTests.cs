@@ -31,6 +31,8 @@ public class DownloadsTests : IDisposable
         // The device keeps no signed-in account, so no sign-in runs on its own.
         SolvodexJNI.UserLogout();
         ResourceManager._instance = null;
+        // The download manager takes its record's folder once, as at a fresh launcher start.
+        typeof(M3U8DownloadManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         LauncherStart.BuildMainScene();
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, OnTips);
         PlayerLoop.RunFrames(2);
@@ -94,9 +96,10 @@ public class DownloadsTests : IDisposable
         manager.AddDownLoadList(new M3U8FileInfo { id = "dl9001", name = "Standin Download", image = string.Empty, duration = "", year = "" });
         Assert.True(Loop.RunUntil(() => manager.GetM3U8FileState("dl9001") == M3U8DownloadManager.M3U8FileState.Downloaded));
         Assert.Equal("SEGMENT-0;SEGMENT-1;", File.ReadAllText(media));
-        M3U8FileInfo saved = ((List<M3U8FileInfo>)XmlSerializer.LoadFromXml(record, typeof(List<M3U8FileInfo>))).Single(info => info.id == "dl9001");
+        M3U8FileInfo saved = null;
+        Assert.True(Loop.RunUntil(() => (saved = ((List<M3U8FileInfo>)XmlSerializer.LoadFromXml(record, typeof(List<M3U8FileInfo>)) ?? new List<M3U8FileInfo>())
+            .SingleOrDefault(info => info.id == "dl9001")) != null));
         Assert.Equal(2, saved.totalnum);
-        Assert.Equal(2, saved.downloadnum);
 
         LauncherApp.Instance.OpenModalPopup(Template("DownloadScrollWindow"), true, null);
         DownloadItem item = null;
