@@ -23,7 +23,7 @@ public static partial class LauncherStart
         GameObject account = Panel(center, "Account", 500, 160);
         Panel(account, "logout", 160, 60).AddComponent<SolvodexUISimpleButton>();
         Panel(account, "login", 160, 60).AddComponent<SolvodexUISimpleButton>();
-        account.AddComponent<PersonalAccount>()._quitPopup = AccountYesNoTemplate(templates, "AccountQuitPopup");
+        account.AddComponent<PersonalAccount>()._quitPopup = YesNoTemplate(templates, "AccountQuitPopup", 500);
         center.AddComponent<PersonalCenter>();
 
         // The orders window: the local manager's first window (the downloads part builds the local manager).
@@ -95,7 +95,7 @@ public static partial class LauncherStart
             layouts[i] = Panel(board, names[i], 1200, 400);
             foreach (char c in keys[i])
             {
-                Panel(layouts[i], c.ToString(), 80, 80).AddComponent<key>().textures = AccountTextures(3);
+                Panel(layouts[i], c.ToString(), 80, 80).AddComponent<key>().textures = BlankTextures(3);
             }
             layouts[i].AddComponent<KeysManager>();
             layouts[i].SetActive(i == 0);
@@ -108,7 +108,7 @@ public static partial class LauncherStart
             AccountText(Panel(panel, "TextPanel/Text", 600, 60).AddComponent<SolvodexUIText>().GetTextLayer, font);
             Panel(panel, "OverlapTips", 600, 100).AddComponent<PopupTips>();
             panel.transform.Find("OverlapTips").gameObject.SetActive(false);
-            Panel(panel, "Complete", 80, 80).AddComponent<key>().textures = AccountTextures(4);
+            Panel(panel, "Complete", 80, 80).AddComponent<key>().textures = BlankTextures(4);
             panel.AddComponent<KeyboardInputManager>();
             input = panel.transform;
         }
@@ -124,27 +124,7 @@ public static partial class LauncherStart
     {
         FunctionKey functionKey = Panel(parent, name, 120, 80).AddComponent<FunctionKey>();
         functionKey.KeyType = type;
-        functionKey.textures = AccountTextures(textures);
-    }
-
-    // A key's looks (normal, hover, pressed, and more for the special keys); the art is not in the tree.
-    private static Texture[] AccountTextures(int count)
-    {
-        Texture[] textures = new Texture[count];
-        for (int i = 0; i < count; i++)
-        {
-            textures[i] = new Texture2D(2, 2);
-        }
-        return textures;
-    }
-
-    private static GameObject AccountYesNoTemplate(GameObject templates, string name)
-    {
-        GameObject popup = Panel(templates, name, 800, 500);
-        Panel(popup, "yes", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        Panel(popup, "no", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        popup.AddComponent<PopupYesNo>();
-        return popup;
+        functionKey.textures = BlankTextures(textures);
     }
 
     // A text layer the code measures: it needs the font and a size.

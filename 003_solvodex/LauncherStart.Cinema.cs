@@ -19,10 +19,7 @@ public static partial class LauncherStart
         GameObject templates = scene[3];
 
         // The resume prompt that PlayMovie opens over the main scene when the video has a play record.
-        GameObject resume = Panel(templates, "ResumeChoice", 800, 448);
-        Panel(resume, "yes", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        Panel(resume, "no", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        resume.AddComponent<PopupYesNo>();
+        GameObject resume = YesNoTemplate(templates, "ResumeChoice", 448);
 
         // The play handler: the device's play controls and every start of the cinema go through it.
         Child(ui, "VideoPlayHandler").AddComponent<VideoPlayHandler>().ResumeChoice = resume;

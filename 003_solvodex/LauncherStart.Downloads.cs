@@ -20,10 +20,7 @@ public static partial class LauncherStart
         GameObject templates = scene[3];
         Font font = Resources.Load("font/SourceHanSansCN-Regular") as Font;
 
-        GameObject yesNo = Panel(templates, "DownloadsYesNoPopup", 800, 500);
-        Panel(yesNo, "yes", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        Panel(yesNo, "no", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        yesNo.AddComponent<PopupYesNo>();
+        GameObject yesNo = YesNoTemplate(templates, "DownloadsYesNoPopup", 500);
         GameObject waiting = Panel(templates, "DownloadsWaitingPopup", 400, 300);
         Panel(waiting, "Spinner", 80, 80).AddComponent<SolvodexUIRawImage>();
         waiting.AddComponent<PopupWaiting>();
@@ -56,7 +53,7 @@ public static partial class LauncherStart
         FileScrollManager fileWindow = files.AddComponent<FileScrollManager>();
         fileWindow.myScroller = DownloadsScroller(files, 1200, 732);
         LocalFileItem fileCell = Panel(templates, "LocalFileItem", 1200, 122).AddComponent<LocalFileItem>();
-        DownloadsFonts(fileCell, font);
+        GiveFont(fileCell, font, 32);
         fileWindow._cellPrefab = fileCell;
         fileWindow._yesnoPopup = yesNo;
         fileWindow._waitingPopup = waiting;
@@ -93,10 +90,7 @@ public static partial class LauncherStart
     // The page arrows and the scroller of a list window.
     private static EnhancedScroller DownloadsScroller(GameObject window, float width, float height)
     {
-        GameObject pager = Panel(window, "PageTurn", width, 60);
-        Panel(pager, "Prev", 60, 60).AddComponent<SolvodexUISimpleButton>();
-        Panel(pager, "Next", 60, 60).AddComponent<SolvodexUISimpleButton>();
-        pager.AddComponent<PageTurn>();
+        PageTurnPanel(window, width);
         return Panel(window, "Scroller", width, height).AddComponent<EnhancedScroller>();
     }
 
@@ -109,26 +103,6 @@ public static partial class LauncherStart
             Panel(row, name + "Tile" + i, 380, height).AddComponent<TTile>();
         }
         return row.AddComponent<TRow>();
-    }
-
-    // The font the scene gives the text layers that the code measures, in the component and in the serializable
-    // parts it keeps.
-    private static void DownloadsFonts(object owner, Font font)
-    {
-        foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            object value = field.GetValue(owner);
-            SolvodexUISlate.TextLayer text = value as SolvodexUISlate.TextLayer;
-            if (text != null)
-            {
-                text.Font = font;
-                text.FontSize = 32;
-            }
-            else if (value != null && field.FieldType.IsNested && field.FieldType.IsSerializable && !(value is Delegate))
-            {
-                DownloadsFonts(value, font);
-            }
-        }
     }
 
     static partial void RunDownloadsCommand(string command, string argument, ref bool handled)

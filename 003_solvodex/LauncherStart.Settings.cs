@@ -49,12 +49,12 @@ public static partial class LauncherStart
         GameObject list = Panel(Panel(menu, "Home/SettingsBar", 1200, 120), "SettingsList", 1200, 120);
         foreach (string entry in new string[] { "CalibrateEntry", "WifiScrollEntry", "BTScrollEntry", "SolvodexControllerScrollEntry", "VolumeEntry", "BrightnessEntry", "CleanEntry" })
         {
-            Panel(list, entry, 120, 120).AddComponent<SettingEntry>().textures = SettingsTextures(2);
+            Panel(list, entry, 120, 120).AddComponent<SettingEntry>().textures = BlankTextures(2);
         }
         GameObject right = Panel(list, "Right", 360, 120);
         foreach (string entry in new string[] { "DownloadScrollEntry", "FavoriteEntry", "HistoryEntry" })
         {
-            Panel(right, entry, 120, 120).AddComponent<SettingEntry>().textures = SettingsTextures(2);
+            Panel(right, entry, 120, 120).AddComponent<SettingEntry>().textures = BlankTextures(2);
         }
         Panel(right, "Mark", 40, 40).AddComponent<SolvodexUISimpleButton>();
 
@@ -83,7 +83,7 @@ public static partial class LauncherStart
         Panel(window, "nodata", 300, 200).AddComponent<SolvodexUIRawImage>();
         Panel(window, "SwitchOffButton", 160, 60).AddComponent<SolvodexUISimpleButton>();
         Panel(window, "SwitchOnButton", 160, 60).AddComponent<SolvodexUISimpleButton>();
-        SettingsPager(window);
+        PageTurnPanel(window, 1000);
 
         GameObject prompt = Panel(templates, "InputPSWWindow", 1200, 900);
         Panel(prompt, "BG/TextLabel", 600, 60).AddComponent<Text>();
@@ -93,10 +93,7 @@ public static partial class LauncherStart
         BuildOnScreenKeyboard(prompt, templates, font).AutoClose = true;
         prompt.AddComponent<InputPSWWindow>();
 
-        GameObject confirm = Panel(templates, "WifiConfirmPopup", 800, 500);
-        Panel(confirm, "yes", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        Panel(confirm, "no", 200, 80).AddComponent<SolvodexUISimpleButton>();
-        confirm.AddComponent<PopupYesNo>();
+        GameObject confirm = YesNoTemplate(templates, "WifiConfirmPopup", 500);
 
         WifiScrollControl control = window.AddComponent<WifiScrollControl>();
         control.myScroller = Panel(window, "Scroller", 1000, 600).AddComponent<EnhancedScroller>();
@@ -113,7 +110,7 @@ public static partial class LauncherStart
         Panel(window, "nodata", 300, 200).AddComponent<SolvodexUIRawImage>();
         Panel(window, "SwitchOffButton", 160, 60).AddComponent<SolvodexUISimpleButton>();
         Panel(window, "SwitchOnButton", 160, 60).AddComponent<SolvodexUISimpleButton>();
-        SettingsPager(window);
+        PageTurnPanel(window, 1000);
         BTScrollControl control = window.AddComponent<BTScrollControl>();
         control.myScroller = Panel(window, "Scroller", 1000, 600).AddComponent<EnhancedScroller>();
         control.cellviewPrefab = Panel(templates, "BTSettingItem", 1000, 120).AddComponent<BTSettingItem>();
@@ -127,7 +124,7 @@ public static partial class LauncherStart
         GameObject window = Panel(templates, "SolvodexControllerScrollWindow", 1000, 800);
         Panel(window, "NoticeBTOff", 600, 100);
         Panel(window, "LoadingPic", 100, 100);
-        SettingsPager(window);
+        PageTurnPanel(window, 1000);
         SolvodexControllerItem cell = Panel(templates, "SolvodexControllerItem", 1000, 136).AddComponent<SolvodexControllerItem>();
         cell._connectingPic = Panel(cell.gameObject, "ConnectingPic", 60, 60);
         cell._connectingPic.SetActive(false);
@@ -200,25 +197,6 @@ public static partial class LauncherStart
     private static SolvodexUISimpleButton SettingsButton(GameObject parent, string name)
     {
         return Panel(parent, name, 160, 60).AddComponent<SolvodexUISimpleButton>();
-    }
-
-    private static void SettingsPager(GameObject window)
-    {
-        GameObject pager = Panel(window, "PageTurn", 1000, 60);
-        Panel(pager, "Prev", 60, 60).AddComponent<SolvodexUISimpleButton>();
-        Panel(pager, "Next", 60, 60).AddComponent<SolvodexUISimpleButton>();
-        pager.AddComponent<PageTurn>();
-    }
-
-    // An entry's looks, normal and highlighted; the art is not in the tree.
-    private static Texture[] SettingsTextures(int count)
-    {
-        Texture[] textures = new Texture[count];
-        for (int i = 0; i < count; i++)
-        {
-            textures[i] = new Texture2D(2, 2);
-        }
-        return textures;
     }
 
     static partial void RunSettingsCommand(string command, string argument, ref bool handled)

@@ -31,10 +31,10 @@ public static partial class LauncherStart
         GameObject video = menu.transform.Find("Video").gameObject;
         GameObject listWindow = Panel(video, "ListWindow", 1600, 900);
         EnhancedScroller listScroller = StoreScroller(listWindow, 1400, 698, EnhancedScroller.ScrollDirectionEnum.Vertical);
-        StorePageTurn(listWindow, font);
+        PageTurnPanel(listWindow, 140);
         GameObject classList = Panel(listWindow, "ClassScrollList", 1400, 60);
         EnhancedScroller tagScroller = StoreScroller(classList, 1245, 60, EnhancedScroller.ScrollDirectionEnum.Horizontal);
-        StorePageTurn(classList, font);
+        PageTurnPanel(classList, 140);
         ClassScrollList tags = classList.AddComponent<ClassScrollList>();
         tags.myScroller = tagScroller;
         tags.cellview = StoreSlate<Tag>(templates, "Tag", 82, 60, font);
@@ -66,7 +66,7 @@ public static partial class LauncherStart
         StoreSlate<SolvodexUIText>(bar, "Text", 1000, 60, font);
         GameObject resultList = Panel(resultPage, "ResultList", 1200, 720);
         EnhancedScroller resultScroller = StoreScroller(resultList, 1200, 648, EnhancedScroller.ScrollDirectionEnum.Vertical);
-        StorePageTurn(resultList, font);
+        PageTurnPanel(resultList, 140);
         SearchResultListController results = resultList.AddComponent<SearchResultListController>();
         results.myScroller = resultScroller;
         results.ResultItemPerRow = StorePosterRow(templates, "VerticalPostsX3", 3, 400, 216, font);
@@ -75,31 +75,14 @@ public static partial class LauncherStart
         SearchManager searchManager = search.AddComponent<SearchManager>();
 
         GameObject entry = listWindow.transform.Find("SearchEntry").gameObject;
-        StoreFonts(entry.AddComponent<SolvodexUISimpleButton>(), font);
+        GiveFont(entry.AddComponent<SolvodexUISimpleButton>(), font, 24);
         entry.AddComponent<SearchEntry>().searchManager = searchManager;
     }
 
     // A slate of the project's UI with the font its prefab's text layers would hold.
     private static T StoreSlate<T>(GameObject parent, string path, float width, float height, Font font) where T : SolvodexUISlate
     {
-        return StoreFonts(Panel(parent, path, width, height).AddComponent<T>(), font);
-    }
-
-    private static T StoreFonts<T>(T slate, Font font) where T : SolvodexUISlate
-    {
-        for (Type type = slate.GetType(); type != null; type = type.BaseType)
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (field.FieldType == typeof(SolvodexUISlate.TextLayer))
-                {
-                    SolvodexUISlate.TextLayer layer = (SolvodexUISlate.TextLayer)field.GetValue(slate);
-                    layer.Font = font;
-                    layer.FontSize = 24;
-                }
-            }
-        }
-        return slate;
+        return GiveFont(Panel(parent, path, width, height).AddComponent<T>(), font, 24);
     }
 
     private static EnhancedScroller StoreScroller(GameObject parent, float width, float height, EnhancedScroller.ScrollDirectionEnum direction)
@@ -107,14 +90,6 @@ public static partial class LauncherStart
         EnhancedScroller scroller = Panel(parent, "Scroller", width, height).AddComponent<EnhancedScroller>();
         scroller.scrollDirection = direction;
         return scroller;
-    }
-
-    private static void StorePageTurn(GameObject parent, Font font)
-    {
-        GameObject turn = Panel(parent, "PageTurn", 140, 60);
-        StoreSlate<SolvodexUISimpleButton>(turn, "Prev", 60, 60, font);
-        StoreSlate<SolvodexUISimpleButton>(turn, "Next", 60, 60, font);
-        turn.AddComponent<PageTurn>();
     }
 
     // A row of posters named Poster#1 and on, as VerticalPostsCollection fills them.
@@ -148,7 +123,7 @@ public static partial class LauncherStart
         StoreSlate<PopupTips>(layout, "FavoriteButton/CollectionTips", 300, 60, font).gameObject.SetActive(false);
         StoreSlate<PopupTips>(layout, "DownloadButton/CollectionTips", 300, 60, font).gameObject.SetActive(false);
         Panel(layout, "NoComment", 700, 400);
-        StoreFonts(layout.AddComponent<VideoInfoLayout>(), font);
+        GiveFont(layout.AddComponent<VideoInfoLayout>(), font, 24);
         VideoInfoWindow info = window.AddComponent<VideoInfoWindow>();
         info.RecommendWindowPrefab = recommend;
         info.pauseTime = 2000;
@@ -166,7 +141,7 @@ public static partial class LauncherStart
         }
         StoreSlate<SolvodexUISimpleButton>(Panel(layout, "NoComment", 700, 400), "Loading", 300, 200, font);
         StoreSlate<PopupTips>(layout, "CollectionTips", 300, 60, font).gameObject.SetActive(false);
-        StoreFonts(layout.AddComponent<AppInfoLayout>(), font);
+        GiveFont(layout.AddComponent<AppInfoLayout>(), font, 24);
         AppInfoWindow info = window.AddComponent<AppInfoWindow>();
         info.NoCommentPic = new Texture2D(2, 2);
         info.FadeTime = 0.5f;
@@ -183,7 +158,7 @@ public static partial class LauncherStart
         }
         GameObject window = Panel(templates, "FavoriteHistoryWindow", 1200, 600);
         EnhancedScroller scroller = StoreScroller(window, 1200, 446, EnhancedScroller.ScrollDirectionEnum.Vertical);
-        StorePageTurn(window, font);
+        PageTurnPanel(window, 140);
         StoreSlate<SolvodexUISimpleButton>(window, "EditButton", 120, 60, font);
         StoreSlate<SolvodexUISimpleButton>(window, "NoEditButton", 120, 60, font);
         Panel(window, "nodata", 400, 300).AddComponent<SolvodexUIRawImage>();

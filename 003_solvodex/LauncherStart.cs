@@ -149,6 +149,60 @@ public static partial class LauncherStart
         return panel;
     }
 
+    // Looks the scene gives a widget; the art is not in the tree, so each is a blank texture.
+    internal static Texture[] BlankTextures(int count)
+    {
+        Texture[] textures = new Texture[count];
+        for (int i = 0; i < count; i++)
+        {
+            textures[i] = new Texture2D(2, 2);
+        }
+        return textures;
+    }
+
+    // A yes/no popup template with the two buttons PopupYesNo finds.
+    internal static GameObject YesNoTemplate(GameObject templates, string name, float height)
+    {
+        GameObject popup = Panel(templates, name, 800, height);
+        Panel(popup, "yes", 200, 80).AddComponent<solvodex.SolvodexUISimpleButton>();
+        Panel(popup, "no", 200, 80).AddComponent<solvodex.SolvodexUISimpleButton>();
+        popup.AddComponent<PopupYesNo>();
+        return popup;
+    }
+
+    // The page arrows of a list window, as PageTurn finds them.
+    internal static void PageTurnPanel(GameObject window, float width)
+    {
+        GameObject pager = Panel(window, "PageTurn", width, 60);
+        Panel(pager, "Prev", 60, 60).AddComponent<solvodex.SolvodexUISimpleButton>();
+        Panel(pager, "Next", 60, 60).AddComponent<solvodex.SolvodexUISimpleButton>();
+        pager.AddComponent<PageTurn>();
+    }
+
+    // The font the scene gives the text layers that the code measures, in the component and in the serializable
+    // parts it keeps.
+    internal static T GiveFont<T>(T owner, Font font, int size)
+    {
+        for (Type type = owner.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                object value = field.GetValue(owner);
+                solvodex.SolvodexUISlate.TextLayer text = value as solvodex.SolvodexUISlate.TextLayer;
+                if (text != null)
+                {
+                    text.Font = font;
+                    text.FontSize = size;
+                }
+                else if (value != null && field.FieldType.IsNested && field.FieldType.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate))
+                {
+                    GiveFont(value, font, size);
+                }
+            }
+        }
+        return owner;
+    }
+
     // Sets a field the scene would have set in the editor, private ones too.
     internal static void Assign(Component component, string field, object value)
     {

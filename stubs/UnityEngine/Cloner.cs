@@ -100,7 +100,7 @@ namespace UnityEngine
             {
                 return IsSerializable(type.GetGenericArguments()[0]);
             }
-            return type.IsValueType || (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type));
+            return type.IsValueType || (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type));
         }
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
