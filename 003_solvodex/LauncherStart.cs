@@ -101,6 +101,7 @@ public static partial class LauncherStart
         SceneLoader loader = services.AddComponent<SceneLoader>();
         loader.RayEmitter = eye.transform;
         loader.MainUITransform = ui.transform;
+        loader.ObjectsToHide = new GameObject[] { ui.transform.Find("ViewCalibrator").gameObject };
         services.AddComponent<TransitionManager>().cameras = new Camera[] { camera };
 
         eventSystem.SetActive(true);

@@ -22,13 +22,6 @@ public class ExplorePicture : MonoBehaviourSingleton<ExplorePicture>{
         picturePath = PlayerPrefs.GetString("VideoFile");
         StartCoroutine(LoadTexture(picturePath));
     }
-    void Update()
-    {
-        if (Input.GetKeyDown(KeyCode.Escape)) 
-        {
-            Application.Quit();
-        }
-    }
 
     /// <summary>
     /// 加载一个本地图片的协程, 默认2D

@@ -16,7 +16,6 @@ public class PictureExpansionBar : MonoBehaviourSingleton<PictureExpansionBar>
 
 	private void Start()
 	{
-		InitComponents();
 		MonoBehaviourSingleton<GazeCursor>.Instance.InitCursorAgain();
 	}
 

@@ -269,6 +269,11 @@ public class SceneLoader : MonoBehaviour {
         else
         {
             PlayerPrefs.SetString("VideoFile", path);
+            // The picture opens as it was last shown: flat, or as a panorama.
+            VideoStartArgs args = new VideoStartArgs();
+            args.VideoPath = path;
+            MonoBehaviourSingleton<ReadDataBase>.Instance.AnalyzeDataBase(args);
+            PlayerPrefs.SetInt("Panoed", args.Panoed);
             return Load(PIC_BROWSER_SCENE);
         }
     }
@@ -280,12 +285,12 @@ public class SceneLoader : MonoBehaviour {
         // ignored here.
         if (_state == SceneState.Cinema)
         {
-            InputManager.SwitchRaycastModule(GameObject.Find("CinemaViewCalibrator/LauncherApp/"),  !solvodex.DayDreamControllerAdaptor.isDayDreamModule);
+            InputManager.SwitchRaycastModule(GameObject.Find("CinemaViewCalibrator/LauncherApp"),  !solvodex.DayDreamControllerAdaptor.isDayDreamModule);
         }
 
         if (_state == SceneState.PicBrowser)
         {
-            InputManager.SwitchRaycastModule(GameObject.Find("PicBrowser/LauncherApp/"), ! solvodex.DayDreamControllerAdaptor.isDayDreamModule);
+            InputManager.SwitchRaycastModule(GameObject.Find("PicBrowser/LauncherApp"), ! solvodex.DayDreamControllerAdaptor.isDayDreamModule);
         }
     }
 }

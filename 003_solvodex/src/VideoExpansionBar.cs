@@ -24,11 +24,6 @@ public class VideoExpansionBar : MonoBehaviourSingleton<VideoExpansionBar>{
 		}
 	}
 
-	// Use this for initialization
-	void Start () {
-		InitComponents();
-	}
-	
 	// Update is called once per frame
 	void Update () {
 		if(!InputAdaptor.IsLookingGround)

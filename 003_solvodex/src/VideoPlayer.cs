@@ -23,6 +23,10 @@ public class VideoPlayer : MonoBehaviourSingleton<VideoPlayer>
 	public delegate void OnSeekCompleteDelegate();
 	public OnSeekCompleteDelegate _OnSeekComplete;
 
+	private bool _prepared;
+	private bool _seeking;
+	private bool _complete;
+
 	private FFMPEGPlayer currentPlayer {
 		get{
 			// The component is looked up on every access and added if it is missing, so this
@@ -34,6 +38,29 @@ public class VideoPlayer : MonoBehaviourSingleton<VideoPlayer>
 		}
 	}
 	
+	/// <summary>
+	/// Raises the events from the decoder's state: prepared once it has started after its start seek, a seek
+	/// complete when a seek ends, play complete when it reaches the end, and a frame each frame it plays.
+	/// </summary>
+	void Update()
+	{
+		DECODER_STATE state = currentPlayer.getDecoderState();
+		if (state < DECODER_STATE.DECODER_STATE_START)
+		{
+			_prepared = false;
+		}
+		else if (!_prepared)
+		{
+			_prepared = true;
+			if (_OnPrepared != null) _OnPrepared();
+		}
+		if (_seeking && !IsSeeking && _OnSeekComplete != null) _OnSeekComplete();
+		_seeking = IsSeeking;
+		if (state == DECODER_STATE.DECODER_STATE_EOF && !_complete && _OnPlayComplete != null) _OnPlayComplete();
+		_complete = state == DECODER_STATE.DECODER_STATE_EOF;
+		if (IsPlaying && _onFrameAvailable != null) _onFrameAvailable();
+	}
+
 	public bool IsPlaying{
 		get{
 			return currentPlayer.IsPlaying;

@@ -6,6 +6,27 @@ public abstract class VideoSettingBar : MonoBehaviour,ICinemaFoldEntry,ICinemaFu
     GameObject playBtn;
     GameObject pauseBtn;
 
+    protected virtual void Start()
+    {
+        // The fold entries open their pages; the function entries a bar has act on the player.
+        this.GetFoldEntrys();
+        OnClickEntry("Play", this.OnClickPlay);
+        OnClickEntry("Pause", this.OnClickPause);
+        OnClickEntry("LockEntry", this.OnClickLock);
+        OnClickEntry("LightSwitch", this.OnClickLightSwitch);
+        OnClickEntry("RotateEntry", this.OnClickRotate);
+        OnClickEntry("SwitchSeatEntry", this.OnClickSwitchSeat);
+        OnClickEntry("VolumeBrightEntry", this.OnClickVolumeBright);
+        OnClickEntry("SettingEntry", this.OnClickSetting);
+    }
+
+    void OnClickEntry(string entry, SolvodexUISimpleButton.OnClickDelegate handler)
+    {
+        Transform button = transform.Find(entry);
+        if (button != null)
+            button.GetComponent<SolvodexUISimpleButton>().OnClick += handler;
+    }
+
     void InitBtns()
     {
         playBtn = transform.Find("Play").gameObject;

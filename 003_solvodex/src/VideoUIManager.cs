@@ -519,7 +519,7 @@ public class VideoUIManager : MonoBehaviourSingleton<VideoUIManager>
 
 		if (VideoPlayer.Instance != null)
 		{
-			VideoPlayer.Instance._OnPrepared += VideoProgressbar.Instance.UpdateMovieTotalTime;
+			VideoPlayer.Instance._OnPrepared -= VideoProgressbar.Instance.UpdateMovieTotalTime;
 		}
 
 	}

@@ -328,13 +328,14 @@ namespace UnityEngine
                 PlayerLoop.Deactivate(this);
             }
             _dying = true;
-            foreach (Transform child in _transform._children.ToArray())
-            {
-                child.gameObject.DestroyNow();
-            }
+            // The object's components go before its children's, as in the engine.
             foreach (Component c in _components.ToArray())
             {
                 PlayerLoop.DestroyComponent(c);
+            }
+            foreach (Transform child in _transform._children.ToArray())
+            {
+                child.gameObject.DestroyNow();
             }
             _transform.Detach();
             _roots.Remove(this);

@@ -150,9 +150,12 @@ namespace UnityEngine.UI
             }
         }
 
+        // The material shared by the graphics that were given none.
+        private static readonly Material _defaultMaterial = new Material(Shader.Find("UI/Default"));
+
         public virtual Material material
         {
-            get { return _material; }
+            get { return _material ?? _defaultMaterial; }
             set
             {
                 _material = value;

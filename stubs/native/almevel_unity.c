@@ -767,6 +767,47 @@ void StandIn_PlayVideo(const char *file, int mode, int type)
     pthread_join(thread, NULL);
 }
 
+/* The media session's other controls, by name: stop, pause, seek (seconds), freeze (1 or 0), usercontrol (1 or 0),
+ * token (a text) and prevactivity; each through its callback, from a thread of its own. */
+typedef struct
+{
+    char *control;
+    char *value;
+} PlayControlEvent;
+
+static void *FirePlayControl(void *arg)
+{
+    PlayControlEvent *event = (PlayControlEvent *)arg;
+    if (strcmp(event->control, "stop") == 0 && _playStopCallback != NULL)
+        _playStopCallback();
+    else if (strcmp(event->control, "pause") == 0 && _playPauseCallback != NULL)
+        _playPauseCallback();
+    else if (strcmp(event->control, "seek") == 0 && _playSeekCallback != NULL)
+        _playSeekCallback((float)atof(event->value));
+    else if (strcmp(event->control, "freeze") == 0 && _playerFreezeCallback != NULL)
+        _playerFreezeCallback(atoi(event->value));
+    else if (strcmp(event->control, "usercontrol") == 0 && _userControlCallback != NULL)
+        _userControlCallback(atoi(event->value));
+    else if (strcmp(event->control, "token") == 0 && _tokenInfoCallback != NULL)
+        _tokenInfoCallback(event->value);
+    else if (strcmp(event->control, "prevactivity") == 0 && _prevActivityCallback != NULL)
+        _prevActivityCallback();
+    free(event->control);
+    free(event->value);
+    free(event);
+    return NULL;
+}
+
+void StandIn_PlayControl(const char *control, const char *value)
+{
+    pthread_t thread;
+    PlayControlEvent *event = (PlayControlEvent *)malloc(sizeof(PlayControlEvent));
+    event->control = CopyString(control);
+    event->value = CopyString(value);
+    pthread_create(&thread, NULL, FirePlayControl, event);
+    pthread_join(thread, NULL);
+}
+
 /* ---- installed packages as the launcher lists them, and the device's reports of installs and uninstalls through
  * the callbacks it was given, from a thread of its own ---- */
 

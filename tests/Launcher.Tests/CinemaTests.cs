@@ -1,30 +1,30 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
 using EnhancedUI.EnhancedScroller;
 using solvodex;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Playback and the picture browser from the main scene, up to the engine scenes they load ("Cinema", "PicBrowser",
-// which are not in the tree and load empty), and what those scenes' components keep: the play record, the subtitles
-// beside a local file and the picture's database record. A test builds the few components of those scenes it needs.
-// The app's data folder (the application data folder, here XDG_CONFIG_HOME) is a folder of each test's own.
+// Playback and the picture browser as a user runs them from the launcher's start: the "Cinema" and "PicBrowser"
+// scenes load through the start's builders, and the video's length comes from its MP4 header. The app's data folder
+// (the application data folder, here XDG_CONFIG_HOME) is a folder of each test's own.
 public class CinemaTests : IDisposable
 {
+    private const string Player = "CinemaViewCalibrator/LauncherApp/MenuLayer/MoviePlayer/";
+    private const string Bar = Player + "UI/SettingBar/Local/";
+    private const string Home = "UI/ViewCalibrator/LauncherApp/MenuLayer/Home";
+
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "cinema-tests-" + Guid.NewGuid().ToString("N"));
     private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-    private readonly List<string> _loaded = new List<string>();
 
     public CinemaTests()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_folder, "config"));
-        // The player's data folder exists where the player is installed; the code never makes it.
-        Directory.CreateDirectory(Path.Combine(_folder, "config", "SolvodexPlayer", "userdata"));
-        SceneManager.sceneLoaded += OnSceneLoaded;
         ResourceManager._instance = null;
         LauncherStart.BuildMainScene();
         PlayerLoop.RunFrame();
@@ -32,18 +32,11 @@ public class CinemaTests : IDisposable
 
     public void Dispose()
     {
-        SceneManager.sceneLoaded -= OnSceneLoaded;
         PlayerLoop.Reset();
         ResourceManager._instance = null;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
         Directory.Delete(_folder, true);
     }
-
-    private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
-    {
-        _loaded.Add(scene.name);
-    }
-
 
     private string LocalFile(string name, byte[] content)
     {
@@ -53,21 +46,61 @@ public class CinemaTests : IDisposable
         return path;
     }
 
+    // An MP4 file of the given length: its type box, an empty media box and the movie header the length is read from.
+    private string Video(string name, int seconds)
+    {
+        return LocalFile(name, Mp4(seconds));
+    }
+
+    internal static byte[] Mp4(int seconds)
+    {
+        byte[] header = new byte[100];
+        header[15] = 0xE8;
+        header[14] = 0x03;
+        BitConverter.GetBytes(seconds * 1000).Reverse().ToArray().CopyTo(header, 16);
+        return Box("ftyp", Encoding.ASCII.GetBytes("isom\0\0\0\0isom")).Concat(Box("mdat", new byte[64])).Concat(Box("moov", Box("mvhd", header))).ToArray();
+    }
+
+    private static byte[] Box(string type, byte[] content)
+    {
+        return BitConverter.GetBytes(8 + content.Length).Reverse().Concat(Encoding.ASCII.GetBytes(type)).Concat(content).ToArray();
+    }
+
     private static string RecordPath
     {
         get { return Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, "VideoPlayRecord.xml"); }
     }
 
-    private static void WriteRecord(string title, float lastTime, int playMode)
+    private static VideoPlayItem Record()
     {
-        VideoPlayItem item = new VideoPlayItem { Title = title, LastTime = lastTime, PlayMode = playMode };
-        XmlSerializer.SaveToXml(RecordPath, new List<VideoPlayItem> { item }, typeof(List<VideoPlayItem>));
+        return Assert.Single((List<VideoPlayItem>)XmlSerializer.LoadFromXml(RecordPath, typeof(List<VideoPlayItem>)));
+    }
+
+    private static VideoPlayer Video()
+    {
+        return MonoBehaviourSingleton<VideoPlayer>.Instance;
     }
 
     // As the local file list starts a video (FileScrollManager.OnStart), from its window.
     private static void PlayFromTheFileList(string path)
     {
         SceneLoader.Instance.LoadMovieCinema("file://" + path, string.Empty, FileUtils.GetFileName(path), new GameObject("FileScrollManager"));
+    }
+
+    // Waits until the cinema is shown and the video plays.
+    private static void InTheCinema()
+    {
+        Assert.True(Loop.RunUntil(() => SceneLoader.Instance.State == SceneLoader.SceneState.Cinema && Video() != null && Video().IsPlaying));
+    }
+
+    // The back key, until the launcher is back in its main scene.
+    private static void BackToTheLauncher()
+    {
+        for (int i = 0; i < 5 && SceneLoader.Instance.State == SceneLoader.SceneState.Cinema; i++)
+        {
+            LauncherStart.RunCommand("key Escape");
+        }
+        Assert.True(Loop.RunUntil(() => SceneLoader.Instance.State == SceneLoader.SceneState.Main));
     }
 
     // The resume prompt, a copy of the start's ResumeChoice template, when it is the newest popup.
@@ -80,194 +113,251 @@ public class CinemaTests : IDisposable
         }
     }
 
-    // The root of a scene's UI, built inactive: its canvas, which the slates draw in.
-    private static GameObject SceneCanvas(string root)
+    private static void Click(string path)
     {
-        GameObject scene = new GameObject(root);
-        scene.SetActive(false);
-        GameObject launcher = LauncherStart.Panel(scene, "LauncherApp", 1920, 1080);
-        launcher.AddComponent<Canvas>();
-        launcher.AddComponent<SolvodexUISlateBatch>();
-        return scene;
-    }
-
-    // The cinema scene's player as far as the play record needs it: the player with its title, the video player
-    // (its decoder knows the file's length) and the adapter that holds the play mode, started as TypeController does.
-    private static PlayerController StartPlayer(float length, VideoPlayMode mode)
-    {
-        GameObject cinema = SceneCanvas("CinemaViewCalibrator");
-        GameObject movie = LauncherStart.Panel(cinema, "LauncherApp/MenuLayer/MoviePlayer", 1920, 1080);
-        PlayerController player = movie.AddComponent<PlayerController>();
-        LauncherStart.Panel(movie, "UI/Title", 400, 60).AddComponent<SolvodexUISimpleButton>().LabelText = PlayerPrefs.GetString("Title");
-        VideoPlayer video = LauncherStart.Child(movie, "VideoPlayer").AddComponent<VideoPlayer>();
-        video.gameObject.AddComponent<FFMPEGPlayer>().videoTotalTime = length;
-        movie.AddComponent<MediaPlayerAdapter>().UpdateVideoTypeFlag(mode);
-        cinema.SetActive(true);
-        video.Play(PlayerPrefs.GetString("SDSource"), 0);
-        Loop.RunUntil(() => video.IsPlaying);
-        return player;
-    }
-
-    // Plays on from the given time, then leaves: unloading the cinema scene destroys its player.
-    private static void LeaveAt(PlayerController player, float time)
-    {
-        player.VideoPlaySeek(time);
-        Loop.RunUntil(() => MonoBehaviourSingleton<VideoPlayer>.Instance.CurrentPlayTime_s >= time);
-        MonoBehaviourSingleton<VideoPlayer>.Instance.Pause();
-        UnityEngine.Object.Destroy(player);
+        GameObject target = GameObject.Find(path);
+        Assert.True(target != null, path);
+        Assert.True(EventSystem.HostClick(target), path);
         PlayerLoop.RunFrame();
     }
 
-    [Fact]
-    public void LocalFileFromTheFileListResumesFromItsRecordInTheCinemaWithItsMode()
+    // Unless the setting bar is open: the head looks down, which shows the expansion bar, whose unfold button opens
+    // the setting bar.
+    private static void OpenTheSettingBar()
     {
-        string video = LocalFile("Film.mp4", new byte[16]);
-        WriteRecord("Film", 125.5f, (int)VideoPlayMode.VIDEO_PLAY_MODE_360_LR);
+        if (GameObject.Find(Bar + "LockEntry") != null)
+        {
+            return;
+        }
+        LauncherStart.RunCommand("head 90");
+        LauncherStart.RunCommand("head 0");
+        Click(Player + "UI/ExpansionBar/FoldUnfold/UnFold");
+        Assert.NotNull(GameObject.Find(Bar + "LockEntry"));
+    }
+
+    [Fact]
+    public void LocalVideoPlaysPausesAndSeeksAndIsOfferedFromWhereItWasLeft()
+    {
+        string video = Video("Trip.mp4", 600);
+        PlayFromTheFileList(video);
+        InTheCinema();
+        Assert.Null(GameObject.Find(Home));
+        Assert.Equal(600f, Video().VideoDuration_s);
+        Assert.Equal("00:10:00", VideoProgressbar.Instance.transform.Find("DurationTime").GetComponent<SolvodexUIText>().TextString);
+
+        LauncherStart.RunCommand("key Space");
+        Assert.False(Video().IsPlaying);
+        float paused = Video().CurrentPlayTime_s;
+        LauncherStart.RunCommand("frames 10");
+        Assert.Equal(paused, Video().CurrentPlayTime_s);
+        LauncherStart.RunCommand("key Space");
+        Assert.True(Video().IsPlaying);
+
+        // Two steps of 15 s, sought a second after the last.
+        LauncherStart.RunCommand("key RightArrow");
+        LauncherStart.RunCommand("key RightArrow");
+        Assert.True(Loop.RunUntil(() => Video().CurrentPlayTime_s >= 30));
+
+        BackToTheLauncher();
+        Assert.NotNull(GameObject.Find(Home));
+        Assert.Null(GameObject.Find("CinemaViewCalibrator"));
+        Assert.Equal("Trip", Record().Title);
+        Assert.InRange(Record().LastTime, 30f, 40f);
 
         PlayFromTheFileList(video);
-        Assert.Equal("Last watched at 00:02:05. Continue?", ResumePrompt.YesNoData.title);
-        Assert.Empty(_loaded);
-
+        Assert.StartsWith("Last watched at 00:00:3", ResumePrompt.YesNoData.title);
         EventSystem.HostClick(ResumePrompt.transform.Find("yes").gameObject);
-        Loop.RunUntil(() => _loaded.Count > 0);
-        Assert.Equal(new[] { "Cinema" }, _loaded);
-        Assert.Equal("file://" + video, PlayerPrefs.GetString("SDSource"));
-        Assert.Equal("Film", PlayerPrefs.GetString("Title"));
-        Assert.Equal((int)VideoPlayMode.VIDEO_PLAY_MODE_360_LR, PlayerPrefs.GetInt("PlayMode"));
-        Assert.Equal(125.5f, PlayerPrefs.GetFloat("LastTime"));
+        InTheCinema();
+        Assert.InRange(Video().CurrentPlayTime_s, 30f, 41f);
     }
 
     [Fact]
-    public void DeviceRequestToPlayAFileWithoutRecordLoadsTheCinemaFromTheStartInTheAskedMode()
+    public void TheEndOfAVideoOffersToPlayItAgainFromTheStart()
     {
-        string video = LocalFile("Clip.mp4", new byte[16]);
+        PlayFromTheFileList(Video("Clip.mp4", 2));
+        InTheCinema();
 
-        LauncherStart.RunCommand("play " + video + " 4");
-        Loop.RunUntil(() => _loaded.Count > 0);
-        Assert.Equal(new[] { "Cinema" }, _loaded);
-        Assert.Null(ResumePrompt);
-        Assert.Equal(video, PlayerPrefs.GetString("SDSource"));
-        Assert.Equal("Clip", PlayerPrefs.GetString("Title"));
-        Assert.Equal(4, PlayerPrefs.GetInt("PlayMode"));
-        Assert.Equal(-1f, PlayerPrefs.GetFloat("LastTime"));
-    }
+        GameObject prompt = null;
+        Assert.True(Loop.RunUntil(() => (prompt = GameObject.Find(Player + "UI/LoopConfirmWindow(Clone)")) != null));
+        Assert.False(Video().IsPlaying);
+        Assert.Equal(2f, Video().CurrentPlayTime_s);
 
-    [Fact]
-    public void PositionIsRecordedWhenThePlayerLeavesAndOfferedAtTheNextStart()
-    {
-        string video = LocalFile("Trip.mp4", new byte[16]);
-        PlayFromTheFileList(video);
-        Loop.RunUntil(() => _loaded.Count > 0);
-        Assert.False(File.Exists(RecordPath));
-
-        LeaveAt(StartPlayer(600, VideoPlayMode.VIDEO_PLAY_MODE_3D_TB), 185);
-        Assert.True(File.Exists(RecordPath));
-
-        // The next start of the launcher.
-        PlayerLoop.Reset();
-        ResourceManager._instance = null;
-        LauncherStart.BuildMainScene();
-        PlayerLoop.RunFrame();
-        _loaded.Clear();
-        PlayFromTheFileList(video);
-        Assert.Equal("Last watched at 00:03:05. Continue?", ResumePrompt.YesNoData.title);
-        EventSystem.HostClick(ResumePrompt.transform.Find("no").gameObject);
-        Loop.RunUntil(() => _loaded.Count > 0);
-        Assert.Equal(new[] { "Cinema" }, _loaded);
-        Assert.Equal(-1f, PlayerPrefs.GetFloat("LastTime"));
-        Assert.Equal((int)VideoPlayMode.VIDEO_PLAY_MODE_3D_TB, PlayerPrefs.GetInt("PlayMode"));
+        Click(Player + "UI/LoopConfirmWindow(Clone)/Loop");
+        Assert.True(Loop.RunUntil(() => Video().IsPlaying));
+        Assert.True(Video().CurrentPlayTime_s < 1);
+        Assert.False(prompt);
     }
 
     [Fact]
     public void LeavingInTheLastTenSecondsRecordsTenSecondsBeforeTheEndInPlaceOfTheOldRecord()
     {
-        string video = LocalFile("Song.mp4", new byte[16]);
-        WriteRecord("Song", 30, 0);
+        string video = Video("Song.mp4", 200);
+        XmlSerializer.SaveToXml(RecordPath, new List<VideoPlayItem> { new VideoPlayItem { Title = "Song", LastTime = 30, PlayMode = 0 } }, typeof(List<VideoPlayItem>));
         PlayFromTheFileList(video);
         EventSystem.HostClick(ResumePrompt.transform.Find("yes").gameObject);
-        Loop.RunUntil(() => _loaded.Count > 0);
+        InTheCinema();
+        Assert.InRange(Video().CurrentPlayTime_s, 30f, 35f);
 
-        LeaveAt(StartPlayer(200, VideoPlayMode.VIDEO_PLAY_MODE_2D), 195);
+        LauncherStart.RunCommand("playcontrol seek 195");
+        Assert.True(Loop.RunUntil(() => Video().CurrentPlayTime_s >= 195));
+        BackToTheLauncher();
 
-        List<VideoPlayItem> records = (List<VideoPlayItem>)XmlSerializer.LoadFromXml(RecordPath, typeof(List<VideoPlayItem>));
-        VideoPlayItem record = Assert.Single(records);
+        VideoPlayItem record = Record();
         Assert.Equal("Song", record.Title);
         Assert.Equal(190f, record.LastTime);
     }
 
     [Fact]
-    public void SubtitleFilesBesideALocalVideoAreListed()
+    public void DevicePlayControlsAreAppliedInTheCinemaAndASeekBeforeItOnceTheVideoIsPrepared()
     {
-        string video = LocalFile("Show.mp4", new byte[16]);
-        LocalFile("Show.srt", new byte[0]);
-        LocalFile("Show.en.srt", new byte[0]);
-        LocalFile("Show.txt", new byte[0]);
-        PlayFromTheFileList(video);
-        Loop.RunUntil(() => _loaded.Count > 0);
+        LauncherStart.RunCommand("playcontrol seek 42");
+        LauncherStart.RunCommand("play " + Video("Show.mp4", 300) + " 0");
+        InTheCinema();
+        Assert.True(Loop.RunUntil(() => Video().CurrentPlayTime_s >= 42));
 
-        // The cinema scene's subtitle list in the setting bar.
-        GameObject cinema = SceneCanvas("CinemaViewCalibrator");
-        GameObject entry = LauncherStart.Panel(cinema, "LauncherApp/MenuLayer/MoviePlayer/PlayController/Settingbar/SubtitleEntry", 238, 404);
-        EnhancedScroller scroller = LauncherStart.Panel(entry, "Scroller", 238, 100).AddComponent<EnhancedScroller>();
-        scroller.gameObject.AddComponent<SolvodexUISpriteButton>();
-        SubtitleShorthandItem item = LauncherStart.Panel(entry, "SubtitleItem", 238, 80).AddComponent<SubtitleShorthandItem>();
-        item.SubtitleTextLayer.Font = Resources.Load("font/SourceHanSansCN-Regular") as Font;
-        item.gameObject.SetActive(false);
-        SubtitleBrowser browser = entry.AddComponent<SubtitleBrowser>();
-        browser.myScroller = scroller;
-        browser.SubtitleItemObj = item;
-        browser.SubtitleDetailItem = LauncherStart.Panel(entry, "SubtitleDetail", 238, 80).AddComponent<SolvodexUISpriteButton>();
-        cinema.SetActive(true);
-
-        Loop.RunUntil(() => scroller.GetComponentsInChildren<SubtitleShorthandItem>().Length == 2);
-        List<string> found = new List<string>();
-        foreach (SubtitleShorthandItem cell in scroller.GetComponentsInChildren<SubtitleShorthandItem>())
-        {
-            found.Add(cell.SubtitleFullPath);
-        }
-        found.Sort(StringComparer.Ordinal);
-        string folder = Path.GetDirectoryName(video) + "/";
-        Assert.Equal(new[] { folder + "Show.en.srt", folder + "Show.srt" }, found);
-        Assert.Equal(14 + 78 * 2, scroller.GetComponent<RectTransform>().sizeDelta.y);
-        Assert.False(scroller.GetComponent<SolvodexUISpriteButton>().Label.Enabled);
+        LauncherStart.RunCommand("playcontrol pause");
+        Assert.False(Video().IsPlaying);
+        LauncherStart.RunCommand("playcontrol freeze 1");
+        Assert.True(ViewLockProcess.IsLocking);
+        LauncherStart.RunCommand("playcontrol freeze 0");
+        Assert.False(ViewLockProcess.IsLocking);
+        LauncherStart.RunCommand("playcontrol token Ticket 7");
+        Assert.Equal("Ticket 7", MonoBehaviourSingleton<CinemaTipsManager>.Instance.Tip.TextString);
+        LauncherStart.RunCommand("playcontrol stop");
+        Assert.True(Loop.RunUntil(() => Video().CurrentPlayTime_s == 0));
+        Assert.False(Video().IsPlaying);
     }
 
     [Fact]
-    public void PanoramaPictureIsSavedToTheVideoDatabaseAndReadBackAsPanoramic()
+    public void SettingBarLocksTheViewSwitchesTheLightAndMovesToAnotherSeat()
     {
-        // The player's video database, as the app's data holds it: one row of mode and encryption a path.
-        string database = Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, "Database", "videoinfo.db");
-        Directory.CreateDirectory(Path.GetDirectoryName(database));
-        using (SQLite.SQLiteConnection connection = new SQLite.SQLiteConnection(database))
-        {
-            connection.Execute("create table videos (path varchar primary key not null, mode integer, encrypted integer)");
-        }
+        PlayFromTheFileList(Video("Hall.mp4", 300));
+        InTheCinema();
+        OpenTheSettingBar();
+
+        Click(Bar + "LockEntry");
+        Assert.True(ViewLockProcess.IsLocking);
+        Assert.Null(GameObject.Find(Bar + "LockEntry"));
+        // The exit button follows the head while the view is locked.
+        Click("/ExitLockBtn");
+        Assert.False(ViewLockProcess.IsLocking);
+
+        OpenTheSettingBar();
+        Click(Bar + "LightSwitch");
+        Assert.True(Loop.RunUntil(() => !MonoBehaviourSingleton<SwitchLight>.Instance.IsLightOn));
+        Assert.Null(GameObject.Find("CinemaGeneralManager/CinemaRoom"));
+
+        OpenTheSettingBar();
+        Click(Bar + "SceneEntry");
+        Click(Bar + "SceneEntry/SecondaryPage/VideoSceneSet#0/Cinema");
+        Assert.True(Loop.RunUntil(() => MonoBehaviourSingleton<SwitchLight>.Instance.IsLightOn));
+        OpenTheSettingBar();
+        Click(Bar + "SwitchSeatEntry");
+        Click(Bar + "SwitchSeatEntry/SecondaryPage/VideoSeatSet#0/line_3");
+        Assert.True(Loop.RunUntil(() => GameObject.Find("/UI").transform.position == CinemaSeat.SeatPosition[0]));
+    }
+
+    [Fact]
+    public void SettingBarChangesTheRatioAndThePlayModeAndTurnsAPanorama()
+    {
+        PlayFromTheFileList(Video("Dome.mp4", 300));
+        InTheCinema();
+        Transform curtain = MonoBehaviourSingleton<CurtainManager>.Instance.transform;
+        Assert.True(curtain.Find("2D").gameObject.activeSelf);
+
+        OpenTheSettingBar();
+        Click(Bar + "SettingEntry");
+        Click(Bar + "SettingEntry/SecondaryPage/VideoRatioSet#0/_4T3");
+        Assert.Equal(new Vector2(572 / 0.75f, 572), curtain.Find("2D").GetComponent<RectTransform>().sizeDelta);
+
+        OpenTheSettingBar();
+        Click(Bar + "SettingEntry");
+        Click(Bar + "SettingEntry/SecondaryPage/VideoCurtainModeSet#1/Pano_2D");
+        Assert.Equal(VideoPlayMode.VIDEO_PLAY_MODE_360, MonoBehaviourSingleton<MediaPlayerAdapter>.Instance.CurrentPlayMode);
+        Assert.True(curtain.Find("Pano2D").gameObject.activeSelf);
+        Assert.False(curtain.Find("2D").gameObject.activeSelf);
+
+        OpenTheSettingBar();
+        Click(Bar + "RotateEntry");
+        Click(Player + "UI/PanoRotateWindow(Clone)/LeftRotate");
+        Click(Player + "UI/PanoRotateWindow(Clone)/LeftRotate");
+        Assert.Equal(2, MonoBehaviourSingleton<CurtainManager>.Instance.RotateNums);
+        Click(Player + "UI/PanoRotateWindow(Clone)/Return");
+        PlayerLoop.RunFrame();
+        Assert.Null(GameObject.Find(Player + "UI/PanoRotateWindow(Clone)"));
+    }
+
+    [Fact]
+    public void SubtitleFilesBesideALocalVideoAreListedAndTheChosenOneIsShown()
+    {
+        string video = Video("Show.mp4", 300);
+        LocalFile("Show.srt", Encoding.UTF8.GetBytes("1\n00:00:00,000 --> 00:05:00,000\nHello there\n"));
+        LocalFile("Show.en.srt", new byte[0]);
+        LocalFile("Show.txt", new byte[0]);
+        PlayFromTheFileList(video);
+        InTheCinema();
+        OpenTheSettingBar();
+        Click(Bar + "SubtitleEntry");
+
+        EnhancedScroller scroller = GameObject.Find(Bar + "SubtitleEntry/SecondaryPage/Scroller").GetComponent<EnhancedScroller>();
+        Assert.True(Loop.RunUntil(() => scroller.GetComponentsInChildren<SubtitleShorthandItem>().Length == 2));
+        List<string> found = scroller.GetComponentsInChildren<SubtitleShorthandItem>().Select(c => c.SubtitleFullPath).OrderBy(p => p, StringComparer.Ordinal).ToList();
+        string folder = Path.GetDirectoryName(video) + "/";
+        Assert.Equal(new[] { folder + "Show.en.srt", folder + "Show.srt" }, found);
+        Assert.Equal(14 + 78 * 2, scroller.GetComponent<RectTransform>().sizeDelta.y);
+
+        EventSystem.HostClick(scroller.GetComponentsInChildren<SubtitleShorthandItem>().Single(c => c.SubtitleFullPath == folder + "Show.srt").gameObject);
+        Text subtitle = GameObject.Find("CinemaGeneralManager/Subtitle").GetComponent<Text>();
+        Assert.True(Loop.RunUntil(() => subtitle.text == "Hello there"));
+    }
+
+    [Fact]
+    public void StreamedVideoFromTheVideoDetailsPlaysWithTheLengthOfTheServersFile()
+    {
+        Transform templates = GameObject.Find(Home).GetComponent<HomeTypeWindow>().PopTips.transform.parent;
+        GameObject details = LauncherApp.Instance.OpenPopupVideoInfo(templates.Find("VideoInfoWindow").gameObject, "http://m.api.vrvideo.example/rom/getMovieInfo?id=101");
+        VideoInfoLayout layout = details.GetComponentInChildren<VideoInfoLayout>();
+        Assert.True(Loop.RunUntil(() => layout.VideoTitle == "Film 01"));
+
+        EventSystem.HostClick(details.transform.Find("VideoInfoLayout/PlayButton").gameObject);
+        InTheCinema();
+        Assert.Equal("http://media.example/videos/film101.mp4", Video().MediaUrl);
+        Assert.Equal(95f, Video().VideoDuration_s);
+        Assert.IsType<OnlineVideoSettingBar>(MonoBehaviourSingleton<MediaPlayerAdapter>.Instance.currentActiveSettingBar);
+    }
+
+    [Fact]
+    public void PictureSwitchedToPanoramaReopensAsOneAndBackReturnsToTheLauncher()
+    {
         byte[] png = new byte[24];
         new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 8, 0, 0, 0, 4, 0 }.CopyTo(png, 0);
         string picture = LocalFile("Hall.png", png);
 
         Assert.True(SceneLoader.Instance.LoadPicBrowser(picture));
-        Loop.RunUntil(() => _loaded.Count > 0);
-        Assert.Equal(new[] { "PicBrowser" }, _loaded);
+        Assert.True(Loop.RunUntil(() => SceneLoader.Instance.State == SceneLoader.SceneState.PicBrowser));
+        ExplorePicture explore = MonoBehaviourSingleton<ExplorePicture>.Instance;
+        Assert.True(Loop.RunUntil(() => explore.picture.enabled));
+        Assert.Equal(new Vector2(2048, 1024), explore.picture.GetComponent<RectTransform>().sizeDelta);
+        Assert.False(explore.isPicturePanoed());
 
-        // The picture browser scene's viewer; the database said the picture is a panorama.
-        PlayerPrefs.SetInt("Panoed", 1);
-        GameObject browser = SceneCanvas("PicBrowser");
-        GameObject viewer = browser.transform.Find("LauncherApp").gameObject;
-        ExplorePicture explore = viewer.AddComponent<ExplorePicture>();
-        explore.picture = LauncherStart.Panel(viewer, "Picture", 1050, 500).AddComponent<RawImage>();
-        explore.skybox = LauncherStart.Child(browser, "Skybox");
-        explore.skybox.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Skybox/Panorama"));
-        browser.SetActive(true);
-        Loop.RunUntil(() => explore.isPicturePanoed());
+        LauncherStart.RunCommand("head 90");
+        Click("PicBrowser/LauncherApp/ExpansionBar/FoldSet/UnFold");
+        Click("PicBrowser/LauncherApp/ExpansionBar/FoldSet/Pano");
+        Assert.True(explore.isPicturePanoed());
+        Assert.False(explore.picture.enabled);
+        Assert.NotNull(GameObject.Find("PicBrowser/LauncherApp/ExpansionBar/FoldSet/2D"));
+
+        LauncherStart.RunCommand("key Escape");
+        Assert.True(Loop.RunUntil(() => SceneLoader.Instance.State == SceneLoader.SceneState.Main));
+        Assert.False(PlayerLoop.quitRequested);
+        Assert.Null(GameObject.Find("PicBrowser"));
+        Assert.NotNull(GameObject.Find(Home));
+
+        Assert.True(SceneLoader.Instance.LoadPicBrowser(picture));
+        Assert.True(Loop.RunUntil(() => SceneLoader.Instance.State == SceneLoader.SceneState.PicBrowser));
+        explore = MonoBehaviourSingleton<ExplorePicture>.Instance;
+        Assert.True(Loop.RunUntil(() => explore.isPicturePanoed()));
+        Assert.False(explore.picture.enabled);
         Assert.Equal(2048, explore.skybox.GetComponent<Renderer>().material.mainTexture.width);
-
-        VideoStartArgs args = new VideoStartArgs { VideoPath = picture };
-        MonoBehaviourSingleton<ReadDataBase>.Instance.AnalyzeDataBase(args);
-        Assert.Equal(1, args.Panoed);
-        using (SQLite.SQLiteConnection connection = new SQLite.SQLiteConnection(database))
-        {
-            Assert.Equal(16, connection.ExecuteScalar<int>("select mode from videos where path = ?", picture));
-        }
     }
 }
