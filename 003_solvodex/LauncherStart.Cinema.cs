@@ -180,6 +180,10 @@ public static partial class LauncherStart
         screen.AddComponent<LoadingAnimationManager>();
         GameObject curtain = Panel(screen, "Curtain", 1016, 572);
         Panel(curtain, "2D", 1016, 572).AddComponent<RawImage>();
+        foreach (string stereo in new string[] { "3D", "1803D", "Pano3D", "FishEye3D" })
+        {
+            Panel(curtain, stereo, 1016, 572);
+        }
         foreach (string path in new string[] { "3D/LeftEye", "3D/RightEye", "1802D", "1803D/Left", "1803D/Right", "Pano2D", "Pano3D/Left", "Pano3D/Right", "FishEye2D", "FishEye3D/Left", "FishEye3D/Right" })
         {
             Panel(curtain, path, 1016, 572).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
