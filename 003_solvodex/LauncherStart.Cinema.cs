@@ -63,13 +63,16 @@ public static partial class LauncherStart
         SceneManager.HostSetBuilder("PicBrowser", BuildPicBrowserScene);
     }
 
-    // The scene's canvas, as the main scene's LauncherApp: drawn for the eye camera, raycast from the eye.
+    // The scene's canvas, as the main scene's LauncherApp: in front of the eye, drawn for the eye camera, raycast from
+    // the eye or the controller.
     private static GameObject SceneLauncherApp(GameObject root)
     {
         GameObject eye = GameObject.Find("UI/SolvodexCameraRig/TrackingSpace/CenterEyeAnchor");
         GameObject launcher = Panel(root, "LauncherApp", 1920, 1080);
+        launcher.transform.localPosition = new Vector3(0, 0, 1000);
         launcher.AddComponent<Canvas>().worldCamera = eye.GetComponent<Camera>();
         launcher.AddComponent<SolvodexUIRaycaster>().RayEmitter = eye;
+        launcher.AddComponent<garvovel.GarvovelPointerGraphicRaycaster>();
         launcher.AddComponent<SolvodexUISlateBatch>();
         return launcher;
     }

@@ -5,6 +5,10 @@
 //                   runs and the overlay's labels are printed
 //   lan ROLE        starts the LAN control link as "server" or "client"; the link stays on the address in
 //                   SOLVODEX_LAN_ADDRESS, which is set to 127.0.0.1 when it is not set
+//   controller ...  the handheld controller (the device's side, garvovel.AndroidServiceControllerProvider):
+//                   connect | disconnect; press B | release B (B: trigger, app, home, return; home held a second
+//                   recenters); touch X Y (a finger on the pad, 0..1 from its top left) | lift; swipe left | right |
+//                   up | down; point YAW PITCH (degrees). One frame runs after each
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
@@ -50,5 +54,61 @@ public static partial class LauncherStart
             RunFrames(1);
             handled = true;
         }
+        else if (command == "controller")
+        {
+            handled = true;
+            if (!RunControllerCommand(argument.Split(' ')))
+            {
+                Console.Out.WriteLine("usage: controller connect|disconnect|press B|release B|touch X Y|lift|swipe D|point YAW PITCH");
+                return;
+            }
+            RunFrames(1);
+        }
+    }
+
+    private static bool RunControllerCommand(string[] values)
+    {
+        float x = 0, y = 0;
+        bool twoNumbers = values.Length == 3 && float.TryParse(values[1], out x) && float.TryParse(values[2], out y);
+        switch (values[0])
+        {
+            case "connect":
+            case "disconnect":
+                garvovel.AndroidServiceControllerProvider.HostSetConnected(values[0] == "connect");
+                return true;
+            case "press":
+            case "release":
+                return values.Length == 2 && garvovel.AndroidServiceControllerProvider.HostSetButton(values[1], values[0] == "press");
+            case "touch":
+                if (twoNumbers)
+                {
+                    garvovel.AndroidServiceControllerProvider.HostTouch(true, new Vector2(x, y));
+                }
+                return twoNumbers;
+            case "lift":
+                garvovel.AndroidServiceControllerProvider.HostTouch(false, Vector2.zero);
+                return true;
+            case "swipe":
+                int index = values.Length == 2 ? Array.IndexOf(new string[] { "left", "right", "up", "down" }, values[1]) : -1;
+                if (index < 0)
+                {
+                    return false;
+                }
+                // From the pad's centre, a third and more of it that way; its y grows downwards.
+                Vector2 centre = new Vector2(0.5f, 0.5f);
+                garvovel.AndroidServiceControllerProvider.HostTouch(true, centre);
+                RunFrames(1);
+                garvovel.AndroidServiceControllerProvider.HostTouch(true, centre + 0.4f * new Vector2[] { Vector2.left, Vector2.right, Vector2.down, Vector2.up }[index]);
+                RunFrames(1);
+                garvovel.AndroidServiceControllerProvider.HostTouch(false, Vector2.zero);
+                return true;
+            case "point":
+                if (twoNumbers)
+                {
+                    garvovel.AndroidServiceControllerProvider.HostPoint(x, y);
+                }
+                return twoNumbers;
+        }
+        return false;
     }
 }

@@ -142,9 +142,11 @@ public static partial class LauncherStart
     // the trigger on the sun, swipes left and right, swipes up and down, the home key's recentre, and the end.
     private static GameObject BuildControllerTutorial(GameObject templates)
     {
+        // It is drawn over the launcher, and its pages' skip buttons sit in a corner.
         GameObject tutorial = Panel(templates, "SolvodexControllerTutorial", 1920, 1080);
-        tutorial.AddComponent<Canvas>();
+        tutorial.AddComponent<Canvas>().sortingOrder = 1;
         tutorial.AddComponent<SolvodexUIRaycaster>();
+        tutorial.AddComponent<garvovel.GarvovelPointerGraphicRaycaster>();
 
         GameObject anyKey = Panel(templates, "ControllerTutorial", 1920, 1080);
         anyKey.AddComponent<ControllerTutorial>().skip = SettingsButton(anyKey, "Skip");
@@ -181,16 +183,22 @@ public static partial class LauncherStart
         finish.AddComponent<ControllerTutorial_Finish>().replay = SettingsButton(finish, "Replay");
 
         tutorial.AddComponent<SolvodexControllerTutorial>().controllerTutorials = new GameObject[] { anyKey, trigger, leftRight, upDown, home, finish };
+        foreach (GameObject page in tutorial.GetComponent<SolvodexControllerTutorial>().controllerTutorials)
+        {
+            Transform button = page.transform.Find("Skip") ?? page.transform.Find("Replay");
+            button.localPosition = new Vector3(800, -440, 0);
+        }
         return tutorial;
     }
 
-    // A swipe page: the fish that swims as the finger swipes, and the texts before and after the first swipe.
+    // A swipe page: the fish that swims as the finger swipes, and the texts before and after the first swipe (both
+    // shown at first: the page finds its texts among the shown objects).
     private static GameObject SettingsSwipePage(GameObject templates, string name)
     {
         GameObject page = Panel(templates, name, 1920, 1080);
         Panel(page, "Panel/Fish", 120, 80).AddComponent<SolvodexUIRawImage>();
         Panel(page, "Panel/Text1", 600, 60).AddComponent<SolvodexUIText>();
-        Panel(page, "Panel/Text2", 600, 60).AddComponent<SolvodexUIText>().gameObject.SetActive(false);
+        Panel(page, "Panel/Text2", 600, 60).AddComponent<SolvodexUIText>();
         return page;
     }
 

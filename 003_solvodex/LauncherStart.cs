@@ -52,7 +52,11 @@ public static partial class LauncherStart
         GameObject rig = Child(ui, "SolvodexCameraRig");
         GameObject eye = Child(rig, "TrackingSpace/CenterEyeAnchor");
         Camera camera = eye.AddComponent<Camera>();
+        // The handheld controller's pointer, whose ray the controller's input module casts.
+        eventSystem.AddComponent<garvovel.GarvovelPointerInputModule>().Pointer = Child(rig, "TrackingSpace/Controller").transform;
+        // The launcher's canvas stands in front of the eye.
         GameObject launcher = Panel(Child(ui, "ViewCalibrator"), "LauncherApp", 1920, 1080);
+        launcher.transform.localPosition = new Vector3(0, 0, 1000);
         GameObject menu = Panel(launcher, "MenuLayer", 1920, 1080);
         GameObject home = Panel(menu, "Home", 1920, 1080);
         foreach (string page in new string[] { "Video", "Activation", "UserManager", "Search" })
@@ -77,6 +81,7 @@ public static partial class LauncherStart
         ui.transform.Find("ViewCalibrator").gameObject.AddComponent<VRViewCalibrator>();
         launcher.AddComponent<Canvas>().worldCamera = camera;
         launcher.AddComponent<solvodex.SolvodexUIRaycaster>().RayEmitter = eye;
+        launcher.AddComponent<garvovel.GarvovelPointerGraphicRaycaster>();
         launcher.AddComponent<solvodex.SolvodexUISlateBatch>();
         launcher.AddComponent<LauncherApp>();
         PopupManager popups = launcher.AddComponent<PopupManager>();

@@ -59,6 +59,7 @@ public class LauncherApp : MonoBehaviourSingleton<LauncherApp>
     void Start()
     {
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
+        GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.DPNCONTROLLER_STATE_CALLBACK, OnControllerState);
 
         _wifiStatusCallback = (state, name) => Post(new MessageWifiStatus { messageID = MessageType.WIFI_STATUS_CALLBACK, state = state, name = Marshal.PtrToStringAnsi(name) });
         SolvodexJNI.SetWifiStatusCallback(_wifiStatusCallback);
@@ -88,6 +89,16 @@ public class LauncherApp : MonoBehaviourSingleton<LauncherApp>
     void OnDestroy()
     {
         GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
+        GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.DPNCONTROLLER_STATE_CALLBACK, OnControllerState);
+    }
+
+    // A controller connected or left: the input modules follow it, and so do the raycasters of the launcher and of
+    // the windows that switch theirs on a pointer change.
+    private void OnControllerState(MessageBase message)
+    {
+        InputManager.RestoreInputModules();
+        InputManager.SwitchRaycastModule(gameObject, !DayDreamControllerAdaptor.isDayDreamModule);
+        Post(new MessageUpdateCurrentRaycatser { messageID = MessageType.UPDATE_CURRENT_RAYCASTER, type = DayDreamControllerAdaptor.isDayDreamModule });
     }
 
     private static void Post(MessageBase message)

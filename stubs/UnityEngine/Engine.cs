@@ -40,6 +40,11 @@ namespace UnityEngine
             get { return PlayerLoop.realtimeSinceStartup; }
         }
 
+        public static int frameCount
+        {
+            get { return PlayerLoop.frameCount; }
+        }
+
         internal static void Advance(float delta)
         {
             deltaTime = delta;

@@ -270,29 +270,41 @@ namespace UnityEngine.EventSystems
             hit.worldPosition = target.transform.position;
             data.pointerCurrentRaycast = hit;
             data.button = PointerEventData.InputButton.Left;
-            Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
-            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            bool clicked = Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-            Send<IPointerExitHandler>(target, h => h.OnPointerExit(data));
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            bool clicked = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerExitHandler);
             return clicked;
         }
+    }
 
-        private static bool Send<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter((PointerEventData)d);
+        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
+
+        // Sends the event to the handlers on the object, or else on its nearest parent that has one; returns the
+        // object that took it, or null.
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
-            for (Transform t = target.transform; t != null; t = t.parent)
+            for (Transform t = root.transform; t != null; t = t.parent)
             {
                 bool found = false;
                 foreach (Component c in t.gameObject.GetComponents<Component>())
                 {
-                    T handler = c as T;
                     Behaviour b = c as Behaviour;
-                    if (handler != null && (b == null || b.isActiveAndEnabled))
+                    if (c is T && (b == null || b.isActiveAndEnabled))
                     {
                         found = true;
                         try
                         {
-                            call(handler);
+                            callbackFunction((T)(object)c, eventData);
                         }
                         catch (Exception e)
                         {
@@ -302,10 +314,10 @@ namespace UnityEngine.EventSystems
                 }
                 if (found)
                 {
-                    return true;
+                    return t.gameObject;
                 }
             }
-            return false;
+            return null;
         }
     }
 }

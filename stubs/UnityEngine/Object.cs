@@ -158,6 +158,20 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        // Every active object of the type, in hierarchy order.
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in GameObject.AllInHierarchy())
+            {
+                if (go.activeInHierarchy)
+                {
+                    found.AddRange(go.GetComponents<T>());
+                }
+            }
+            return found.ToArray();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in GameObject.AllInHierarchy())
