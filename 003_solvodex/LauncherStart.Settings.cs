@@ -7,6 +7,9 @@
 //   volume up|down             the device's volume key is pressed
 //   memory MB                  what the next storage clean frees
 //   tutorial                   opens the controller tutorial, as its opener would (nothing in the launcher opens it)
+//   touchpad down|move|up X Y  a finger goes down on, moves on or leaves the headset's touchpad at X Y (pixels)
+//   fota VERSION FORCED NOTES  a firmware release is available (FORCED 1: it must be installed); NOTES are its lines,
+//                              separated by "|"
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
@@ -27,6 +30,9 @@ public static partial class LauncherStart
 
     [DllImport("almevel_unity")]
     private static extern void StandIn_SetCleanableMemory(int megabytes);
+
+    [DllImport("almevel_unity")]
+    private static extern void StandIn_SetRelease(string version, string notes, int forced);
 
     private static GameObject _controllerTutorial;
 
@@ -63,6 +69,7 @@ public static partial class LauncherStart
         settings.volumeWindow = Panel(templates, "VolumeWindow", 600, 300);
         settings.volumeWindow.AddComponent<VolumeWindow>();
         settings.brightnessWindow = Panel(templates, "BrightnessWindow", 600, 300);
+        settings.brightnessWindow.AddComponent<BrightnessWindow>();
         settings.wifiWindow = BuildWifiWindow(templates, font);
         settings.btWindow = BuildBluetoothWindow(templates);
         settings.solvodexControllerWindow = BuildControllerPairingWindow(templates);
@@ -223,6 +230,26 @@ public static partial class LauncherStart
                 break;
             case "memory":
                 StandIn_SetCleanableMemory(int.Parse(argument));
+                break;
+            case "touchpad":
+                int phase = Array.IndexOf(new string[] { "down", "move", "up" }, values.Length == 3 ? values[0] : "");
+                float x, y;
+                if (phase < 0 || !float.TryParse(values[1], out x) || !float.TryParse(values[2], out y))
+                {
+                    Console.Out.WriteLine("usage: touchpad down|move|up X Y");
+                    break;
+                }
+                Input.HostTouch(new TouchPhase[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended }[phase], new Vector2(x, y));
+                break;
+            case "fota":
+                string[] release = argument.Split(new char[] { ' ' }, 3);
+                int forced;
+                if (release.Length < 2 || !int.TryParse(release[1], out forced))
+                {
+                    Console.Out.WriteLine("usage: fota VERSION FORCED NOTES");
+                    break;
+                }
+                StandIn_SetRelease(release[0], release.Length > 2 ? release[2].Replace('|', '\n') : "", forced);
                 break;
             case "tutorial":
                 UnityEngine.Object.Instantiate(_controllerTutorial, GameObject.Find("UI/ViewCalibrator/LauncherApp").transform, false);

@@ -91,7 +91,8 @@ public static partial class LauncherStart
         statusBar.AddComponent<SystemCenterUI>();
         statusBar.AddComponent<SystemCenter>();
         home.AddComponent<HomeTypeWindow>().PopTips = Panel(templates, "PopTips", 600, 200);
-        templates.transform.Find("PopTips").gameObject.AddComponent<PopupTips>();
+        GiveFont(templates.transform.Find("PopTips").gameObject.AddComponent<PopupTips>(), Resources.Load("font/SourceHanSansCN-Regular") as Font, 24);
+        BuildHomePopups(home.GetComponent<HomeTypeWindow>(), templates);
 
         GameObject[] scene = { ui, launcher, menu, templates };
         BuildStore(scene);
@@ -113,6 +114,44 @@ public static partial class LauncherStart
         services.SetActive(true);
         ui.SetActive(true);
         return ui;
+    }
+
+    // The home page's popups: the tutorial's cards with their arrows, and the firmware update's prompt; and the
+    // notice that the engine's resources hold as a prefab.
+    private static void BuildHomePopups(HomeTypeWindow home, GameObject templates)
+    {
+        Font font = Resources.Load("font/SourceHanSansCN-Regular") as Font;
+        GameObject tutorial = Panel(templates, "TutorialWindow", 1200, 800);
+        foreach (string name in new string[] { "Pre", "Next", "Reminder" })
+        {
+            StoreSlate<solvodex.SolvodexUISimpleButton>(tutorial, name, 120, 60, font);
+        }
+        tutorial.transform.Find("Reminder").GetComponent<solvodex.SolvodexUISimpleButton>().enabled = false;
+        Panel(tutorial, "TutorialBoard", 1000, 600).AddComponent<TutorialBoard>();
+        home.TutorialWindow = tutorial;
+        tutorial.AddComponent<TutorialWindow>();
+
+        GameObject fota = Panel(templates, "FotaPopupWindow", 1000, 700);
+        Panel(fota, "TextTitle", 800, 80).AddComponent<UnityEngine.UI.Text>();
+        foreach (string name in new string[] { "Upgrade", "Cancel", "UpgradeForce" })
+        {
+            StoreSlate<solvodex.SolvodexUISimpleButton>(fota, name, 200, 80, font);
+        }
+        for (int i = 1; i <= 5; i++)
+        {
+            StoreSlate<ChangeListItem>(fota, "ChangeListItem#" + i, 800, 60, font);
+        }
+        PageTurnPanel(fota, 1000);
+        home.fotaUpdateWindow = fota;
+        fota.AddComponent<FotaPopupWindow>();
+
+        Notification notice = Child(templates, "Notification").AddComponent<Notification>();
+        notice._background = new Texture2D(2, 2);
+        notice.sizeX = 600;
+        notice.sizeY = 100;
+        notice.Font = font;
+        notice.FontSize = 32;
+        Resources.HostAdd("prefab/Notification", notice.gameObject);
     }
 
     // Each part of the launcher adds its pages, components and templates to the scene (ui, launcher, menu layer,

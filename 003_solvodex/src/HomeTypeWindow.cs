@@ -195,7 +195,7 @@ public class HomeTypeWindow : PosterWindow
     /// </summary>
     private void UpdateContent(List<CoverData> list)
     {
-        CoverHandle[] handles = this.transform.GetComponentsInChildren<CoverHandle>();
+        CoverHandle[] handles = this.transform.GetComponentsInChildren<CoverHandle>(true);
         for (int i = 0; i < list.Count;++i)
         {
             CoverData data = list[i];

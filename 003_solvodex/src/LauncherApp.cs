@@ -60,6 +60,7 @@ public class LauncherApp : MonoBehaviourSingleton<LauncherApp>
     {
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.DPNCONTROLLER_STATE_CALLBACK, OnControllerState);
+        GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, OnNotification);
 
         _wifiStatusCallback = (state, name) => Post(new MessageWifiStatus { messageID = MessageType.WIFI_STATUS_CALLBACK, state = state, name = Marshal.PtrToStringAnsi(name) });
         SolvodexJNI.SetWifiStatusCallback(_wifiStatusCallback);
@@ -90,6 +91,28 @@ public class LauncherApp : MonoBehaviourSingleton<LauncherApp>
     {
         GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
         GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.DPNCONTROLLER_STATE_CALLBACK, OnControllerState);
+        GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, OnNotification);
+    }
+
+    private void OnNotification(MessageBase message)
+    {
+        MessagePopNotification notice = (MessagePopNotification)message;
+        Notification.Instance.OpenNotifiction(notice.text, notice.seconds);
+    }
+
+    // While the settings bar lets the touchpad step its open window, the finger's swipe reaches the volume or
+    // brightness window (a BrightnessWindow is a VolumeWindow).
+    void Update()
+    {
+        if (!isFingerTouchEnabled || InputAdaptor.TouchDistance == 0 || SettingsList._popupWindow == null)
+        {
+            return;
+        }
+        VolumeWindow window = SettingsList._popupWindow.GetComponent<VolumeWindow>();
+        if (window != null)
+        {
+            window.sendFingerTouchData((int)InputAdaptor.TouchDistance);
+        }
     }
 
     // A controller connected or left: the input modules follow it, and so do the raycasters of the launcher and of

@@ -37,8 +37,16 @@ public class VolumeWindow : SolvodexUISlate
     protected override void OnEnable()
     {
         base.OnEnable();
-        // The system volume is read on a 0-150 scale.
-        updateVolumeImage(MultiThreadCallUnitl.Instance().updateSystemVolume(0).Solvodex_AdjustRange(150, 100));
+        updateVolumeImage(StepSystemLevel(0));
+    }
+
+    /// <summary>
+    /// Steps the system volume up (1) or down (-1), or only reads it (0); returns it as a percent.
+    /// The system volume is read on a 0-150 scale.
+    /// </summary>
+    protected virtual int StepSystemLevel(int flag)
+    {
+        return MultiThreadCallUnitl.Instance().updateSystemVolume(flag).Solvodex_AdjustRange(150, 100);
     }
 
     /// <summary>
@@ -74,9 +82,9 @@ public class VolumeWindow : SolvodexUISlate
         while (_touchSteps != steps)
         {
             int flag = steps > _touchSteps ? 1 : -1;
-            volume = MultiThreadCallUnitl.Instance().updateSystemVolume(flag);
+            volume = StepSystemLevel(flag);
             _touchSteps += flag;
         }
-        updateVolumeImage(volume.Solvodex_AdjustRange(150, 100));
+        updateVolumeImage(volume);
     }
 }

@@ -340,11 +340,25 @@ namespace UnityEngine
     }
 
     // Art is not in the tree: a texture path gives a blank placeholder texture, a font path a font of that name,
-    // and a prefab that is not shipped gives null.
+    // and a prefab gives what the host added for its path (the prefabs are built by the host), else null. A folder
+    // loads the blank placeholder images kept under Resources/ beside the program.
     public static class Resources
     {
+        private static readonly Dictionary<string, Object> _hostAssets = new Dictionary<string, Object>();
+
+        // The host's part: the asset the engine's resources hold at that path.
+        public static void HostAdd(string path, Object asset)
+        {
+            _hostAssets[path] = asset;
+        }
+
         public static Object Load(string path)
         {
+            Object asset;
+            if (path != null && _hostAssets.TryGetValue(path, out asset))
+            {
+                return asset;
+            }
             if (string.IsNullOrEmpty(path) || path.StartsWith("prefab/"))
             {
                 return null;
@@ -360,9 +374,26 @@ namespace UnityEngine
             return placeholder;
         }
 
+        // The images in the folder, in order of name, as textures of their size.
         public static Object[] LoadAll(string path)
         {
-            return new Object[0];
+            string folder = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+            List<Object> assets = new List<Object>();
+            if (Directory.Exists(folder))
+            {
+                string[] files = Directory.GetFiles(folder);
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (string file in files)
+                {
+                    Texture2D texture = new Texture2D(2, 2);
+                    if (texture.LoadImage(File.ReadAllBytes(file)))
+                    {
+                        texture.name = Path.GetFileNameWithoutExtension(file);
+                        assets.Add(texture);
+                    }
+                }
+            }
+            return assets.ToArray();
         }
 
         public static void UnloadUnusedAssets()

@@ -54,6 +54,11 @@ static int _wifiKeyCount;
 
 static int _bluetoothEnabled;
 
+/* The firmware release the host made available (StandIn_SetRelease), none at first. */
+static char *_releaseVersion;
+static char *_releaseNotes;
+static int _releaseForced;
+
 static Preference _preferences[MAX_PREFERENCES];
 static int _preferenceCount;
 
@@ -95,8 +100,20 @@ void OnEvent(const char *name, const char *label)
 {
 }
 
+/* The update and the reboot are not rebuilt: the release counts as installed, and the updater reports success (100)
+ * from its own thread. */
+static void *FireFotaStatus(void *arg);
+
 void RebootUpgrade(void)
 {
+    pthread_t thread;
+    free(_releaseVersion);
+    free(_releaseNotes);
+    _releaseVersion = NULL;
+    _releaseNotes = NULL;
+    _releaseForced = 0;
+    pthread_create(&thread, NULL, FireFotaStatus, (void *)(intptr_t)100);
+    pthread_join(thread, NULL);
 }
 
 void CancelMediaDownload(const char *id)
@@ -175,21 +192,21 @@ void SetBatteryCallback(BatteryCallback callback)
     _batteryCallback = callback;
 }
 
-/* ---- firmware update: no update is pending ---- */
+/* ---- firmware update: the release the host made available ---- */
 
 int GetIsForceUpgrade(void)
 {
-    return 0;
+    return _releaseForced;
 }
 
 void *GetReleaseVersion(void)
 {
-    return CopyString("");
+    return CopyString(_releaseVersion != NULL ? _releaseVersion : "");
 }
 
 void *GetReleaseNotes(void)
 {
-    return CopyString("");
+    return CopyString(_releaseNotes != NULL ? _releaseNotes : "");
 }
 
 /* ---- packages: those installed through InstallAndroidApp or added by the host (StandIn_AddPackage) ---- */
@@ -709,6 +726,28 @@ void SetKeyCodeHeadSetHookCallback(VoidCallback callback) { _headSetHookCallback
 void SetScreenStateCallback(IntCallback callback) { _screenStateCallback = callback; }
 void SetCleanedMemoryCallback(CleanedMemoryCallback callback) { _cleanedMemoryCallback = callback; }
 void SetFotaUpdateCallback(IntCallback callback) { _fotaUpdateCallback = callback; }
+
+static void *FireFotaStatus(void *arg)
+{
+    if (_fotaUpdateCallback != NULL)
+    {
+        _fotaUpdateCallback((int)(intptr_t)arg);
+    }
+    return NULL;
+}
+
+/* The host's side: a new release is available; the updater reports it (status 1) from its own thread. */
+void StandIn_SetRelease(const char *version, const char *notes, int forced)
+{
+    pthread_t thread;
+    free(_releaseVersion);
+    free(_releaseNotes);
+    _releaseVersion = CopyString(version);
+    _releaseNotes = CopyString(notes);
+    _releaseForced = forced;
+    pthread_create(&thread, NULL, FireFotaStatus, (void *)(intptr_t)1);
+    pthread_join(thread, NULL);
+}
 
 /* ---- play controls: the callbacks of the device's media session, stored as they are given ---- */
 

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using solvodex;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +9,8 @@ public class HomeTests : IDisposable
 {
     [DllImport("almevel_unity")]
     private static extern void StandIn_SetBattery(int level, int status, int plugged);
+
+    private const string Menu = "UI/ViewCalibrator/LauncherApp/MenuLayer/";
 
     public HomeTests()
     {
@@ -71,5 +74,65 @@ public class HomeTests : IDisposable
         PlayerLoop.RunFrame();
         Assert.EndsWith(" 30", statusBar.BatteryText);
         Assert.True(statusBar._ChargeImage.Enabled);
+    }
+
+    [Fact]
+    public void HomeReloadedWhileHiddenFillsItsCovers()
+    {
+        Cover apps = GameObject.Find(Menu + "Home/Cover#1Handle/Cover#1").GetComponent<Cover>();
+        PlayerLoop.RunFrame();
+        LauncherApp.Instance.HideAllPage();
+        Assert.True(Loop.RunUntil(() => apps.CoverData != null && apps.CoverData.images != null));
+        Assert.Equal("http://img.example/img/apps.png", apps.CoverData.images);
+    }
+
+    [Fact]
+    public void TutorialTilePagesThroughItsFiveCardsAndRemindsAtTheEnds()
+    {
+        PlayerLoop.RunFrame();
+        LauncherStart.RunCommand("click " + Menu + "Home/Cover#Tutorial");
+        string window = Menu + "TutorialWindow(Clone)/";
+        TutorialBoard board = GameObject.Find(window + "TutorialBoard").GetComponent<TutorialBoard>();
+        PlayerLoop.RunFrame();
+        Assert.Equal("1", board.ForeGround.name);
+
+        for (int i = 0; i < 4; i++)
+        {
+            LauncherStart.RunCommand("click " + window + "Next");
+        }
+        Assert.Equal("5", board.ForeGround.name);
+        SolvodexUISimpleButton reminder = GameObject.Find(window + "Reminder").GetComponent<SolvodexUISimpleButton>();
+        Assert.False(reminder.enabled);
+        LauncherStart.RunCommand("click " + window + "Next");
+        Assert.Equal("5", board.ForeGround.name);
+        Assert.True(reminder.enabled);
+        LauncherStart.RunCommand("click " + window + "Pre");
+        Assert.Equal("4", board.ForeGround.name);
+        Assert.False(reminder.enabled);
+    }
+
+    [Fact]
+    public void FirmwareReleaseOpensTheUpdatePromptWhichTheFotaTileOpensAgainAndItsUpgradeReportsTheResult()
+    {
+        PlayerLoop.RunFrame();
+        LauncherStart.RunCommand("fota 2.1.0 0 Faster Wi-Fi|New tutorial");
+        GameObject prompt = null;
+        Assert.True(Loop.RunUntil(() => (prompt = GameObject.Find(Menu + "FotaPopupWindow(Clone)")) != null));
+        PlayerLoop.RunFrame();
+        Assert.Equal("新版本 2.1.0", prompt.transform.Find("TextTitle").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("New tutorial", prompt.transform.Find("ChangeListItem#2").GetComponent<ChangeListItem>().ChangeListItemData.name);
+        Assert.True(prompt.transform.Find("Cancel").GetComponent<SolvodexUISimpleButton>().enabled);
+        Assert.False(prompt.transform.Find("UpgradeForce").GetComponent<SolvodexUISimpleButton>().enabled);
+
+        LauncherStart.RunCommand("click " + Menu + "FotaPopupWindow(Clone)/Cancel");
+        Assert.True(Loop.RunUntil(() => !prompt));
+        LauncherStart.RunCommand("click " + Menu + "Home/Cover#Fota");
+        Assert.True(Loop.RunUntil(() => GameObject.Find(Menu + "FotaPopupWindow(Clone)") != null));
+
+        StandIn_SetBattery(80, 4, 0);
+        LauncherStart.RunCommand("click " + Menu + "FotaPopupWindow(Clone)/Upgrade");
+        PopupTips tip = null;
+        Assert.True(Loop.RunUntil(() => (tip = UnityEngine.Object.FindObjectOfType<PopupTips>()) != null));
+        Assert.Equal(LocalStrings.Instance().Get(51389), tip.TipsData.title);
     }
 }

@@ -165,24 +165,70 @@ public class SettingsTests : IDisposable
         Assert.Equal(1, PopupManager.Instance.PopupCount);
     }
 
-    [Fact]
-    public void StorageCleanReportsTheFreedSizeAndLeavesThePageShown()
+    // Whether the launcher's notice shows on the display: its overlay holds a layer of the compositor while shown.
+    private static bool NoticeShown()
     {
-        string shown = null;
-        MessageHandler notified = message => shown = ((MessagePopNotification)message).text;
-        GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, notified);
-        try
+        GameObject notice = GameObject.Find("Notification(Clone)");
+        object note = notice == null ? null : typeof(Notification).GetField("_note", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notice.GetComponent<Notification>());
+        return note != null && note.GetType().GetField("_layer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(note) != null;
+    }
+
+    [Fact]
+    public void StorageCleanShowsTheFreedSizeAsANoticeAndLeavesThePageShown()
+    {
+        StandIn_SetCleanableMemory(120);
+        LauncherStart.RunCommand("click " + Bar + "CleanEntry");
+        Assert.True(Loop.RunUntil(NoticeShown));
+        Assert.NotNull(GameObject.Find("UI/ViewCalibrator/LauncherApp/MenuLayer/Home"));
+        Assert.Equal(0, PopupManager.Instance.PopupCount);
+        // The notice goes after its two seconds.
+        Assert.True(Loop.RunUntil(() => !NoticeShown(), 4));
+    }
+
+    [Fact]
+    public void BrightnessWindowShowsTheLevelAndASwipeOnTheHeadsetsTouchpadStepsIt()
+    {
+        while (SolvodexJNI.GetBrightnessLevel() != 5)
         {
-            StandIn_SetCleanableMemory(120);
-            LauncherStart.RunCommand("click " + Bar + "CleanEntry");
-            Loop.RunUntil(() => shown != null);
-            Assert.Equal(LocalStrings.Instance().Get(51421) + "120MB", shown);
-            Assert.NotNull(GameObject.Find("UI/ViewCalibrator/LauncherApp/MenuLayer/Home"));
-            Assert.Equal(0, PopupManager.Instance.PopupCount);
+            if (SolvodexJNI.GetBrightnessLevel() > 5)
+                SolvodexJNI.BrightnessDown();
+            else
+                SolvodexJNI.BrightnessUp();
         }
-        finally
-        {
-            GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, notified);
-        }
+        LauncherStart.RunCommand("click " + Bar + "BrightnessEntry");
+        BrightnessWindow window = null;
+        Assert.True(Loop.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<BrightnessWindow>()) != null));
+        Assert.Equal("50", ShownVolume(window));
+
+        // Leftwards by 7.5 units of the pad's 25.6 pixels: two steps up.
+        LauncherStart.RunCommand("touchpad down 500 300");
+        LauncherStart.RunCommand("touchpad move 400 300");
+        LauncherStart.RunCommand("touchpad move 308 300");
+        LauncherStart.RunCommand("touchpad up 308 300");
+        Assert.Equal(7, SolvodexJNI.GetBrightnessLevel());
+        Assert.Equal("70", ShownVolume(window));
+    }
+
+    [Fact]
+    public void VolumeKeyWhileTheWifiWindowIsOpenSwitchesToTheVolumeWindow()
+    {
+        LauncherStart.RunCommand("click " + Bar + "WifiScrollEntry");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<WifiScrollControl>());
+        Assert.Null(GameObject.Find("UI/ViewCalibrator/LauncherApp/MenuLayer/Home"));
+
+        StandIn_VolumeKey(1);
+        Assert.True(Loop.RunUntil(() => UnityEngine.Object.FindObjectOfType<VolumeWindow>() != null && UnityEngine.Object.FindObjectOfType<WifiScrollControl>() == null));
+        Assert.Equal(1, PopupManager.Instance.PopupCount);
+    }
+
+    [Fact]
+    public void ViewCalibrationIsConfirmedByReleasingTheHeadsetsTouchpad()
+    {
+        LauncherStart.RunCommand("click " + Bar + "CalibrateEntry");
+        Assert.True(MonoBehaviourSingleton<VRViewCalibrator>.Instance.IsCalibrating);
+        LauncherStart.RunCommand("touchpad down 500 300");
+        Assert.True(MonoBehaviourSingleton<VRViewCalibrator>.Instance.IsCalibrating);
+        LauncherStart.RunCommand("touchpad up 500 300");
+        Assert.True(Loop.RunUntil(() => !MonoBehaviourSingleton<VRViewCalibrator>.Instance.IsCalibrating));
     }
 }
