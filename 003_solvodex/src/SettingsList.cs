@@ -49,6 +49,7 @@ public class SettingsList : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.MEMORY_CLEANED, showCleanedMemoryPop);
+		GUIMessageCenter.GetInstance ().RegisterGUIMessageHandler (MessageType.VOLUME_CHANGED, showVolumeKeyCodeEventPop);
         //switch the raycast module
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.UPDATE_CURRENT_RAYCASTER, onSolvodexPointerModuleChange);
         InputManager.SwitchRaycastModule(this.gameObject, !DayDreamControllerAdaptor.isDayDreamModule);
@@ -62,17 +63,11 @@ public class SettingsList : MonoBehaviour {
 	}
 
 	void Start(){
-		// Volume keys open or update the volume popup while the bar is hidden behind another of its popups too.
-		GUIMessageCenter.GetInstance ().RegisterGUIMessageHandler (MessageType.VOLUME_CHANGED, showVolumeKeyCodeEventPop);
 		SettingEntry[] Btns = this.transform.GetComponentsInChildren<SettingEntry> (true);
 		foreach (SettingEntry btn in Btns) {
 			btn.OnClick = OnSettingClick;
 		}
 		originMarkLocalPosition = Mark.transform.localPosition;
-	}
-
-	void OnDestroy(){
-		GUIMessageCenter.GetInstance ().UnRegisterGUIMessageHandler (MessageType.VOLUME_CHANGED, showVolumeKeyCodeEventPop);
 	}
 
     public void SetMarkIconParent(Transform _parent)
@@ -87,6 +82,7 @@ public class SettingsList : MonoBehaviour {
 
 	void OnDisable(){
 		GUIMessageCenter.GetInstance ().UnRegisterGUIMessageHandler (MessageType.MEMORY_CLEANED, showCleanedMemoryPop);
+		GUIMessageCenter.GetInstance ().UnRegisterGUIMessageHandler (MessageType.VOLUME_CHANGED, showVolumeKeyCodeEventPop);
         GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.UPDATE_CURRENT_RAYCASTER, onSolvodexPointerModuleChange);
 
         MonoBehaviourSingleton<PopupManager>.Instance.PopupIgnoreClickEmptyClose.Remove(this.volumeWindow.name);

@@ -11,7 +11,7 @@ using Xunit;
 // on from whatever state it finds.
 public class SettingsTests : IDisposable
 {
-    private const string Bar = "UI/ViewCalibrator/LauncherApp/MenuLayer/Home/SettingsBar/SettingsList/";
+    private const string Bar = "UI/ViewCalibrator/LauncherApp/SettingsBar/SettingsList/";
 
     [DllImport("almevel_unity")]
     private static extern void StandIn_AddWifiNetwork(string ssid, string capabilities, int rssi, string key);
