@@ -108,7 +108,7 @@ public static partial class LauncherStart
             AccountText(Panel(panel, "TextPanel/Text", 600, 60).AddComponent<SolvodexUIText>().GetTextLayer, font);
             Panel(panel, "OverlapTips", 600, 100).AddComponent<PopupTips>();
             panel.transform.Find("OverlapTips").gameObject.SetActive(false);
-            Panel(panel, "Complete", 80, 80).AddComponent<key>().textures = BlankTextures(4);
+            AccountSpecialKey(panel, "Complete", keyboard.SpecialKeyType.Enter, 4);
             panel.AddComponent<KeyboardInputManager>();
             input = panel.transform;
         }

@@ -1,7 +1,8 @@
 // The launcher's start, downloads part: the local manager on the home page (its tabs in the personal center, and its
 // windows: orders, installed apps, local files, cloud apps) and the downloads list that the settings bar opens, with
-// the templates they take their cells and popups from. Host command:
+// the templates they take their cells and popups from. Host commands:
 //   package NAME  the device gets the package NAME installed from elsewhere (as a system app is), and reports it
+//   storage PATH in|out  a storage device is mounted at PATH, or removed, and the device reports it
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -13,6 +14,9 @@ public static partial class LauncherStart
 {
     [DllImport("almevel_unity")]
     private static extern void StandIn_AddPackage(string package);
+
+    [DllImport("almevel_unity")]
+    private static extern void StandIn_MountDevice(string path, int mounted);
 
     static partial void BuildDownloads(GameObject[] scene)
     {
@@ -107,12 +111,24 @@ public static partial class LauncherStart
 
     static partial void RunDownloadsCommand(string command, string argument, ref bool handled)
     {
-        if (command != "package")
+        string[] values = argument.Split(' ');
+        if (command == "package")
+        {
+            StandIn_AddPackage(argument);
+        }
+        else if (command == "storage" && values.Length == 2 && (values[1] == "in" || values[1] == "out"))
+        {
+            StandIn_MountDevice(values[0], values[1] == "in" ? 1 : 0);
+        }
+        else if (command == "storage")
+        {
+            Console.Out.WriteLine("usage: storage PATH in|out");
+        }
+        else
         {
             return;
         }
         handled = true;
-        StandIn_AddPackage(argument);
         RunFrames(1);
     }
 }

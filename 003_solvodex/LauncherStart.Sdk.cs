@@ -35,14 +35,21 @@ public static partial class LauncherStart
         if (command == "keymouse")
         {
             string[] values = argument.Split(' ');
-            StandIn_MoveKeyMouse(float.Parse(values[0]), float.Parse(values[1]), 0);
-            StandIn_SetKeyMouseButton(KeyMouseKeyA, int.Parse(values[2]));
+            float x, y;
+            int pressed;
+            handled = true;
+            if (values.Length != 3 || !float.TryParse(values[0], out x) || !float.TryParse(values[1], out y) || !int.TryParse(values[2], out pressed))
+            {
+                Console.Out.WriteLine("usage: keymouse X Y A");
+                return;
+            }
+            StandIn_MoveKeyMouse(x, y, 0);
+            StandIn_SetKeyMouseButton(KeyMouseKeyA, pressed);
             RunFrames(1);
             foreach (string label in GUI.hostLabels)
             {
                 Console.Out.WriteLine(label);
             }
-            handled = true;
         }
         else if (command == "lan" && (argument == "server" || argument == "client"))
         {

@@ -220,16 +220,33 @@ public static partial class LauncherStart
         switch (command)
         {
             case "wifi":
-                StandIn_AddWifiNetwork(values[0], values[1], int.Parse(values[2]), values.Length > 3 ? values[3] : "");
+                int rssi;
+                if (values.Length < 3 || !int.TryParse(values[2], out rssi))
+                {
+                    Console.Out.WriteLine("usage: wifi SSID CAPS RSSI [KEY]");
+                    break;
+                }
+                StandIn_AddWifiNetwork(values[0], values[1], rssi, values.Length > 3 ? values[3] : "");
                 break;
             case "bluetooth":
+                if (values.Length != 2)
+                {
+                    Console.Out.WriteLine("usage: bluetooth NAME ADDR");
+                    break;
+                }
                 StandIn_AddBluetoothDevice(values[0], values[1], (int)BluetoothActions.STATE_DISCONNECTED);
                 break;
             case "volume":
                 StandIn_VolumeKey(argument == "down" ? -1 : 1);
                 break;
             case "memory":
-                StandIn_SetCleanableMemory(int.Parse(argument));
+                int megabytes;
+                if (!int.TryParse(argument, out megabytes))
+                {
+                    Console.Out.WriteLine("usage: memory MB");
+                    break;
+                }
+                StandIn_SetCleanableMemory(megabytes);
                 break;
             case "touchpad":
                 int phase = Array.IndexOf(new string[] { "down", "move", "up" }, values.Length == 3 ? values[0] : "");

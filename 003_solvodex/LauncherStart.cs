@@ -19,6 +19,9 @@ public static partial class LauncherStart
     [DllImport("almevel_unity")]
     private static extern void StandIn_SetBattery(int level, int status, int plugged);
 
+    [DllImport("almevel_unity")]
+    private static extern void StandIn_SetDataFolder(string folder);
+
     public static void Main(string[] args)
     {
         BuildMainScene();
@@ -38,6 +41,8 @@ public static partial class LauncherStart
     // inactive with their fields set, then woken up together.
     public static GameObject BuildMainScene()
     {
+        // The device keeps its state across starts in the launcher's data folder.
+        StandIn_SetDataFolder(Application.persistentDataPath);
         GameObject services = new GameObject("Services");
         GameObject eventSystem = new GameObject("EventSystem");
         GameObject ui = new GameObject("UI");
@@ -293,7 +298,13 @@ public static partial class LauncherStart
                 break;
             case "battery":
                 string[] values = argument.Split(' ');
-                StandIn_SetBattery(int.Parse(values[0]), int.Parse(values[1]), int.Parse(values[2]));
+                int level, status, plugged;
+                if (values.Length != 3 || !int.TryParse(values[0], out level) || !int.TryParse(values[1], out status) || !int.TryParse(values[2], out plugged))
+                {
+                    Console.Out.WriteLine("usage: battery LEVEL STATUS PLUGGED");
+                    break;
+                }
+                StandIn_SetBattery(level, status, plugged);
                 RunFrames(1);
                 break;
             case "quit":

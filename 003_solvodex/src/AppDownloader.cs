@@ -103,17 +103,19 @@ public class AppDownloader {
     void OnAppPackageDownload(HTTPRequest req, HTTPResponse resp) {
 
         if (_requestAppFile != null && _requestAppFile.Equals(req)) {
+            // The size comes with the first reply that carries the file, streamed in parts or whole at once.
+            if ((req.State == HTTPRequestStates.Processing || req.State == HTTPRequestStates.Finished) && resp.StatusCode >= 200 && resp.StatusCode < 300) {
+                if (_fileInfo.totalnum == 0 || _fileInfo.downloadnum > _fileInfo.totalnum) {
+                    string totalsize = resp.GetFirstHeaderValue("content-length");
+                    if (!string.IsNullOrEmpty(totalsize)) {
+                        _fileInfo.totalnum = int.Parse(totalsize);
+                    }
+                }
+            }
             switch (req.State) {
                 // The request is currently processed. With streaming its very useful to track download.
                 case HTTPRequestStates.Processing:
                     if (resp.StatusCode >= 200 && resp.StatusCode < 300) {
-                        if (_fileInfo.totalnum == 0 || _fileInfo.downloadnum > _fileInfo.totalnum) {
-                            string totalsize = resp.GetFirstHeaderValue("content-length");
-                            if (!string.IsNullOrEmpty(totalsize)) {
-                                _fileInfo.totalnum = int.Parse(totalsize);
-                            }
-                        }
-
                         // Process the fragments
                         ProcessFragments(resp.GetStreamedFragments());
                     }

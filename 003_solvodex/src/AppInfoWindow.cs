@@ -476,6 +476,7 @@ public class AppInfoWindow : PosterWindow {
 
     void OnClickPlay()
     {
+        SolvodexJNI.LaunchApp(_item.packagename, _item.title);
     }
 
     void OnClickPageDown()
@@ -560,13 +561,7 @@ public class AppInfoWindow : PosterWindow {
 
         string url = "http://" + SolvodexSysCfg.Instance().GetUrlPrefix() + "m.api.vrstore.example/order/isUserBuyApp?appid=" + _item.id;
         url += "&userid=USER_ID&sessid=SESSION_ID&timestamp=1482390153&accesstoken=ACCESS_TOKEN&version=1.3.17&client=launcher";
-        BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(url), delegate(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp) {
-            if(req.State == BestHTTP.HTTPRequestStates.Finished)
-            {
-                jsonBuyInfoData(resp.DataAsText);
-            }
-        });
-        request.Send();
+        _buyReq = ResourceManager.Instance.LoadString(url, (text, ret) => { OnGetBuyInfoResponse(ret); OnTextLoadedBuyInfo(text); });
     }
 
     void OnTextLoadedBuyInfo(string text)

@@ -61,6 +61,9 @@ public class LauncherApp : MonoBehaviourSingleton<LauncherApp>
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.DPNCONTROLLER_STATE_CALLBACK, OnControllerState);
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.POP_NOTIFICATION_TIPS, OnNotification);
+        // Downloads stopped part-way when the launcher last ended go on, before any new one starts.
+        M3U8DownloadManager.Instance().ResumeAll();
+        AppDownloadManager.Instance().ResumeAll();
 
         _wifiStatusCallback = (state, name) => Post(new MessageWifiStatus { messageID = MessageType.WIFI_STATUS_CALLBACK, state = state, name = Marshal.PtrToStringAnsi(name) });
         SolvodexJNI.SetWifiStatusCallback(_wifiStatusCallback);

@@ -89,6 +89,7 @@ using MiniJSON;
 			if (string.IsNullOrEmpty(jsonData))
 			{
 				Debug.Log ("json data is null");
+				EndWaiting();
 				return;
 			}
 
@@ -103,6 +104,7 @@ using MiniJSON;
 
 					if (!(dictHeader["retStatus"].ToString().Equals("200")))
 					{
+						EndWaiting();
 						string tips = dictHeader["retMessage"].ToString();
 						_inputManager.showTipsAccordingToInput(tips);
 						Debug.Log("ParseAuthcode failed, retStatus: " + dictHeader["retStatus"].ToString());

@@ -264,6 +264,12 @@ namespace UnityEngine.EventSystems
         // first handler of each kind on the object or its parents. Returns whether a click handler took it.
         public static bool HostClick(GameObject target)
         {
+            // The raycasters skip a graphic that takes no pointer.
+            UI.Graphic graphic = target.GetComponent<UI.Graphic>();
+            if (graphic != null && !graphic.raycastTarget)
+            {
+                return false;
+            }
             PointerEventData data = new PointerEventData(current);
             RaycastResult hit = new RaycastResult();
             hit.gameObject = target;

@@ -10,6 +10,7 @@
  */
 #include <pthread.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -211,6 +212,9 @@ void *GetReleaseNotes(void)
 
 /* ---- packages: those installed through InstallAndroidApp or added by the host (StandIn_AddPackage) ---- */
 
+/* In the section on what the device keeps across starts: the file is written again after each change. */
+static void SaveState(void);
+
 /* Return codes of the install and uninstall reports: 1 is success, as the launcher reads it. */
 #define PACKAGE_SUCCEEDED 1
 #define PACKAGE_FAILED -1
@@ -284,6 +288,7 @@ void InstallAndroidApp(const char *package, const char *dataUri)
         return;
     }
     _packages[_packageCount++] = installed;
+    SaveState();
     ReportPackageInstall(installed, PACKAGE_SUCCEEDED);
 }
 
@@ -297,6 +302,7 @@ void DeleteAndroidApp(const char *packageName)
     }
     free(_packages[index]);
     _packages[index] = _packages[--_packageCount];
+    SaveState();
     ReportPackageUnInstall(packageName, PACKAGE_SUCCEEDED);
 }
 
@@ -511,7 +517,7 @@ int BluetoothConnect(const char *name)
     return 0;
 }
 
-/* ---- shared preferences: int values by file and key, in memory; 0 when not set ---- */
+/* ---- shared preferences: int values by file and key; 0 when not set ---- */
 
 static int FindPreference(const char *file, const char *key)
 {
@@ -539,6 +545,7 @@ void SharedPreferencesSetInt(const char *file, const char *key, int value)
         _preferences[index].key = CopyString(key);
     }
     _preferences[index].value = value;
+    SaveState();
 }
 
 int SharedPreferencesGetInt(const char *file, const char *key)
@@ -557,6 +564,7 @@ void SharedPreferencesRemove(const char *file, const char *key)
     free(_preferences[index].file);
     free(_preferences[index].key);
     _preferences[index] = _preferences[--_preferenceCount];
+    SaveState();
 }
 
 /* ---- device identity ---- */
@@ -576,6 +584,7 @@ void *GetMachineID(void)
 void SaveIsLogin(int login)
 {
     _isLogin = login != 0;
+    SaveState();
 }
 
 int IsUserLogin(void)
@@ -586,26 +595,31 @@ int IsUserLogin(void)
 void SaveUserId(const char *id)
 {
     ReplaceString(&_userId, id);
+    SaveState();
 }
 
 void SaveUserAccount(const char *account)
 {
     ReplaceString(&_userAccount, account);
+    SaveState();
 }
 
 void SavePassword(const char *password)
 {
     ReplaceString(&_password, password);
+    SaveState();
 }
 
 void SaveNickName(const char *nickname)
 {
     ReplaceString(&_nickName, nickname);
+    SaveState();
 }
 
 void SaveAvatar(const char *avatar)
 {
     ReplaceString(&_avatar, avatar);
+    SaveState();
 }
 
 void *GetUserID(void)
@@ -647,6 +661,86 @@ void UserLogout(void)
     ReplaceString(&_password, NULL);
     ReplaceString(&_nickName, NULL);
     ReplaceString(&_avatar, NULL);
+    SaveState();
+}
+
+/* ---- what the device keeps across starts: the account fields, the shared preferences and the installed packages,
+ * a line each in "device.txt" in the folder the host names (the launcher's persistentDataPath); fields are separated
+ * by tabs ---- */
+
+static char *_stateFile;
+
+static void SaveState(void)
+{
+    FILE *file = _stateFile != NULL ? fopen(_stateFile, "w") : NULL;
+    if (file == NULL)
+    {
+        return;
+    }
+    fprintf(file, "login\t%d\nuserid\t%s\naccount\t%s\npassword\t%s\nnickname\t%s\navatar\t%s\n", _isLogin,
+            _userId != NULL ? _userId : "", _userAccount != NULL ? _userAccount : "", _password != NULL ? _password : "",
+            _nickName != NULL ? _nickName : "", _avatar != NULL ? _avatar : "");
+    for (int i = 0; i < _preferenceCount; i++)
+    {
+        fprintf(file, "pref\t%s\t%s\t%d\n", _preferences[i].file, _preferences[i].key, _preferences[i].value);
+    }
+    for (int i = 0; i < _packageCount; i++)
+    {
+        fprintf(file, "package\t%s\n", _packages[i]);
+    }
+    fclose(file);
+}
+
+/* The host's side, at each start: the state saved in the folder takes the place of the one in memory. */
+void StandIn_SetDataFolder(const char *folder)
+{
+    char line[2048];
+    free(_stateFile);
+    _stateFile = malloc(strlen(folder) + 12);
+    sprintf(_stateFile, "%s/device.txt", folder);
+    FILE *file = fopen(_stateFile, "r");
+    if (file == NULL)
+    {
+        return;
+    }
+    while (_packageCount > 0)
+    {
+        free(_packages[--_packageCount]);
+    }
+    while (_preferenceCount > 0)
+    {
+        _preferenceCount--;
+        free(_preferences[_preferenceCount].file);
+        free(_preferences[_preferenceCount].key);
+    }
+    while (fgets(line, sizeof(line), file) != NULL)
+    {
+        char *rest = line;
+        line[strcspn(line, "\n")] = '\0';
+        char *kind = strsep(&rest, "\t");
+        char *value = rest != NULL ? strsep(&rest, "\t") : "";
+        if (strcmp(kind, "login") == 0)
+            _isLogin = atoi(value);
+        else if (strcmp(kind, "userid") == 0)
+            ReplaceString(&_userId, value);
+        else if (strcmp(kind, "account") == 0)
+            ReplaceString(&_userAccount, value);
+        else if (strcmp(kind, "password") == 0)
+            ReplaceString(&_password, value);
+        else if (strcmp(kind, "nickname") == 0)
+            ReplaceString(&_nickName, value);
+        else if (strcmp(kind, "avatar") == 0)
+            ReplaceString(&_avatar, value);
+        else if (strcmp(kind, "package") == 0 && _packageCount < MAX_PACKAGES)
+            _packages[_packageCount++] = CopyString(value);
+        else if (strcmp(kind, "pref") == 0 && rest != NULL && _preferenceCount < MAX_PREFERENCES)
+        {
+            _preferences[_preferenceCount].file = CopyString(value);
+            _preferences[_preferenceCount].key = CopyString(strsep(&rest, "\t"));
+            _preferences[_preferenceCount++].value = rest != NULL ? atoi(rest) : 0;
+        }
+    }
+    fclose(file);
 }
 
 /* The device's real encryption is not rebuilt: both answer their input unchanged. */
@@ -917,6 +1011,7 @@ void StandIn_AddPackage(const char *package)
         return;
     }
     _packages[_packageCount++] = CopyString(package);
+    SaveState();
     ReportPackageInstall(package, PACKAGE_SUCCEEDED);
 }
 
@@ -959,7 +1054,8 @@ enum
     SETTINGS_WIFI,
     SETTINGS_BLUETOOTH,
     SETTINGS_VOLUME_KEY,
-    SETTINGS_CLEANED_MEMORY
+    SETTINGS_CLEANED_MEMORY,
+    SETTINGS_NEW_DEVICE
 };
 
 static WifiNetwork _wifiNetworks[MAX_WIFI_NETWORKS];
@@ -995,6 +1091,12 @@ static void *FireSettingsReport(void *arg)
         if (_cleanedMemoryCallback != NULL)
         {
             _cleanedMemoryCallback((intptr_t)report->value);
+        }
+        break;
+    case SETTINGS_NEW_DEVICE:
+        if (_newDeviceCallback != NULL)
+        {
+            _newDeviceCallback(report->name, report->value);
         }
         break;
     }
@@ -1084,6 +1186,12 @@ void StandIn_AddWifiNetwork(const char *ssid, const char *capabilities, int rssi
 void StandIn_VolumeKey(int direction)
 {
     ReportSettings(SETTINGS_VOLUME_KEY, direction, NULL);
+}
+
+/* The host's side: a storage device is mounted (1) at the path, or removed (0). */
+void StandIn_MountDevice(const char *path, int mounted)
+{
+    ReportSettings(SETTINGS_NEW_DEVICE, mounted, path);
 }
 
 /* The host's side: what the next clean frees, in MB. */

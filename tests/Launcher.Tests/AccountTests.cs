@@ -117,6 +117,8 @@ public class AccountTests : IDisposable
         PopupTips tips = GameObject.Find(Menu + "UserManager/Keyboard").GetComponent<KeyboardManager>().keyboardInputManager.OverlapTips.GetComponent<PopupTips>();
         Loop.RunUntil(() => tips.TipsData.title == "Wrong account or password");
         Assert.Equal("Wrong account or password", tips.TipsData.title);
+        // The waiting popup closes with the reply.
+        Assert.True(Loop.RunUntil(() => PopupManager.Instance.PopupCount == 0, 2));
         Assert.Null(AccountManager.Instance._sessionid);
         Assert.False(SolvodexJNI.IsUserLogin());
         Assert.Null(GameObject.Find(Menu + "UserManager/OkSets"));

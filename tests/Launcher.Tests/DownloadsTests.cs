@@ -116,6 +116,22 @@ public class DownloadsTests : IDisposable
     }
 
     [Fact]
+    public void VideoDownloadStoppedPartWayIsResumedAtTheNextStart()
+    {
+        // The launcher ended when one of the film's two segments was in: its record says so.
+        M3U8DownloadManager.Instance().NotifyDeleteItem("dl9001");
+        M3U8FileInfo stopped = new M3U8FileInfo { id = "dl9001", name = "Standin Download", image = string.Empty, duration = "", year = "", totalnum = 2, downloadnum = 1 };
+        XmlSerializer.SaveToXml(Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, "m3u8config.xml"), new List<M3U8FileInfo> { stopped }, typeof(List<M3U8FileInfo>));
+
+        PlayerLoop.Reset();
+        ResourceManager._instance = null;
+        typeof(M3U8DownloadManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        LauncherStart.BuildMainScene();
+        Assert.True(Loop.RunUntil(() => M3U8DownloadManager.Instance().GetM3U8FileState("dl9001") == M3U8DownloadManager.M3U8FileState.Downloaded));
+        M3U8DownloadManager.Instance().NotifyDeleteItem("dl9001");
+    }
+
+    [Fact]
     public void CloudAppPackageDownloadedIsInstalledAndListedWithTheInstalledApps()
     {
         AppDownloadManager downloads = AppDownloadManager.Instance();

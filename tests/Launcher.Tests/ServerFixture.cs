@@ -10,6 +10,8 @@ public static class ServerFixture
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void StartWithTheTestRun()
     {
+        // The launcher's data folder, where the device keeps its state across starts, is new for each test run.
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "launcher-tests-" + Guid.NewGuid().ToString("N")));
         EnsureStarted();
     }
 

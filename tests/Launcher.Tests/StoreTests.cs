@@ -162,4 +162,41 @@ public class StoreTests : IDisposable
         Assert.Equal("\"vr\"4" + LocalStrings.Instance().Get(51449),
             GameObject.Find(Menu + "Search/ResultPage/ResultInformationBar/Text").GetComponent<solvodex.SolvodexUIText>().TextString);
     }
+
+    // The details of a paid app as its poster opens them, once the server has answered whether it is bought.
+    private static GameObject PaidAppDetails(string id)
+    {
+        GameObject details = LauncherApp.Instance.OpenPopupAppInfo(Template("AppInfoWindow"), "http://m.api.vrstore.example/rom/getAppInfo?id=" + id, null);
+        PlayerLoop.RunFrame();
+        Assert.True(Loop.RunUntil(() => details.transform.Find("AppInfoLayout/DownloadButton").gameObject.activeSelf));
+        return details;
+    }
+
+    [Fact]
+    public void BoughtPaidAppIsDownloadedOnceInstalledAndPlayedWhileAnUnboughtOneIsNot()
+    {
+        AppDownloadManager downloads = AppDownloadManager.Instance();
+        GameObject unbought = PaidAppDetails("9103");
+        LauncherStart.RunCommand("click " + Menu + "AppInfoWindow(Clone)/AppInfoLayout/DownloadButton");
+        PlayerLoop.RunFrames(5);
+        Assert.Null(downloads.GetDownloadingItem("9103"));
+        Assert.False(SolvodexJNI.IsAppExist("com.standin.unbought"));
+        LauncherStart.RunCommand("key Escape");
+        Assert.True(Loop.RunUntil(() => !unbought));
+
+        PaidAppDetails("9102");
+        LauncherStart.RunCommand("click " + Menu + "AppInfoWindow(Clone)/AppInfoLayout/DownloadButton");
+        Assert.True(Loop.RunUntil(() => SolvodexJNI.IsAppExist("com.standin.paid")));
+        // The whole apk came at once: the download counts as finished and is not fetched again.
+        PlayerLoop.RunFrames(30);
+        Assert.Null(downloads.GetDownloadingItem("9102"));
+        Assert.Equal("PK-standin-paid", File.ReadAllText(Path.Combine(Application.persistentDataPath, "temp", "com.standin.paid.apk")));
+
+        Assert.True(Loop.RunUntil(() => GameObject.Find(Menu + "AppInfoWindow(Clone)/AppInfoLayout/PlayButton") != null));
+        LauncherStart.RunCommand("click " + Menu + "AppInfoWindow(Clone)/AppInfoLayout/PlayButton");
+        Assert.Equal(1, SolvodexJNI.SharedPreferencesGetInt("packageusage", "com.standin.paid"));
+        // The device lives as long as the test run: the app leaves it.
+        SolvodexJNI.DeleteAndroidApp("com.standin.paid");
+        SolvodexJNI.SharedPreferencesRemove("packageusage", "com.standin.paid");
+    }
 }
