@@ -6,6 +6,7 @@
 //   trigger SIDE             click the trigger of the left or right controller
 //   pad SIDE X Y|off         rest a finger on the controller's touchpad at X Y (each -1 to 1), or lift it
 //   mode SIDE default|speed  switch the controller's power-button mode
+//   connect SIDE on|off      the controller connects or disconnects
 //   key K                    press the key K (a UnityEngine.KeyCode name) and run the two frames it is seen in
 //   show PATH                print the active objects at and below PATH, with the text of each Text
 //   quit                     end the program (so does the end of input)
@@ -71,6 +72,12 @@ public static class TutorialStart
         popup._pages = new GameObject[] { popupPage };
         UI_Button prev = Button(ui, "Prev");
         UI_Button next = Button(ui, "Next");
+        // The last page's buttons, shown by that page.
+        foreach (string name in new string[] { "Replay", "Exit" })
+        {
+            Child(Button(ui, name).gameObject, "Text").AddComponent<Text>().text = PolarisString.GetString(name);
+            ui.transform.Find(name).gameObject.SetActive(false);
+        }
         Child(ui, "PadIndicator").AddComponent<PadIndicator_5>();
 
         App app = root.AddComponent<App>();
@@ -252,6 +259,14 @@ public static class TutorialStart
                 {
                     break;
                 }
+                RunFrames(1);
+                return;
+            case "connect":
+                if (!sided || parts.Length != 3 || (parts[2] != "on" && parts[2] != "off"))
+                {
+                    break;
+                }
+                OpenVR.System.HostSetConnected(index, parts[2] == "on");
                 RunFrames(1);
                 return;
             case "mode":

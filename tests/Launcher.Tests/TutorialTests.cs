@@ -72,4 +72,59 @@ public class TutorialTests : IDisposable
         Assert.True(Active("RightController/Indicators/5"));
         Assert.False(Active("LeftController/Indicators/5"));
     }
+
+    // Whether the page shows; then its fade-in ends.
+    private static bool OnPage(string page)
+    {
+        bool shown = Loop.RunUntil(() => Active("UI/Guide/" + page));
+        TutorialStart.RunCommand("frames 10");
+        return shown;
+    }
+
+    [Fact]
+    public void PowerOnPageGoesOnWithAButtonAndTheLastPageReplaysAndExits()
+    {
+        App._PolarisLanguage = App.PolarisLanguage.English;
+        App app = TutorialStart.BuildScene();
+        app._transitionDuration = 0.05f;
+        TutorialStart.RunCommand("frames 2");
+        TutorialStart.RunCommand("key Alpha2");
+        Assert.True(OnPage("2"));
+        // Back on the first page, whose arrows are hidden, a button press goes on.
+        TutorialStart.RunCommand("key Alpha0");
+        Assert.True(OnPage("1"));
+        Assert.False(Active("UI/Next"));
+        TutorialStart.RunCommand("trigger left");
+        Assert.True(OnPage("2"));
+
+        app.SetPage(13);
+        Assert.True(OnPage("9"));
+        Assert.False(Active("UI/Next"));
+        Assert.Equal("Replay", GameObject.Find("Tutorial/UI/Replay/Text").GetComponent<UnityEngine.UI.Text>().text);
+        TutorialStart.RunCommand("point right Tutorial/UI/Replay");
+        TutorialStart.RunCommand("trigger right");
+        Assert.True(OnPage("1"));
+        Assert.False(Active("UI/Replay"));
+
+        app.SetPage(13);
+        Assert.True(OnPage("9"));
+        TutorialStart.RunCommand("point right Tutorial/UI/Exit");
+        TutorialStart.RunCommand("trigger right");
+        Assert.True(PlayerLoop.quitRequested);
+    }
+
+    [Fact]
+    public void TheRightwardStickStepShowsItsTipForTheControllersMode()
+    {
+        App._PolarisLanguage = App.PolarisLanguage.English;
+        App app = TutorialStart.BuildScene();
+        app.StartPage = 8;
+        TutorialStart.RunCommand("frames 2");
+        Transform indicator = GameObject.Find("Tutorial").transform.Find("RightController/Indicators/5");
+        Assert.Equal("Slightly push the joystick rightwards\n(Do NOT reach the END)", indicator.Find("Tip").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(270f, indicator.Find("Arrow").localEulerAngles.z, 3);
+
+        TutorialStart.RunCommand("mode right speed");
+        Assert.Equal("In sliding mode,\nPush the joystick rightwards", indicator.Find("Tip").GetComponent<UnityEngine.UI.Text>().text);
+    }
 }

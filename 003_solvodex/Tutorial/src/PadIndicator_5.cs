@@ -10,6 +10,7 @@ public class PadIndicator_5 : MonoBehaviour
         d_up,
         d_down,
         d_left,
+        d_right,
     }
 
     public void Play(Direction direction)
