@@ -1,4 +1,4 @@
-// The launcher's start, settings part: the settings bar beside the pages (SettingsList and its SettingEntry buttons,
+// The launcher's start, settings part: the settings bar on the home page (SettingsList and its SettingEntry buttons,
 // each named for the window it opens), the window templates they open (Wi-Fi with its password prompt, Bluetooth,
 // controller pairing, volume, brightness), the view calibrator's fields and the controller tutorial. Host commands:
 //   wifi SSID CAPS RSSI [KEY]  a Wi-Fi network comes in range: capabilities as "[WPA2-PSK-CCMP]", signal in dBm, and
@@ -39,7 +39,7 @@ public static partial class LauncherStart
     static partial void BuildSettings(GameObject[] scene)
     {
         GameObject ui = scene[0];
-        GameObject launcher = scene[1];
+        GameObject menu = scene[2];
         GameObject templates = scene[3];
         Font font = Resources.Load("font/SourceHanSansCN-Regular") as Font;
 
@@ -50,9 +50,9 @@ public static partial class LauncherStart
         calibrator.Cursor = ui.GetComponentInChildren<GazeCursor>(true);
         calibrator.IndicatorTex = new Texture2D(2, 2);
 
-        // The bar sits beside the pages, shown while its windows hide them: the volume keys reach it then. Calibrate
+        // The bar sits two levels below its page: closing favourites or history shows that page again. Calibrate
         // is found by name below the list, the download count's mark at Right/Mark, beside the download entry.
-        GameObject list = Panel(Panel(launcher, "SettingsBar", 1200, 120), "SettingsList", 1200, 120);
+        GameObject list = Panel(Panel(menu, "Home/SettingsBar", 1200, 120), "SettingsList", 1200, 120);
         foreach (string entry in new string[] { "CalibrateEntry", "WifiScrollEntry", "BTScrollEntry", "SolvodexControllerScrollEntry", "VolumeEntry", "BrightnessEntry", "CleanEntry" })
         {
             Panel(list, entry, 120, 120).AddComponent<SettingEntry>().textures = BlankTextures(2);

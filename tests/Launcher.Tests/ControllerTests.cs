@@ -152,7 +152,7 @@ public class ControllerTests : IDisposable
     [Fact]
     public void ControllerBoundInThePairingListConnectsAndStaysListedAsConnected()
     {
-        LauncherStart.RunCommand("click UI/ViewCalibrator/LauncherApp/SettingsBar/SettingsList/SolvodexControllerScrollEntry");
+        LauncherStart.RunCommand("click UI/ViewCalibrator/LauncherApp/MenuLayer/Home/SettingsBar/SettingsList/SolvodexControllerScrollEntry");
         SolvodexControllerScroll window = UnityEngine.Object.FindObjectOfType<SolvodexControllerScroll>();
         if (!SolvodexJNI.IsBluetoothEnable())
         {

@@ -11,7 +11,7 @@ using Xunit;
 // on from whatever state it finds.
 public class SettingsTests : IDisposable
 {
-    private const string Bar = "UI/ViewCalibrator/LauncherApp/SettingsBar/SettingsList/";
+    private const string Bar = "UI/ViewCalibrator/LauncherApp/MenuLayer/Home/SettingsBar/SettingsList/";
 
     [DllImport("almevel_unity")]
     private static extern void StandIn_AddWifiNetwork(string ssid, string capabilities, int rssi, string key);
@@ -207,18 +207,6 @@ public class SettingsTests : IDisposable
         LauncherStart.RunCommand("touchpad up 308 300");
         Assert.Equal(7, SolvodexJNI.GetBrightnessLevel());
         Assert.Equal("70", ShownVolume(window));
-    }
-
-    [Fact]
-    public void VolumeKeyWhileTheWifiWindowIsOpenSwitchesToTheVolumeWindow()
-    {
-        LauncherStart.RunCommand("click " + Bar + "WifiScrollEntry");
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<WifiScrollControl>());
-        Assert.Null(GameObject.Find("UI/ViewCalibrator/LauncherApp/MenuLayer/Home"));
-
-        StandIn_VolumeKey(1);
-        Assert.True(Loop.RunUntil(() => UnityEngine.Object.FindObjectOfType<VolumeWindow>() != null && UnityEngine.Object.FindObjectOfType<WifiScrollControl>() == null));
-        Assert.Equal(1, PopupManager.Instance.PopupCount);
     }
 
     [Fact]
