@@ -181,6 +181,8 @@ public static partial class LauncherStart
         screen.AddComponent<Canvas>();
         screen.AddComponent<ViewLockProcess>();
         screen.AddComponent<LoadingAnimationManager>();
+        // The screen's frame, behind the curtains and shown in every mode: the view lock sets the z-test through it.
+        Panel(screen, "Frame", 1016, 572).AddComponent<Image>();
         GameObject curtain = Panel(screen, "Curtain", 1016, 572);
         Panel(curtain, "2D", 1016, 572).AddComponent<RawImage>();
         foreach (string stereo in new string[] { "3D", "1803D", "Pano3D", "FishEye3D" })

@@ -229,6 +229,26 @@ public class CinemaTests : IDisposable
     }
 
     [Fact]
+    public void StereoFilmPlaysOnItsCurtainWithNoExceptionAndBackReturnsHome()
+    {
+        List<string> exceptions = new List<string>();
+        Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            LauncherStart.RunCommand("play " + Video("Depth.mp4", 300) + " 4");
+            InTheCinema();
+            Assert.True(MonoBehaviourSingleton<CurtainManager>.Instance.transform.Find("3D").gameObject.activeSelf);
+            BackToTheLauncher();
+            Assert.Empty(exceptions);
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+    }
+
+    [Fact]
     public void SettingBarLocksTheViewSwitchesTheLightAndMovesToAnotherSeat()
     {
         PlayFromTheFileList(Video("Hall.mp4", 300));
