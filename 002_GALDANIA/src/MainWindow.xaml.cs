@@ -830,7 +830,7 @@ namespace GALDANIA
                     CV1_Connected_All();
                     break;
                 case ProcessState.CV1_UpdateSuccess:
-                    SetUpdateSuccess();
+                    CV1_SetUpdateSuccess();
                     break;
                 case ProcessState.STMicroelectronics:
                     STMicroelectronicsFunc();
@@ -1544,6 +1544,11 @@ namespace GALDANIA
                     {
                         nolodevice = GlobalManagercs.T2PRO_GD_HEAD;
                         currentUpdateDevice = 1;
+                    }
+                    if (sArray[1].Substring(0, 1) == "2" || sArray[1].Substring(0, 1) == "3")//读取到手柄
+                    {
+                        nolodevice = GlobalManagercs.T2_HAND;
+                        currentUpdateDevice = 3;
                     }
                 }
                 else
