@@ -292,7 +292,7 @@ namespace AlmeVel
             }
 
             int firstRow = FirstDisplayRow(scrollOffset);
-            if (firstRow < 0)
+            if (firstRow < 0 || (firstRow == 0 && scrollOffset < 0))
             {
                 return false;
             }
