@@ -233,8 +233,8 @@ public class AppDownloadManager
     //删除指定下载任务
     public void NotifyDeleteItem(string id)
     {
-        // The running downloader is aborted before its file is deleted and its entry dropped. The
-        // downloader is not taken out of _listDownload here.
+        // The running downloader is aborted and taken out of _listDownload before its file is
+        // deleted and its entry dropped.
         for (int i = 0; i < _listFileInfo.Count; i++)
         {
             AppFileInfo info = _listFileInfo[i];
@@ -244,6 +244,7 @@ public class AppDownloadManager
                 if (download != null)
                 {
                     download.Abort(false);
+                    RemoveDownloadItem(id);
                 }
                 Debug.Log("delete app id:" + id);
                 if (File.Exists(info.localPath))
@@ -468,6 +469,7 @@ public class AppDownloadManager
                 if (download != null)
                 {
                     download.Abort(false);
+                    RemoveDownloadItem(id);
                 }
                 lock (_listLock)
                 {
