@@ -148,7 +148,9 @@ public class AppDownloader {
                         Debug.Log(msg);
 
                         _requestAppFile = null;
-                        DownloadAppPkgFile();
+                        if (_retryTimeAppFile-- > 0) {
+                            DownloadAppPkgFile();
+                        }
                     }
                     break;
 
@@ -162,7 +164,9 @@ public class AppDownloader {
                 default:
                     Debug.Log("RequestAppFile failed or encounter an error.state:" + req.State);
                     Debug.LogError((req.Exception != null ? req.Exception.Message + "\n" + req.Exception.StackTrace : "No Exception"));
-                    DownloadAppPkgFile();
+                    if (_retryTimeAppFile-- > 0) {
+                        DownloadAppPkgFile();
+                    }
                     break;
             }
         }
@@ -269,6 +273,8 @@ public class AppDownloader {
     }
 
     int _retryTimeCertFile = 4;
+
+    int _retryTimeAppFile = 4;
 
     string _appDownloadUrl = string.Empty;
 
