@@ -8,6 +8,8 @@ public class BackendDebuger : MonoBehaviour
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void MyDelegate(string str);
 
+    private MyDelegate callback_delegate;
+
     public void CallbackFunction(string std)
     {
         Debug.Log("Debug Message From Callback ::" + std);
@@ -16,7 +18,7 @@ public class BackendDebuger : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        MyDelegate callback_delegate = new MyDelegate(CallbackFunction);
+        callback_delegate = new MyDelegate(CallbackFunction);
         IntPtr intptr_delegate = Marshal.GetFunctionPointerForDelegate(callback_delegate);
         SolvodexJNI.SetDebugCallback(intptr_delegate);
     }
