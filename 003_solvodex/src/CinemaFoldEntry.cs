@@ -31,10 +31,11 @@ public static class CinemaFoldEntry
                 Transform secondaryPageTransform = _foldEntryArray[i].transform.Find("SecondaryPage");
                 if (secondaryPageTransform != null)
                     foldSecondaryPages.Add(secondaryPageTransform.gameObject);
-                // A fold entry without a "SecondaryPage" child throws here when clicked.
+                // A fold entry without a "SecondaryPage" child posts no back-key handler when clicked.
                 btn.OnClick += () =>
                 {
-                    postInputHandler(secondaryPageTransform.gameObject, btn);
+                    if (secondaryPageTransform != null)
+                        postInputHandler(secondaryPageTransform.gameObject, btn);
                 };
             }
 
