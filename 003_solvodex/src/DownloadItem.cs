@@ -519,7 +519,11 @@ public class DownloadItem : SolvodexUISlate, IPointerEnterHandler, IPointerExitH
         t.LoadImage(imagebytes);
 
         BGImage = t;
+        if (_loadedBG != null)
+            UnityEngine.Object.Destroy(_loadedBG);
+        _loadedBG = t;
     }
+    private Texture2D _loadedBG;
     private string iconImage = string.Empty;
     private System.DateTime _querySpeedTime = System.DateTime.MaxValue;
 
