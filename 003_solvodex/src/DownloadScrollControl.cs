@@ -297,7 +297,13 @@ public class DownloadScrollControl : PosterWindow, IEnhancedScrollerDelegate
                     // The count is read again after the manager is notified, so the page count
                     // follows whatever the list holds now.
                     _videonum = _itemDownloadArr.Count;
-                    _pagecount = CalcPageCount(_videonum, ITEMS_PER_ROW);
+                    int pages = CalcPageCount(_videonum, ITEMS_PER_ROW);
+                    if (pages != _pagecount)
+                    {
+                        _pagecount = pages;
+                        myScroller.ReloadData();
+                        _pageturn.OnVisible(!myScroller.IsSingelPage());
+                    }
                     Debug.Log(" click OnPopClick " + info.id + " name: " + info.name);
                     break;
                 }
