@@ -103,6 +103,7 @@ public class FHScrollControl : PosterWindow, IEnhancedScrollerDelegate
 		    {
 		        _filePathFavo = Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, "MyFavoriteFile.xml");
 		    }
+            _itemFavoArr = null;
             if (File.Exists(_filePathFavo))
             {
                 _itemFavoArr = XmlSerializer.LoadFromXml(_filePathFavo, typeof(List<SourceItem>)) as List<SourceItem>;
