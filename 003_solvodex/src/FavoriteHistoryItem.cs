@@ -316,6 +316,8 @@ public class FavoriteHistoryItem : SolvodexUISlate, IPointerEnterHandler, IPoint
         }
     }
 
+    private Texture2D _loadedBG;
+
     private void SetBGImage(string url)
     {
         if (!File.Exists(url))
@@ -336,5 +338,10 @@ public class FavoriteHistoryItem : SolvodexUISlate, IPointerEnterHandler, IPoint
         t.LoadImage(imagebytes);
 
         BGImage = t;
+        if (_loadedBG != null)
+        {
+            Destroy(_loadedBG);
+        }
+        _loadedBG = t;
     }
 }
