@@ -313,6 +313,8 @@ public class FavoriteItem : solvodex.SolvodexUISlate, IPointerEnterHandler, IPoi
         }
     }
 
+    private Texture2D _loadedTex;
+
     private void SetBGImage(string url)
     {
         // A missing thumbnail file leaves the current background texture unchanged.
@@ -332,5 +334,10 @@ public class FavoriteItem : solvodex.SolvodexUISlate, IPointerEnterHandler, IPoi
         Texture2D tempTex = new Texture2D(2, 2);
         tempTex.LoadImage(imgBytes);
         BGImage = tempTex;
+        if (_loadedTex != null)
+        {
+            Destroy(_loadedTex);
+        }
+        _loadedTex = tempTex;
     }
 }
