@@ -131,6 +131,7 @@ class FileScrollManager : MonoBehaviour, IEnhancedScrollerDelegate
         // index back to 0.
         myScroller.gameObject.SetActive(false);
         myScroller.ClearAll();
+        _class = 0;
         SwitchClass(0);
         if (_nodata != null) _nodata.enabled = false;
         _bFirstRun = true;
