@@ -250,6 +250,7 @@ public class HistoryItem : solvodex.SolvodexUISlate, IPointerEnterHandler, IPoin
     public OnClickDelegate OnClick;
     
     private SourceItem _data;
+    private Texture2D _thumbTex;
     [SerializeField]
     private TextureLayer _Background = new TextureLayer(null, new Rect(0, 0, 1, 1), Color.white);
     [SerializeField]
@@ -327,8 +328,9 @@ public class HistoryItem : solvodex.SolvodexUISlate, IPointerEnterHandler, IPoin
         files.Dispose();
         files = null;
         // LoadImage resizes this 2x2 texture to the decoded image size.
-        Texture2D tempTex = new Texture2D(2, 2);
-        tempTex.LoadImage(imgBytes);
-        BGImage = tempTex;
+        if (_thumbTex == null)
+            _thumbTex = new Texture2D(2, 2);
+        _thumbTex.LoadImage(imgBytes);
+        BGImage = _thumbTex;
     }
 }
