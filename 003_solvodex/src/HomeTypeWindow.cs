@@ -189,14 +189,14 @@ public class HomeTypeWindow : PosterWindow
     }
 
     /// <summary>
-    /// Handles are matched to list entries by their order under this transform. There must be at
-    /// least as many handles as entries. The window type comes from the handle's name, not from the
+    /// Handles are matched to list entries by their order under this transform. Entries beyond the
+    /// number of handles are skipped. The window type comes from the handle's name, not from the
     /// server data.
     /// </summary>
     private void UpdateContent(List<CoverData> list)
     {
         CoverHandle[] handles = this.transform.GetComponentsInChildren<CoverHandle>(true);
-        for (int i = 0; i < list.Count;++i)
+        for (int i = 0; i < list.Count && i < handles.Length;++i)
         {
             CoverData data = list[i];
             data.onclick = OnPointerClick;
@@ -224,8 +224,8 @@ public class HomeTypeWindow : PosterWindow
     }
 
     /// <summary>
-    /// The back-key handler is always pushed, even when data is null. It uses data.WinType, so it
-    /// depends on a non-null argument.
+    /// The back-key handler is always pushed, even when data is null. It checks data.WinType only
+    /// when data is not null.
     /// </summary>
     protected void OnPointerClick(CoverData data)
     {
@@ -242,7 +242,7 @@ public class HomeTypeWindow : PosterWindow
         }
 
         InputMessageCenter.Instance.PostBackKeyHandler(InputHandlerType.BackKey, () =>{
-            if(data.WinType == WindowType.WINDOW_TYPE_APP)
+            if(data != null && data.WinType == WindowType.WINDOW_TYPE_APP)
             {
                 launchApp.transform.Find("MenuLayer/Video/ListWindow/SearchEntry").gameObject.SetActive(true);
             }
