@@ -138,7 +138,10 @@ public static class InputManager
         PCInputModule pcInput = EventSystem.current.currentInputModule as PCInputModule;
         if (pcInput != null)
         {
-            return pcInput.LastPointerEventData(PointerInputModule.kMouseLeftId).pointerCurrentRaycast.gameObject;
+            PointerEventData pcData = pcInput.LastPointerEventData(PointerInputModule.kMouseLeftId);
+            if (pcData == null)
+                return null;
+            return pcData.pointerCurrentRaycast.gameObject;
         }
 
         return null;
