@@ -27,11 +27,11 @@ public class InputPSWWindow : PosterWindow {
 
     private void OnClickOK() {
         string labelText = this.inputPanel.LabelText;
-        // Spaces are stripped before the check, and the stripped text is what gets sent. An empty
+        // Spaces are ignored only for the emptiness check; the text is sent as entered. An empty
         // result, or the untouched placeholder label, counts as no input and shows the error text
         // instead.
-        labelText = labelText.Replace(" ", string.Empty);
-        if (string.IsNullOrEmpty(labelText) || (labelText == LocalStrings.Instance().Get(0xc8e3))) {
+        string stripped = labelText.Replace(" ", string.Empty);
+        if (string.IsNullOrEmpty(stripped) || (labelText == LocalStrings.Instance().Get(0xc8e3))) {
             this.ShowErrText(LocalStrings.Instance().Get(0xc8e2));
         } else if (this.GetWifiPSW != null) {
             this.GetWifiPSW(labelText);
