@@ -184,6 +184,7 @@ public class KeyboardInputManager : MonoBehaviour
         // that equals the placeholder can't be deleted either.
         if (!string.IsNullOrEmpty(InputPanelText.TextString) && InputPanelText.TextString != DefaultText)
         {
+            LastCharacterWidth = StringFormat.GetCharacterWidth(InputPanelText.GetTextLayer, InputPanelText.TextString[InputPanelText.TextString.Length - 1]);
             InputPanelText.TextString = InputPanelText.TextString.Substring(0, InputPanelText.TextString.Length - 1);
             UpdateTextPanel_BackSpace();                                  
         }
@@ -210,8 +211,8 @@ public class KeyboardInputManager : MonoBehaviour
 
     void UpdateTextPanel_BackSpace()
     {
-        // Width is measured again from the whole text rather than by subtracting, because the
-        // removed character's width isn't known.
+        // Width is measured again from the whole text rather than by subtracting the removed
+        // character's width.
         CurrentTextWidth = StringFormat.GetTextLength(InputPanelText.GetTextLayer);
 
         if (IsTextOverlap)
