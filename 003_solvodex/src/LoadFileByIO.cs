@@ -47,6 +47,6 @@ public class LoadFileByIO : MonoBehaviour {
         Debug.Log("Enter start");
         this.load();
         this.cover.BGImage = this.allTex2d[0];
-        this.image.sprite = Sprite.Create(this.allTex2d[0], new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+        this.image.sprite = Sprite.Create(this.allTex2d[0], new Rect(0f, 0f, this.allTex2d[0].width, this.allTex2d[0].height), new Vector2(0.5f, 0.5f));
     }
 }
