@@ -38,6 +38,8 @@ public class M3U8Downloader
     private Timer FileDownloadSpeed;
 
     private object writeLocker = new object();    //写入文件锁
+    private bool _writeFailed;
+    private long _committedLength = -1;
 
     private string _mediaM3U8SegFile = string.Empty;
 
@@ -314,6 +316,24 @@ public class M3U8Downloader
             File.Delete(_mediaM3U8SegFile);
         }
 
+        string savedFile = Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, _saveFolder + _fileInfo.name);
+        if (!File.Exists(savedFile))
+        {
+            _committedLength = 0;
+        }
+        else if (_committedLength < 0)
+        {
+            _committedLength = new FileInfo(savedFile).Length;
+        }
+        else if (new FileInfo(savedFile).Length > _committedLength)
+        {
+            using (FileStream cutFs = File.Open(savedFile, FileMode.Open))
+            {
+                cutFs.SetLength(_committedLength);
+            }
+        }
+        _writeFailed = false;
+
         _requestM3U8SegFile.DisableCache = true;
         // Streaming delivers the body in chunks of up to fragmentSize bytes (512 KB) while the
         // request is in progress.
@@ -346,6 +366,14 @@ public class M3U8Downloader
                         if (resp.IsSuccess)
                         {
                             WriteFragmentDataToFile(resp.GetStreamedFragments());
+                            if (_writeFailed)
+                            {
+                                Debug.LogError("Request DownloadSegfile data could not be saved: " + req.CurrentUri);
+                                _requestM3U8SegFile = null;
+                                downLoadM3U8Fragments();
+                                break;
+                            }
+                            _committedLength = -1;
                             if (_listM3U8Segments.Count > 0)
                             {
                                 _listM3U8Segments.RemoveAt(0);
@@ -383,6 +411,12 @@ public class M3U8Downloader
                             downLoadM3U8Fragments();
                         }
                     }
+                    else
+                    {
+                        Debug.LogError(String.Format("Request DownloadSegfile failed. Status Code: {0}-{1}", resp.StatusCode, resp.Message));
+                        _requestM3U8SegFile = null;
+                        downLoadM3U8Fragments();
+                    }
                 }
                 break;
             case HTTPRequestStates.Aborted:
@@ -411,8 +445,8 @@ public class M3U8Downloader
                 //http does not support partial range
                 if (fragments != null && fragments.Count > 0)
                 {
-                    // Data is appended, so a segment cut off partway leaves its partial bytes in
-                    // the file. A retry writes the whole segment again after them.
+                    // Data is appended. Partial bytes of a segment cut off partway are cut from
+                    // the file before the segment is requested again.
                     FileStream fs = File.Open(Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, _saveFolder + _fileInfo.name), FileMode.Append);
                     Debug.Log("fs name is " + Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, _saveFolder + _fileInfo.name));
                     for (var i = 0; i < fragments.Count; i++)
@@ -427,10 +461,12 @@ public class M3U8Downloader
             }
             catch (IOException exp)
             {
+                _writeFailed = true;
                 Debug.LogError("Save IOException:" + exp.Message + "\n " + exp.StackTrace);
             }
             catch (Exception ioexp)
             {
+                _writeFailed = true;
                 Debug.LogError("Save Exception:" + ioexp.Message + "\n " + ioexp.StackTrace);
             }
         }
