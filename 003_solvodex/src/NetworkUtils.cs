@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
+using System.IO;
 
 public class NetworkUtils {
     /// <summary>
@@ -42,6 +43,8 @@ public class NetworkUtils {
             isSuccess = true;
         } catch (SocketException socketException) {
             Debug.Log("SocketException:" + socketException);
+        } catch (IOException ioException) when (ioException.InnerException is SocketException) {
+            Debug.Log("SocketException:" + ioException.InnerException);
         }
 
         return isSuccess;
