@@ -17,7 +17,7 @@ public class PageView : MonoBehaviour
     public int PageCount
     {
         get{ return _pageNav.Ref.PageCount; }
-        set{ _pageNav.Ref.PageCount = value; UpdatePageText(); }
+        set{ _pageNav.Ref.PageCount = value; _currentPage = _pageNav.Ref.CurrentPageIndex; UpdatePageText(); }
     }
 
     public int CurrentPageIndex
@@ -160,8 +160,7 @@ public class PageView : MonoBehaviour
         while(t <= AnmDuration)
         {
             t += Time.deltaTime;
-            t = Mathf.Clamp01(t);
-            float dx = distance * t/AnmDuration;
+            float dx = distance * Mathf.Clamp01(t/AnmDuration);
 
             for(int i = 0; i < items.Length; ++i)
             {
@@ -203,8 +202,7 @@ public class PageView : MonoBehaviour
         while(t <= AnmDuration)
         {
             t += Time.deltaTime;
-            t = Mathf.Clamp01(t);
-            float dx = distance * t/AnmDuration;
+            float dx = distance * Mathf.Clamp01(t/AnmDuration);
 
             for(int i = 0; i < items.Length; ++i)
             {
