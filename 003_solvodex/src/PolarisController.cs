@@ -480,6 +480,7 @@ public class PolarisController : MonoBehaviour
     void CheckDevice()
     {
         if (DeviceFound()) return;
+        if (Valve.VR.OpenVR.System == null) return;
 
         for (uint i = 0; i < 16u; ++i)
         {
