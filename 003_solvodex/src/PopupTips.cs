@@ -27,6 +27,11 @@ public class PopupTips : SolvodexUISlate
                 _showtimer = value;
                 _showtime = DateTime.Now;
             }
+            else
+            {
+                _showtimer = POPUP_DEFAULT_SHOW_TIME;
+                _showtime = DateTime.Now;
+            }
         }
     }
     public float bgTransparency{
