@@ -19,11 +19,8 @@ public class PopupWaiting : SolvodexUISlate
         get { return _showtimer; }
         set
         {
-            if (value != 0)
-            {
-                _showtimer = value;
-                _showtime = DateTime.Now;
-            }
+            _showtimer = (value != 0) ? value : POPUP_DEFAULT_SHOW_TIME;
+            _showtime = DateTime.Now;
         }
     }
 
