@@ -31,11 +31,8 @@ public class PopupYesNo : SolvodexUISlate
         get { return _showtimer; }
         set
         {
-            if (value != 0)
-            {
-                _showtimer = value;
-                _showtime = DateTime.Now;
-            }
+            _showtimer = value != 0 ? value : POPUP_DEFAULT_SHOW_TIME;
+            _showtime = DateTime.Now;
         }
     }
 
@@ -206,7 +203,7 @@ public class PopupYesNo : SolvodexUISlate
         };
         OnClick += _itemdata.onclick;
 
-        OnClosed += _itemdata.OnClosed;
+        OnClosed = _itemdata.OnClosed;
 
         _title.FontSize = _itemdata.titleFontSize;
 
