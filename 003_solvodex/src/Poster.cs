@@ -18,6 +18,8 @@ public class Poster : solvodex.SolvodexUISlate, IPointerEnterHandler, IPointerEx
 
 	private solvodex.SolvodexUISlate _Foreground;
 	private bool _dontClearCache = false;
+	private bool _bgLoaded = false;
+	private Texture2D _pendingFG;
 
 	public Poster ()
 	{
@@ -195,6 +197,8 @@ public class Poster : solvodex.SolvodexUISlate, IPointerEnterHandler, IPointerEx
 
 	public void LoadBGAndFG (string url, string fgurl = "")
 	{
+		_bgLoaded = false;
+		_pendingFG = null;
 		if (_bgImageReq != null)
 		{
 		   _bgImageReq.Cancel ();
@@ -214,6 +218,12 @@ public class Poster : solvodex.SolvodexUISlate, IPointerEnterHandler, IPointerEx
 				Destroy (BGImage);
 			}
 			BGImage = tex;
+			_bgLoaded = true;
+			if (_pendingFG != null && _Foreground == null)
+			{
+				_Foreground = CreateFGSlate (_pendingFG);
+				_pendingFG = null;
+			}
 			if (OnTextureLoaded != null)
 			{
 				OnTextureLoaded (this, tex, _bgImageReq.Data);
@@ -247,7 +257,10 @@ public class Poster : solvodex.SolvodexUISlate, IPointerEnterHandler, IPointerEx
 			// Only one foreground slate is created; PrepareLoading destroys it before the next
 			// data set.
 			if (_Foreground == null) {
-				_Foreground = CreateFGSlate (tex);
+				if (_bgLoaded)
+					_Foreground = CreateFGSlate (tex);
+				else
+					_pendingFG = tex;
 			}
 
 			MarkContentDirty (true);
@@ -308,7 +321,8 @@ public class Poster : solvodex.SolvodexUISlate, IPointerEnterHandler, IPointerEx
 
 
         OnClick(_posterData);
-        UmengAndBaiduStatistics ();
+        if (_posterData != null)
+            UmengAndBaiduStatistics ();
     }
     
    
