@@ -11,11 +11,10 @@ using UnityEngine.Networking;
 public class RecommendList : PosterWindow {
 	ResourceManager.StringRequest _recommendReq = null;
 	/// <summary>
-	/// Static, so the flag is shared by every RecommendList instance: any one of them being
-	/// disabled or seeing Wi-Fi reconnect makes the next Update of each enabled instance send a
-	/// request.
+	/// Per instance, so each RecommendList sends its own request: being disabled or seeing Wi-Fi
+	/// reconnect makes its next Update send a request.
 	/// </summary>
-	static bool _bFirstRun = true;
+	bool _bFirstRun = true;
     SolvodexUIRawImage[] _covers;
     int _index;
 
@@ -48,7 +47,7 @@ public class RecommendList : PosterWindow {
 	protected virtual void OnEnable()
 	{
         GUIMessageCenter.GetInstance().RegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, WifiStateChange);
-        // Cover textures are assigned to _covers in arrival order starting here, so this is reset
+        // Cover slots are given out in request order starting here, so this is reset
         // before each new fetch fills them.
         _index = 0;
 	}
@@ -103,6 +102,7 @@ public class RecommendList : PosterWindow {
 		if( msg.state == 1 )
 		{
 			_bFirstRun = true;
+			_index = 0;
 		}
 	}
 
@@ -203,12 +203,13 @@ public class RecommendList : PosterWindow {
 						data.ImageUrl = videoInfo["images"].ToString();
 					}
 
-                    // Each effect_image fetch fills the next cover via SetIcomImage, so covers
-                    // line up with items only if the textures load in request order.
+                    // Each effect_image fetch is given the next cover slot when requested, so
+                    // covers line up with items whatever order the textures load in.
                     if (videoInfo.ContainsKey("effect_image"))
                     {
+                        int slot = _index++;
                         ResourceManager.Instance.LoadTexture(videoInfo["effect_image"].ToString(),
-                                        new ResourceManager.OnTextureLoadedDelegate(SetIcomImage)
+                                        new ResourceManager.OnTextureLoadedDelegate(delegate (Texture2D tex) { _covers[slot].RawImage = tex; })
                                         );
                     }
 					list.Add (data);
@@ -239,8 +240,9 @@ public class RecommendList : PosterWindow {
 
                     if (dictData.ContainsKey("effect_image"))
                     {
+                        int slot = _index++;
                         ResourceManager.Instance.LoadTexture(dictData["effect_image"].ToString(),
-                                        new ResourceManager.OnTextureLoadedDelegate(SetIcomImage)
+                                        new ResourceManager.OnTextureLoadedDelegate(delegate (Texture2D tex) { _covers[slot].RawImage = tex; })
                                         );
                     }
                     list.Add(data);
@@ -249,13 +251,5 @@ public class RecommendList : PosterWindow {
 		}
 
 		UpdateContent(list);
-    }
-
-    /// <summary>
-    /// Each call takes the next slot; more textures than covers throws an index error.
-    /// </summary>
-    void SetIcomImage(Texture tex)
-    {
-        _covers[_index++].RawImage = tex; 
     }
 }
