@@ -170,8 +170,15 @@ public class ResourceManager : MonoBehaviour {
                     continue;
                 }
 
-                var newFile = Path.Combine(_cachePath, filename);
-                File.WriteAllBytes(newFile, data);
+                try
+                {
+                    var newFile = Path.Combine(_cachePath, filename);
+                    File.WriteAllBytes(newFile, data);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.Log("ResourceCache: exception: " + e.Message);
+                }
             }
         }
 
