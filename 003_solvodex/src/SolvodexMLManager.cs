@@ -52,16 +52,16 @@ public static class SolvodexMLManager
         // stop showing.
         for (int i = MaxLayerCount; i > 0; --i)
         {
-            if (i > _layerList.Count)
+            if (MaxLayerCount - i >= _layerList.Count)
             {
                 //for Extras layer ,clear
                 ClearLayer(i);
             }
-            else if (i < _layerList.Count)
+            else
             {
-				// Reads the list at the slot number, so the layer submitted here is the one at
-				// that list position, not necessarily the layer holding slot i.
-				SolvodexML layer = _layerList[i];
+				// Reads the list at the position whose layer holds slot i, so the layer
+				// submitted here is the one holding that slot.
+				SolvodexML layer = _layerList[MaxLayerCount - i];
                 layer.Submit ();
             }
         }
