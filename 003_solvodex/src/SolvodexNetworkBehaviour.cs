@@ -64,13 +64,13 @@ public class SolvodexNetworkBehaviour : MonoBehaviour {
             if (Input.GetKeyDown(KeyCode.A)) {
                 var buffer = "a";
                 var bytes = System.Text.Encoding.ASCII.GetBytes(buffer);
-                // m_Client stays null until a server has been found, so pressing a key before that
-                // throws.
-                m_Client.SendToServer(bytes);
+                // m_Client stays null until a server has been found, so a key pressed before that
+                // sends nothing.
+                if (m_Client != null) m_Client.SendToServer(bytes);
             } else if (Input.GetKeyDown(KeyCode.B)) {
                 var buffer = "b";
                 var bytes = System.Text.Encoding.ASCII.GetBytes(buffer);
-                m_Client.SendToServer(bytes);
+                if (m_Client != null) m_Client.SendToServer(bytes);
             }
         } else {
             if (Input.GetKeyDown(KeyCode.C)) {
