@@ -272,6 +272,7 @@ public class SubtitleParser : MonoBehaviourSingleton<SubtitleParser>
         SubtitlePanel = transform.GetComponent<Text>();
         SubtitlePanel.enabled = false;
         StopAllCoroutines();
+        currentLoadedSrtPath = string.Empty;
     }
 
 
@@ -308,10 +309,11 @@ public class SubtitleParser : MonoBehaviourSingleton<SubtitleParser>
             }
             else
             {
-                // A null result means every block has ended, so the panel is hidden and the loop
-                // stops.
-                SubtitlePanel.enabled = false;
-                yield break;
+                // A null result means every block has ended, so the panel is cleared and the loop
+                // keeps waiting in case a seek restores the list.
+                SubtitlePanel.text = string.Empty;
+                lastSubtitle = null;
+                yield return null;
             }
         }
     }
@@ -490,9 +492,9 @@ public class SRTParser
         }
 
         int startPosition = Content.IndexOf(@"{\");
-        int endPosition = Content.IndexOf("}");
-        // Stops if the closing brace comes before "{\".
-        if (startPosition == endPosition) return Content;
+        int endPosition = Content.IndexOf("}", startPosition);
+        // Stops if no closing brace follows "{\".
+        if (endPosition == -1) return Content;
 
         return deletePrefix(Content.Remove(startPosition, endPosition - startPosition + 1));
     }
