@@ -20,7 +20,11 @@ public class TimeManager : MonoBehaviour {
 			var obj = new GameObject( "[TimeManager]" );
 			DontDestroyOnLoad( obj );
 
-			_instance = obj.GetComponent<TimeManager>() ?? obj.AddComponent<TimeManager>();
+			_instance = obj.GetComponent<TimeManager>();
+			if( _instance == null )
+			{
+				_instance = obj.AddComponent<TimeManager>();
+			}
 			return _instance;
 		}
 	}
