@@ -34,7 +34,13 @@ public class TransitionManager : MonoBehaviourSingleton<TransitionManager>
 
     public void UpdateAnimation(float t)
     {
+        if (_trans == null) {
+            return;
+        }
         for (int i = 0; i < _trans.Length; i++) {
+            if (_trans[i] == null) {
+                continue;
+            }
             _trans[i].SetValue(t);
         }
     }
@@ -42,10 +48,18 @@ public class TransitionManager : MonoBehaviourSingleton<TransitionManager>
     public float GetAverageValueOfTrans()
     {
         float totalvalue = 0;
-        for (int i = 0; i < _trans.Length; i++) {
-            totalvalue += _trans[i].GetValue();
+        int count = 0;
+        if (_trans == null) {
+            return 0;
         }
-        return totalvalue / _trans.Length;
+        for (int i = 0; i < _trans.Length; i++) {
+            if (_trans[i] == null) {
+                continue;
+            }
+            totalvalue += _trans[i].GetValue();
+            count++;
+        }
+        return count > 0 ? totalvalue / count : 0;
     }
 
     public void EnableTransitions(bool enable)
