@@ -12,6 +12,7 @@ public class UIEffect_Fade : UIEffectBase
 {
     private Graphic[] _graphics;
     private float[] _alphaValues;
+    private bool _fading;
 
     public delegate void OnFadeCompleteDelegate();
 
@@ -109,8 +110,9 @@ public class UIEffect_Fade : UIEffectBase
     /// </summary>
     public void StartFadeIn(float duration, OnFadeCompleteDelegate onComplete = null)
     {
-        // Stopping first keeps two fades from writing alpha at once. A stopped fade never reaches
-        // PopAlpha, so the next PushAlha records the partly faded alphas as the originals.
+        // Stopping first keeps two fades from writing alpha at once. A stopped fade's recorded
+        // alphas are restored first, so the next PushAlha records the originals.
+        if (_fading) PopAlpha();
         StopAllCoroutines();
         StartCoroutine(FadeIn(duration, onComplete, FadeInCurve));
     }
@@ -120,6 +122,7 @@ public class UIEffect_Fade : UIEffectBase
     /// </summary>
     public void StartFadeOut(float duration, OnFadeCompleteDelegate onComplete = null)
     {
+        if (_fading) PopAlpha();
         StopAllCoroutines();
         StartCoroutine(FadeOut(duration, onComplete, FadeOutCurve));
     }
@@ -132,6 +135,7 @@ public class UIEffect_Fade : UIEffectBase
     {
         _graphics = GetComponentsInChildren<Graphic>(true);
         _alphaValues = new float[_graphics.Length];
+        _fading = true;
         for (int i = 0; i < _graphics.Length; i++)
         {
             _alphaValues[i] = _graphics[i].color.a;
@@ -140,6 +144,7 @@ public class UIEffect_Fade : UIEffectBase
 
     private void PopAlpha()
     {
+        _fading = false;
         for (int i = 0; i < _graphics.Length; i++)
         {
             Color col = _graphics[i].color;
