@@ -12,6 +12,7 @@ public class UIEffect_Scatter : UIEffectBase
     Graphic[] _graphics;
     Vector3[] _positions;
     Vector3[] _scaterredPositions;
+    bool _displaced;
 
     public AnimationCurve ShowAnmCurve = AnimationCurve.Linear(0, 0, 1, 1);
     public AnimationCurve HideAnmCurve = AnimationCurve.Linear(0, 0, 1, 1);
@@ -37,6 +38,7 @@ public class UIEffect_Scatter : UIEffectBase
         {
             _positions[i] = _graphics[i].transform.position;
         }
+        _displaced = true;
     }
 
     void Scater()
@@ -62,6 +64,7 @@ public class UIEffect_Scatter : UIEffectBase
 
     void PopState()
     {
+        _displaced = false;
         for (int i = 0; i < _graphics.Length; i++)
         {
             // Index 0 is skipped. GetComponentsInChildren lists this object's own Graphic first
@@ -84,7 +87,7 @@ public class UIEffect_Scatter : UIEffectBase
     IEnumerator StartShow()
     {
         float time = 0f;
-        PushState();
+        if (!_displaced) PushState();
         Scater();
 
         while (time <= Duration)
@@ -106,7 +109,7 @@ public class UIEffect_Scatter : UIEffectBase
     IEnumerator StartHide()
     {
         float time = 0f;
-        PushState();
+        if (!_displaced) PushState();
         Scater();
 
         while (time <= Duration)
@@ -118,12 +121,11 @@ public class UIEffect_Scatter : UIEffectBase
             t = Mathf.Clamp(t, 0, 1);
             t = HideAnmCurve.Evaluate(t);
             // The hide animation runs from the original positions toward freshly randomised
-            // scattered positions, and PopState then snaps the graphics back to their recorded
-            // positions.
+            // scattered positions, and the graphics are then left at the scattered positions.
             Eval(1 - t);
             yield return null;
         }
-        PopState();
+        Eval(0);
     }
 
     public void Show()
