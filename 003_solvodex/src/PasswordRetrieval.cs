@@ -60,7 +60,7 @@ using UnityEngine;
             Debug.Log("ParsePasswdJson JsonData: " + jsonData);
             Dictionary<string, object> resDict = Json.Deserialize(jsonData) as Dictionary<string, object>;
 
-            if (resDict.ContainsKey("header"))
+            if (resDict != null && resDict.ContainsKey("header"))
             {
                 Dictionary<string, object> dictHeader = resDict["header"] as Dictionary<string, object>;
                 if (dictHeader.ContainsKey("retStatus"))

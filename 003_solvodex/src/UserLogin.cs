@@ -96,7 +96,7 @@ using MiniJSON;
 			Debug.Log("ParseReturnJson JsonData received");
 			Dictionary<string,object> resDict = Json.Deserialize(jsonData) as Dictionary<string,object>;
 			
-			if (resDict.ContainsKey("header"))
+			if (resDict != null && resDict.ContainsKey("header"))
 			{
 				Dictionary<string,object> dictHeader = resDict["header"] as Dictionary<string,object>;
 				if (dictHeader.ContainsKey("retStatus"))

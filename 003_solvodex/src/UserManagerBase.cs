@@ -266,7 +266,7 @@ public abstract class UserManagerBase : MonoBehaviour
 
         var jsonNode = MiniJSON.Json.Deserialize(jsonData) as System.Collections.Generic.Dictionary<string, object>;
 
-        if (jsonNode.ContainsKey("header"))
+        if (jsonNode != null && jsonNode.ContainsKey("header"))
         {
             var headerNode = jsonNode["header"] as System.Collections.Generic.Dictionary<string, object>;
             if (headerNode.ContainsKey("retStatus"))

@@ -30,7 +30,7 @@ public class UserRegister : UserManagerBase
 
         var jsonNode = MiniJSON.Json.Deserialize(jsonData) as System.Collections.Generic.Dictionary<string, object>;
 
-        if (jsonNode.ContainsKey("header"))
+        if (jsonNode != null && jsonNode.ContainsKey("header"))
         {
             var headerNode = jsonNode["header"] as System.Collections.Generic.Dictionary<string, object>;
             if (headerNode.ContainsKey("retStatus"))
