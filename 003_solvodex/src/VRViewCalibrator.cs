@@ -32,7 +32,12 @@ public class VRViewCalibrator : MonoBehaviourSingleton<VRViewCalibrator>
       Debug.Log("Start Calibration View");
       if(IsCalibrating) return;
       StartCoroutine(StartCalibration());
-      CalibrationDone += afterCalibrationDone;
+      System.Action handler = null;
+      handler = () => {
+        CalibrationDone -= handler;
+        if(afterCalibrationDone != null) afterCalibrationDone();
+      };
+      CalibrationDone += handler;
     }
 
     IEnumerator StartCalibration()
