@@ -500,6 +500,7 @@ class CloudAppScrollControl : MonoBehaviour, IEnhancedScrollerDelegate
         if (string.IsNullOrEmpty(jsonData))
         {
             Debug.Log("json data is null");
+            myScroller.ScrollPause = false;
             return;
         }
 
@@ -517,6 +518,7 @@ class CloudAppScrollControl : MonoBehaviour, IEnhancedScrollerDelegate
                 }
                 else if (maincontet["retStatus"].ToString() != "200")
                 {
+                    myScroller.ScrollPause = false;
                     return;
                 }
             }

@@ -245,6 +245,7 @@ class OrderScrollControl : MonoBehaviour, IEnhancedScrollerDelegate
         Dictionary<string, object> dict = Json.Deserialize(jsonData) as Dictionary<string, object>;
         if (dict == null)
         {
+            myScroller.ScrollPause = false;
             return;
         }
 

@@ -164,6 +164,7 @@ public class SearchResultListController : MonoBehaviourSingleton<SearchResultLis
 
     void ParseSearchResultList(string jsonString) {
         if (string.IsNullOrEmpty(jsonString)) {
+            myScroller.ScrollPause = false;
             return;
         }
 

@@ -460,6 +460,7 @@ public class VidAppListScroll : PosterWindow, IEnhancedScrollerDelegate
 		if (string.IsNullOrEmpty(jsonData))
 		{
 			Debug.Log("json data is null");
+			myScroller.ScrollPause = false;
 			return;
 		}
 
@@ -475,6 +476,7 @@ public class VidAppListScroll : PosterWindow, IEnhancedScrollerDelegate
 				if ("200" != header["retStatus"].ToString())
 				{
                     Debug.Log("ParseItemList failed, retStatus: " + header["retStatus"].ToString());
+					myScroller.ScrollPause = false;
 					return;
 				}
 			}
@@ -532,7 +534,8 @@ public class VidAppListScroll : PosterWindow, IEnhancedScrollerDelegate
 					Dictionary<string, object> node = appList[i] as Dictionary<string, object>;
 					if(node.ContainsKey("id")) {
 						vdata.VideoId = node["id"].ToString();
-						vdata.VideoUrl = "http://m.api.vrstore.example/rom/getAppInfo?id=" + node["id"].ToString();
+						vdata.VideoUrl = "http://" + SolvodexSysCfg.Instance ().GetUrlPrefix () 
+										+ "m.api.vrstore.example/rom/getAppInfo?id=" + node["id"].ToString();
 					}
 					if(node.ContainsKey("title")) {
 						vdata.ImageText = node["title"].ToString();
