@@ -16,6 +16,7 @@ public class VideoExpansionBar : MonoBehaviourSingleton<VideoExpansionBar>{
 	private GameObject recenterBtn;	
 	private GameObject exitLockBtn;
 	private Coroutine autoShowExitLockBtn = null;
+	private Coroutine closeCountdown = null;
 	private float lookGroundTime;
 
 	public bool FoldUnfoldSetDisappeared{
@@ -167,7 +168,10 @@ public class VideoExpansionBar : MonoBehaviourSingleton<VideoExpansionBar>{
 			SwitchExpansionBarFoldState (true);
 		};
 		// Hovering over unfold pauses the auto-hide, and leaving it restarts the full 3 s.
-		unFoldBtn.GetComponent<SolvodexUISimpleButton> ().OnEnter += StopAllCoroutines;
+		unFoldBtn.GetComponent<SolvodexUISimpleButton> ().OnEnter += () => {
+			if (closeCountdown != null)
+				StopCoroutine (closeCountdown);
+		};
 		unFoldBtn.GetComponent<SolvodexUISimpleButton> ().OnExit += reCountdownCloseFoldUnfoldSet;
 
 		foldBtn.GetComponent<SolvodexUISimpleButton> ().OnClick += () => {
@@ -196,7 +200,8 @@ public class VideoExpansionBar : MonoBehaviourSingleton<VideoExpansionBar>{
 	void reCountdownCloseFoldUnfoldSet(){
 		// Stopping first keeps at most one countdown running, so every call pushes the hide back
 		// to a fresh 3 s.
-		this.StopAllCoroutines();
-		StartCoroutine(closeExtensionBarAfterS(3f));
+		if (closeCountdown != null)
+			StopCoroutine (closeCountdown);
+		closeCountdown = StartCoroutine(closeExtensionBarAfterS(3f));
 	}
 }
