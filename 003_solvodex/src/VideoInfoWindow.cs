@@ -27,12 +27,12 @@ public class VideoInfoWindow : PosterWindow
     public string videoInfoUrl
     {
         get { return _videoInfoUrl; }
-        // Assigning even the same URL clears _item and reloads. The old item is dropped before the
-        // new response arrives, so handlers that read _item.id in between will throw.
+        // Assigning even the same URL clears _item and reloads. The old item is replaced by an
+        // empty one before the new response arrives, so handlers in between see no id.
         set
         {
             _videoInfoUrl = value;
-            _item = null;
+            _item = new VideoInfo();
             LoadContent(_videoInfoUrl);
         }
     }
@@ -65,7 +65,7 @@ public class VideoInfoWindow : PosterWindow
         }
 
         // This placeholder item exists only so that the handlers and the play path see empty
-        // sources before the first load. videoInfoUrl replaces it with null until parsing
+        // sources before the first load. videoInfoUrl replaces it with an empty item until parsing
         // succeeds.
         _item = new VideoInfo();
         recommendVideoList = new List<RecommendVideoItem>();
@@ -576,6 +576,11 @@ public class VideoInfoWindow : PosterWindow
         // Ignores repeated clicks until the play URL request's callback runs. The flag is cleared
         // at the end of the callback, whatever the result.
         if (IsHandlingPlayMovie)
+        {
+            return;
+        }
+
+        if (string.IsNullOrEmpty(_item.id) || string.IsNullOrEmpty(videoInfoUrl) || videoInfoUrl.IndexOf("?") < 0)
         {
             return;
         }
