@@ -37,6 +37,7 @@ public class VideoPlayHandler : MonoBehaviourSingleton<VideoPlayHandler> {
     private float _seekTime;
     private bool _isToSeek;
     private bool _isToFreeze;
+    private bool _freezeValue;
     private bool _isShowInfo;
 
 	private void Start () {
@@ -202,7 +203,7 @@ public class VideoPlayHandler : MonoBehaviourSingleton<VideoPlayHandler> {
         }
 		if (_isToFreeze)
 		{
-			MonoBehaviourSingleton<PlayerController>.Instance.PlayerFreeze(true);
+			MonoBehaviourSingleton<PlayerController>.Instance.PlayerFreeze(_freezeValue);
 			_isToFreeze = false;
 		}
 		if (_isShowInfo)
@@ -224,6 +225,7 @@ public class VideoPlayHandler : MonoBehaviourSingleton<VideoPlayHandler> {
 		}
 		else
 		{
+			this._freezeValue = flag;
 			this._isToFreeze = true;
 		}
 
