@@ -26,9 +26,8 @@ public abstract class VideoRecommendWindow : MonoBehaviour
 
     void UpdatePostersData(List<RecommendVideoItem> itemsList)
     {
-        // Item i fills poster i. The list must not have more entries than Posters has elements, or
-        // indexing will throw.
-        for (int i = 0; i != itemsList.Count; ++i)
+        // Item i fills poster i. Entries beyond the number of Posters are not shown.
+        for (int i = 0; i < itemsList.Count && i < Posters.Length; ++i)
         {
             RecommendVideoItem item = itemsList[i];
             Poster temPoster = Posters[i];
