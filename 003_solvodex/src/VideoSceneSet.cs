@@ -71,7 +71,8 @@ public class VideoSceneSet : VideoSetBtns
         }
         // Seat rows exist only in the cinema, so the seat entry is enabled here and disabled for
         // other scenes.
-        switchSeatEntry.SetInteractible(true);
+        if (switchSeatEntry != null)
+            switchSeatEntry.SetInteractible(true);
         // The saved scene codes are 0 bedroom, 1 seascape, 2 cinema.
         INISetValue(2);
     }
@@ -82,7 +83,8 @@ public class VideoSceneSet : VideoSetBtns
             return;
         if (!MonoBehaviourSingleton<CinemaObjSwitchManager>.Instance.IsBedRoom)
         {
-            switchSeatEntry.SetInteractible(false);
+            if (switchSeatEntry != null)
+                switchSeatEntry.SetInteractible(false);
             MonoBehaviourSingleton<CinemaObjSwitchManager>.Instance.SwitchToBedRoom();
             MonoBehaviourSingleton<SwitchLight>.Instance.IsLightOn = true;
         }
@@ -116,7 +118,8 @@ public class VideoSceneSet : VideoSetBtns
             return;
 
         // Seat changes are blocked in the dark, matching the IsLightOn check in VideoSettingBar.
-        switchSeatEntry.SetInteractible(false);
+        if (switchSeatEntry != null)
+            switchSeatEntry.SetInteractible(false);
         MonoBehaviourSingleton<VideoUIManager>.Instance.TryTurnOffExpansionBarAndSettingUI(false);
         MonoBehaviourSingleton<SwitchLight>.Instance.StartTurnOffLight();
 	}
