@@ -48,6 +48,8 @@ public class Cover : solvodex.SolvodexUISlate, IPointerClickHandler
 	private ResourceManager.TextureRequest _bgTexReq = null;
     private ResourceManager.TextureRequest _fgTexReq = null;
 	#endregion
+	private bool _bgLoaded = false;
+	private Texture2D _pendingFG;
 
 	/// <summary>
 	/// LoadingTexture is still unassigned when the constructor runs, so BGImage starts as whatever
@@ -134,6 +136,8 @@ public class Cover : solvodex.SolvodexUISlate, IPointerClickHandler
 
 	public void LoadImage (string url, string fgurl="")
 	{
+		_bgLoaded = false;
+		_pendingFG = null;
 
 		// Cancels the previous background request so a slow earlier load cannot overwrite a newer
 		// image.
@@ -149,6 +153,12 @@ public class Cover : solvodex.SolvodexUISlate, IPointerClickHandler
 				return;
 
 			BGImage = tex;
+			_bgLoaded = true;
+			if (_pendingFG != null && _Foreground == null)
+			{
+				_Foreground = this.CreateFGSlate (_pendingFG);
+				_pendingFG = null;
+			}
 
 			if(OnTextureLoaded != null)
 				OnTextureLoaded(this, tex, _bgTexReq.Data);
@@ -162,6 +172,8 @@ public class Cover : solvodex.SolvodexUISlate, IPointerClickHandler
 		// not keep a stale overlay.
 		if (string.IsNullOrEmpty (fgurl)) 
 		{
+			if( _fgTexReq != null )
+				_fgTexReq.Cancel ();
 			Destroy (_Foreground);
 			_Foreground = null;
 			return;
@@ -174,9 +186,12 @@ public class Cover : solvodex.SolvodexUISlate, IPointerClickHandler
         _fgTexReq = ResourceManager.Instance.LoadTexture(fgurl, (tex) => {
 			// Only the first loaded foreground creates a slate; later loads do not replace an
 			// existing one.
-			if (_Foreground == null)
+			if (_Foreground == null && tex != null)
 			{
-				_Foreground = this.CreateFGSlate (tex);
+				if (_bgLoaded)
+					_Foreground = this.CreateFGSlate (tex);
+				else
+					_pendingFG = tex;
 				MarkContentDirty ();
 			}
 		},3);
