@@ -256,6 +256,8 @@ public abstract class WifiManager : PosterWindow {
 	protected virtual void OnDisable()
 	{
 		GUIMessageCenter.GetInstance().UnRegisterGUIMessageHandler(MessageType.WIFI_STATUS_CALLBACK, OnWifiStatus);
+		WifiStateChanged -= WifiStateChangedHandler;
+		RefreshWifiList -= RefreshListHandler;
 	}
 
 	private string GetConnectedWifiName()
