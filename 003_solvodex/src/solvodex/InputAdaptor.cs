@@ -212,7 +212,7 @@ namespace solvodex
         {
             get
             {
-                return (TouchDistance_Y >= TOUCH_GESTURE_DISTANCE_Y && TouchEnd) || DayDreamControllerAdaptor.TouchDown || Input.GetKeyDown(KeyCode.DownArrow);
+                return (TouchDistance_Y >= TOUCH_GESTURE_DISTANCE_Y && TouchEnd) || DayDreamControllerAdaptor.TouchGestureDown || Input.GetKeyDown(KeyCode.DownArrow);
             }
         }
 
