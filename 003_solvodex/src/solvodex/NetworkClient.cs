@@ -83,9 +83,11 @@ namespace SOLVODEX
         {
             // Messages are dropped, not queued, while disconnected.
             if (!socketReady) return;
-            // The queue is drained by the message thread and not locked here, so callers on other
-            // threads share it unguarded.
-            m_PendingSendMessages.Enqueue(buffer);
+            // The queue is drained by the message thread, so access is locked on the queue.
+            lock (m_PendingSendMessages)
+            {
+                m_PendingSendMessages.Enqueue(buffer);
+            }
 
             // if we run this in the caller thread, we will get main thread callback wait, so that's not good, try background thread
         }
@@ -188,16 +190,21 @@ namespace SOLVODEX
                         }
 
                         // process pending send posts
-                        while (m_PendingSendMessages.Count != 0)
+                        while (true)
                         {
-                            byte[] sendBuffer = m_PendingSendMessages.Dequeue();
+                            byte[] sendBuffer;
+                            lock (m_PendingSendMessages)
+                            {
+                                if (m_PendingSendMessages.Count == 0) break;
+                                sendBuffer = m_PendingSendMessages.Dequeue();
+                            }
                             NetworkUtils.Send(m_ClientStream, sendBuffer);
                         }
                     }
                 }
-                catch (SocketException se)
+                catch (Exception se)
                 {
-                    Debug.Log("SocketException:" + se);
+                    Debug.Log("Exception:" + se);
                 }
             }
         }
