@@ -38,8 +38,8 @@ namespace SOLVODEX {
         private int m_port = 13000;
 
         /// <summary>
-        /// Written by the caller's thread in SendToClient and drained by the message thread with no
-        /// lock around the queue.
+        /// Written by the caller's thread in SendToClient and drained by the message thread, both
+        /// under a lock on the queue itself.
         /// </summary>
         private Queue<OutputMessage> m_PendingSendMessages = new Queue<OutputMessage>();
 
@@ -93,7 +93,9 @@ namespace SOLVODEX {
 
             // Sending is deferred: the bytes go out on the message thread within about one 30 ms
             // cycle, not during this call.
-            m_PendingSendMessages.Enqueue(outputMessage);
+            lock (m_PendingSendMessages) {
+                m_PendingSendMessages.Enqueue(outputMessage);
+            }
         }
 
         /// <summary>
@@ -101,9 +103,13 @@ namespace SOLVODEX {
         /// </summary>
         /// <param name="buffer">Buffer.</param>
         public void SendToAll(byte[] buffer) {
-            // The enumerator is created outside the lock; only each MoveNext step is locked, so
-            // the dictionary can change between steps.
-            var etor = m_ClientList.GetEnumerator();
+            // The enumerator walks a copy of the client list taken under the lock, so the
+            // dictionary can change between steps.
+            List<KeyValuePair<int, TcpClient>> snapshot;
+            lock (m_ClientLock) {
+                snapshot = new List<KeyValuePair<int, TcpClient>>(m_ClientList);
+            }
+            var etor = snapshot.GetEnumerator();
 
             var hasNext = false;
             lock (m_ClientLock) {
@@ -185,7 +191,11 @@ namespace SOLVODEX {
             // during enumeration invalidates the enumerator.
             var removeClientList = new List<int>();
             while (true) {
-                var etor = m_ClientList.GetEnumerator();
+                List<KeyValuePair<int, TcpClient>> snapshot;
+                lock (m_ClientLock) {
+                    snapshot = new List<KeyValuePair<int, TcpClient>>(m_ClientList);
+                }
+                var etor = snapshot.GetEnumerator();
                 removeClientList.Clear();
 
                 var hasNext = false;
@@ -230,6 +240,8 @@ namespace SOLVODEX {
                         }
                     } catch (SocketException socketException) {
                         Debug.Log("SocketException:" + socketException);
+                    } catch (System.IO.IOException ioException) {
+                        Debug.Log("IOException:" + ioException);
                     }
 
                     lock (m_ClientLock) {
@@ -255,8 +267,14 @@ namespace SOLVODEX {
                 }
 
                 //check for pending output message
-                while (m_PendingSendMessages.Count > 0) {
-                    var message = m_PendingSendMessages.Dequeue();
+                while (true) {
+                    OutputMessage message;
+                    lock (m_PendingSendMessages) {
+                        if (m_PendingSendMessages.Count == 0) {
+                            break;
+                        }
+                        message = m_PendingSendMessages.Dequeue();
+                    }
                     // Messages for clients removed above are dropped, because the lookup in
                     // SendToClientThreaded fails.
                     SendToClientThreaded(message.clientId, message.buffer);
@@ -282,7 +300,7 @@ namespace SOLVODEX {
             }
 
 
-            if (client != null) {
+            if (client != null && client.Connected) {
                 stream = client.GetStream();
                 NetworkUtils.Send(stream, buffer);
             }
