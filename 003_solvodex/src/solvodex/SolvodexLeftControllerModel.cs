@@ -91,8 +91,8 @@ namespace solvodex
 					mr_grip2.material = LB != 0 ? material1 : material0;
 				}
 
-				float x = Polaris.GetAxis(Polaris_Axis.Left_Controller_STICK_X) / 200000;
-				float y = Polaris.GetAxis(Polaris_Axis.Left_Controller_STICK_Y) / 200000;
+				float x = Polaris.GetAxis(Polaris_Axis.Left_Controller_STICK_X) / 200000f;
+				float y = Polaris.GetAxis(Polaris_Axis.Left_Controller_STICK_Y) / 200000f;
 				Vector3 localPos = stick.transform.localPosition;
 				localPos.x = x;
 				// -0.002849556 is the stick's resting z position. The axis offset is added to it,
@@ -100,7 +100,7 @@ namespace solvodex
 				localPos.z = -0.002849556f + y;
 				stick.transform.localPosition = localPos;
 
-				float rotateX = Polaris.GetAxis(Polaris_Axis.Left_Controller_LT) / 1000 * 16;
+				float rotateX = Polaris.GetAxis(Polaris_Axis.Left_Controller_LT) / 1000f * 16;
 				Vector3 localRotation = trigger.transform.localEulerAngles;
 				// 330 degrees is the trigger's released angle. Trigger travel adds to it on the
 				// local x axis.
