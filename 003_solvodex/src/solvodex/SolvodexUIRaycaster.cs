@@ -53,9 +53,9 @@ namespace solvodex {
 				float distr = Distance;
 				if (blockingObjects == BlockingObjects.ThreeD || blockingObjects == BlockingObjects.All) {
 					RaycastHit[] hits = Physics.RaycastAll(ray, distr, m_BlockingMask);
-					// Only hits[0] is looked at, and RaycastAll does not promise that results come
+					// Every hit is looked at, since RaycastAll does not promise that results come
 					// ordered by distance.
-					if (hits.Length > 0 && hits[0].distance < dist) dist = hits[0].distance;
+					for (int h = 0; h < hits.Length; ++h) if (hits[h].distance < dist) dist = hits[h].distance;
 				}
 				if (blockingObjects == BlockingObjects.TwoD || blockingObjects == BlockingObjects.All) {
 					RaycastHit2D[] hits = Physics2D.GetRayIntersectionAll(ray, distr, m_BlockingMask);
@@ -138,12 +138,15 @@ namespace solvodex {
 
 			float t = -1;
 			Vector3 n;
-			if (!RayRectIntersect(r, rc, dist, out t, out n))
+			if (!RayRectIntersect(r, rc, float.MaxValue, out t, out n))
 				return false;
 
 			Matrix4x4 minv = m.inverse;
+			Vector3 wp = minv.MultiplyPoint(r.GetPoint(t));
+			if ((wp - ray.origin).magnitude > dist)
+				return false;
 			hit.graph = graphic;
-			hit.worldPos = minv.MultiplyPoint(r.GetPoint(t));
+			hit.worldPos = wp;
 			return true;
 		}
 
@@ -173,12 +176,15 @@ namespace solvodex {
 
 			float t = -1;
 			Vector3 n = Vector3.zero;
-			if (!RayCylinderPatchIntersect(r, patch, dist, out t, out n))
+			if (!RayCylinderPatchIntersect(r, patch, float.MaxValue, out t, out n))
 				return false;
 
 			Matrix4x4 minv = m.inverse;
+			Vector3 wp = minv.MultiplyPoint(r.GetPoint(t));
+			if ((wp - ray.origin).magnitude > dist)
+				return false;
 			hit.graph = graphic;
-			hit.worldPos = minv.MultiplyPoint(r.GetPoint(t));
+			hit.worldPos = wp;
 			return true;
 		}
 
