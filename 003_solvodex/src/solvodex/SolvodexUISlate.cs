@@ -64,15 +64,15 @@ namespace solvodex
                 Rect rect = UVRect;
                 float thickness = (float)size / target.width;
                 rect.width = thickness;
-                // The clamp bounds the strip width by UVRect.x and UVRect.width; with the default
-                // UVRect x is 0, so the strip keeps its computed thickness up to the full width.
-                rect.width = Mathf.Clamp(rect.width, UVRect.x, UVRect.width);
+                // The clamp bounds the strip width by 0 and UVRect.width, so the strip keeps its
+                // computed thickness up to the full width.
+                rect.width = Mathf.Clamp(rect.width, 0, UVRect.width);
                 rect.height = UVRect.height;
                 target.DrawTexture(UnityEngine.UI.Graphic.s_WhiteTexture, rect, color, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0);
-                // The right strip starts at UVRect.width minus thickness, measured from 0 rather
-                // than from UVRect.x, so this lands on the right edge only when UVRect.x is 0.
-                rect.x = UVRect.width - thickness;
-                rect.x = Mathf.Clamp(rect.x, UVRect.x, UVRect.width);
+                // The right strip starts at the right edge of UVRect minus thickness, so it lands
+                // on the right edge for any UVRect.x.
+                rect.x = UVRect.xMax - thickness;
+                rect.x = Mathf.Clamp(rect.x, UVRect.x, UVRect.xMax);
                 target.DrawTexture(UnityEngine.UI.Graphic.s_WhiteTexture, rect, color, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0);
 
                 // Top and bottom strips use the target height, so a non-square target still gets
@@ -82,12 +82,12 @@ namespace solvodex
                 rect.y = UVRect.y;
                 rect.width = UVRect.width;
                 rect.height = thickness;
-                rect.height = Mathf.Clamp(rect.height, UVRect.y, UVRect.height);
+                rect.height = Mathf.Clamp(rect.height, 0, UVRect.height);
                 target.DrawTexture(UnityEngine.UI.Graphic.s_WhiteTexture, rect, color, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0);
-                // Like the right strip, this is placed from UVRect.height and lines up with the
-                // top edge when UVRect.y is 0.
-                rect.y = UVRect.height - thickness;
-                rect.y = Mathf.Clamp(rect.y, UVRect.y, UVRect.height);
+                // Like the right strip, this is placed from the top edge of UVRect and lines up
+                // with it for any UVRect.y.
+                rect.y = UVRect.yMax - thickness;
+                rect.y = Mathf.Clamp(rect.y, UVRect.y, UVRect.yMax);
                 target.DrawTexture(UnityEngine.UI.Graphic.s_WhiteTexture, rect, color, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0);
             }
         }
