@@ -222,7 +222,7 @@ public class OrderIcon : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView,
 
 		if(_title.Text.Length > length)
 		{
-			_title.Text =  _title.Text.Substring(0, length-1) + "...";
+			_title.Text =  _title.Text.Substring(0, Mathf.Max(0, length-1)) + "...";
 		}
 	}
 

@@ -62,6 +62,11 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
+
         public static float Sign(float f)
         {
             return f >= 0f ? 1f : -1f;

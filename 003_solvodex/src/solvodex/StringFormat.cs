@@ -62,7 +62,7 @@ public class StringFormat
         }
 
         if(textLayer.Text.Length > forIndex){
-            textLayer.Text = textLayer.Text.Substring(0, forIndex - showTextNum) + "...";
+            textLayer.Text = textLayer.Text.Substring(0, Mathf.Max(0, forIndex - showTextNum)) + "...";
         }
 
         return textLayer.Text;
@@ -90,7 +90,7 @@ public class StringFormat
     public static float GetCharacterWidth (SolvodexUISlate.TextLayer textLayer, char character) {
     	Font font = textLayer.Font;
 		int fontSize = textLayer.FontSize;
-		font.RequestCharactersInTexture (textLayer.Text, fontSize, FontStyle.Normal);
+		font.RequestCharactersInTexture (character.ToString (), fontSize, FontStyle.Normal);
 		CharacterInfo characterInfo;
 		font.GetCharacterInfo (character, out characterInfo, fontSize);
         return characterInfo.advance;
