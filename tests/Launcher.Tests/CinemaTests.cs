@@ -211,9 +211,11 @@ public class CinemaTests : IDisposable
     public void DevicePlayControlsAreAppliedInTheCinemaAndASeekBeforeItOnceTheVideoIsPrepared()
     {
         LauncherStart.RunCommand("playcontrol seek 42");
+        LauncherStart.RunCommand("playcontrol freeze 0");
         LauncherStart.RunCommand("play " + Video("Show.mp4", 300) + " 0");
         InTheCinema();
         Assert.True(Loop.RunUntil(() => Video().CurrentPlayTime_s >= 42));
+        Assert.False(ViewLockProcess.IsLocking);
 
         LauncherStart.RunCommand("playcontrol pause");
         Assert.False(Video().IsPlaying);
@@ -344,6 +346,25 @@ public class CinemaTests : IDisposable
         Assert.Equal("http://media.example/videos/film101.mp4", Video().MediaUrl);
         Assert.Equal(95f, Video().VideoDuration_s);
         Assert.IsType<OnlineVideoSettingBar>(MonoBehaviourSingleton<MediaPlayerAdapter>.Instance.currentActiveSettingBar);
+    }
+
+    [Fact]
+    public void PlayPressedWhileTheVideoDetailsReloadLeavesPlayWorkingOnceTheyArrive()
+    {
+        Transform templates = GameObject.Find(Home).GetComponent<HomeTypeWindow>().PopTips.transform.parent;
+        string url = "http://m.api.vrvideo.example/rom/getMovieInfo?id=101";
+        GameObject details = LauncherApp.Instance.OpenPopupVideoInfo(templates.Find("VideoInfoWindow").gameObject, url);
+        VideoInfoLayout layout = details.GetComponentInChildren<VideoInfoLayout>();
+        Assert.True(Loop.RunUntil(() => layout.VideoTitle == "Film 01"));
+
+        // As a recommended film's poster reloads the window; the title is cleared so its return is seen.
+        layout.VideoTitle = string.Empty;
+        details.GetComponent<VideoInfoWindow>().RefreshInfoWindow(url);
+        GameObject play = details.transform.Find("VideoInfoLayout/PlayButton").gameObject;
+        EventSystem.HostClick(play);
+        Assert.True(Loop.RunUntil(() => layout.VideoTitle == "Film 01"));
+        EventSystem.HostClick(play);
+        InTheCinema();
     }
 
     [Fact]

@@ -66,6 +66,7 @@ public class ControllerTests : IDisposable
         // A slide of a tenth of the pad is no swipe; one of a half upwards is, once, as the finger leaves.
         AndroidServiceControllerProvider.HostTouch(true, new Vector2(0.5f, 0.5f));
         Assert.True(DayDreamControllerAdaptor.TouchDown);
+        Assert.False(InputAdaptor.TouchGestureDown);
         PlayerLoop.RunFrame();
         AndroidServiceControllerProvider.HostTouch(true, new Vector2(0.6f, 0.5f));
         PlayerLoop.RunFrame();
@@ -82,6 +83,14 @@ public class ControllerTests : IDisposable
         Assert.False(DayDreamControllerAdaptor.TouchGestureLeft || DayDreamControllerAdaptor.TouchGestureDown);
         PlayerLoop.RunFrame();
         Assert.False(DayDreamControllerAdaptor.TouchGestureUp);
+        PlayerLoop.RunFrame();
+        AndroidServiceControllerProvider.HostTouch(true, new Vector2(0.5f, 0.1f));
+        PlayerLoop.RunFrame();
+        AndroidServiceControllerProvider.HostTouch(true, new Vector2(0.5f, 0.6f));
+        PlayerLoop.RunFrame();
+        AndroidServiceControllerProvider.HostTouch(false, Vector2.zero);
+        Assert.True(InputAdaptor.TouchGestureDown);
+        PlayerLoop.RunFrame();
 
         LauncherStart.RunCommand("controller disconnect");
         Assert.Null(GarvovelControllerManager.RightController);

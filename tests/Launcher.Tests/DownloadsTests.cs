@@ -116,6 +116,32 @@ public class DownloadsTests : IDisposable
     }
 
     [Fact]
+    public void VideoDownloadGoesOnOnceASegmentTheServerMissedIsBack()
+    {
+        M3U8DownloadManager manager = M3U8DownloadManager.Instance();
+        manager.NotifyDeleteItem("dl9001");
+        string media = Path.Combine(ResourceManager.Instance.USER_DATA_FOLD, "media", "Standin Download.mp4");
+        string segment = Path.Combine(ServerFixture.DataFolder, "downloads", "dl9001", "seg1.ts");
+        bool missed = false;
+        Application.LogCallback onLog = (message, stackTrace, type) => { if (message.Contains("Status Code: 404")) missed = true; };
+        Application.logMessageReceived += onLog;
+        File.Move(segment, segment + ".away");
+        try
+        {
+            manager.AddDownLoadList(new M3U8FileInfo { id = "dl9001", name = "Standin Download", image = string.Empty, duration = "", year = "" });
+            Assert.True(Loop.RunUntil(() => missed));
+        }
+        finally
+        {
+            File.Move(segment + ".away", segment);
+            Application.logMessageReceived -= onLog;
+        }
+        Assert.True(Loop.RunUntil(() => manager.GetM3U8FileState("dl9001") == M3U8DownloadManager.M3U8FileState.Downloaded));
+        Assert.Equal("SEGMENT-0;SEGMENT-1;", File.ReadAllText(media));
+        manager.NotifyDeleteItem("dl9001");
+    }
+
+    [Fact]
     public void VideoDownloadStoppedPartWayIsResumedAtTheNextStart()
     {
         // The launcher ended when one of the film's two segments was in: its record says so.

@@ -75,14 +75,22 @@ public class SettingsTests : IDisposable
         Click(window, "SwitchOffButton");
     }
 
-    // Clicks the network's row, types the password on the prompt's keyboard and confirms it.
+    // Clicks the network's row, types the password on the prompt's keyboard, a space with its Space key, and confirms it.
     private static void JoinWithPassword(string ssid, string password)
     {
         Loop.RunUntil(() => WifiRow(ssid) != null);
         Click(WifiRow(ssid).gameObject);
         InputPSWWindow prompt = UnityEngine.Object.FindObjectOfType<InputPSWWindow>();
         Click(prompt, "BG/InputPanel");
-        LauncherStart.RunCommand("type " + password);
+        string[] words = password.Split(' ');
+        for (int i = 0; i < words.Length; i++)
+        {
+            if (i > 0)
+            {
+                Click(prompt, "Keyboard/SpecialKeys/Space");
+            }
+            LauncherStart.RunCommand("type " + words[i]);
+        }
         Click(prompt, "Keyboard/SpecialKeys/Enter");
         Click(prompt, "BG/ButtonOK");
     }
@@ -103,6 +111,17 @@ public class SettingsTests : IDisposable
         Assert.True(SolvodexJNI.IsKeySaved("HomeNet"));
         Loop.RunUntil(() => UnityEngine.Object.FindObjectOfType<InputPSWWindow>() == null);
         Assert.Null(UnityEngine.Object.FindObjectOfType<InputPSWWindow>());
+    }
+
+    [Fact]
+    public void PasswordWithASpaceIsSentAsTypedAndJoinsItsNetwork()
+    {
+        StandIn_AddWifiNetwork("GardenNet", "[WPA2-PSK-CCMP]", -55, "open sesame");
+        OpenWifiTurnedOn();
+
+        JoinWithPassword("GardenNet", "open sesame");
+        Assert.True(Loop.RunUntil(() => WifiRow("GardenNet").WifiItemData.state == LocalStrings.Instance().Get(51107)));
+        Assert.True(SolvodexJNI.IsKeySaved("GardenNet"));
     }
 
     [Fact]
