@@ -215,6 +215,7 @@ public class AppInfoWindow : PosterWindow {
                         return false;
                     }
 
+                    totalCommentator.Clear();
                     for (int i = 0; i < list.Count; i++)
                     {
                         CommnetItemInfo singleCommentatorInfo = JsonMapper.ToObject<CommnetItemInfo>(list[i].ToJson());

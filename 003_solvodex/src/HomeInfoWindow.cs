@@ -86,12 +86,12 @@ public class HomeInfoWindow : PosterWindow
     }
 
     /// <summary>
-    /// Posters are paired with list entries by index, so the list needs at least as many entries as
-    /// there are posters. Extra entries are ignored.
+    /// Posters are paired with list entries by index. Posters past the end of the list are left as
+    /// they are, and extra entries are ignored.
     /// </summary>
     private void UpdateContent(List<PosterData> list)
     {
-        for (int i = 0; i < GetPosterArray().Length; ++i)
+        for (int i = 0; i < GetPosterArray().Length && i < list.Count; ++i)
         {
             PosterByIndex(i).PosterData = list[i];
             PosterByIndex(i).OnClick = OnPosterClick;
@@ -239,8 +239,9 @@ public class HomeInfoWindow : PosterWindow
     void ResponseGuideWindow(GuideSequence winid)
     {
         Debug.Log("GuideWindowAction, id " + winid.ToString());
-        // The hello window is followed by the Wi-Fi guide. Skipping or finishing the guide clears
-        // the input handler stack and records the run flag, so the guide is treated as done.
+        // The hello window is followed by the Wi-Fi guide, and a connection made there by the
+        // binding guide. Skipping the Wi-Fi guide or finishing the binding guide clears the input
+        // handler stack and records the run flag, so the guide is treated as done.
         if (winid == GuideSequence.HELLOWORLD_WINDOW)
         {
             app.ClosePopup(_popupWindow, null, true);
@@ -255,10 +256,8 @@ public class HomeInfoWindow : PosterWindow
 
         } else if (winid == GuideSequence.GUIDEWIFI_WINDOW_CONTINUE)
         {
-            app.ClosePopup(_popupWindow, null, false);
-            InputMessageCenter.Instance.ClrHandlerStack();
-            _popupWindow = null;
-            SetRuntime();
+            app.ClosePopup(_popupWindow, null, true);
+            _popupWindow = app.OpenModalPopup(objGuideBinding, true, null);
         }
     }
 

@@ -46,6 +46,9 @@ public class LoadFileByIO : MonoBehaviour {
     private void Start() {
         Debug.Log("Enter start");
         this.load();
+        if (this.allTex2d.Count == 0) {
+            return;
+        }
         this.cover.BGImage = this.allTex2d[0];
         this.image.sprite = Sprite.Create(this.allTex2d[0], new Rect(0f, 0f, this.allTex2d[0].width, this.allTex2d[0].height), new Vector2(0.5f, 0.5f));
     }

@@ -47,12 +47,13 @@ public class LoadingAnimationManager : MonoBehaviourSingleton<LoadingAnimationMa
 
     void Update()
     {
-        // Runs every frame while playback stalls for at least 2 s. The start call is then ignored
-        // because the coroutine is already running.
+        // Runs every frame while playback stalls for at least 2 s. The stall is marked before the
+        // start, whose first step already checks it; later start calls are ignored because the
+        // coroutine is already running.
         if ((Time.time - lastFrameAvailTime) >= 2f && MonoBehaviourSingleton<VideoPlayer>.Instance.IsPlaying)
         {
-            StartLoadingAnimation(LoadingCause._Stuck);
             isStucking = true;
+            StartLoadingAnimation(LoadingCause._Stuck);
         }
     }
 

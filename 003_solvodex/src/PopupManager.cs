@@ -73,13 +73,9 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager> {
 	// モーダルウィンドウの表示
     public GameObject OpenModal(GameObject tpl, Vector3 LocalPos, Quaternion rotation, bool skipAnm = false, AnimationCompleteCallback afterClose = null) {
 
-		// The back-key handler reports whether a popup closed; when it did not, afterClose still
-		// runs so the caller's completion step is never skipped.
+		// The back-key handler reports whether a popup closed; afterClose runs only once one did.
 		MonoBehaviourSingleton<InputMessageCenter>.Instance.PostBackKeyHandler(InputHandlerType.Both, new InputHandler(() => {
 			bool closed = CloseModalDialog(afterClose, false, null);
-			if (!closed && afterClose != null) {
-				afterClose();
-			}
 			return closed;
 		}));
 

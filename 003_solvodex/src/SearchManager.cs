@@ -143,7 +143,7 @@ public class SearchResultListController : MonoBehaviourSingleton<SearchResultLis
         }
 
         string requestUrl = "http://" + SolvodexSysCfg.Instance().GetUrlPrefix() + "m.api.zenbetia.com/rom/search?keyword=";
-        requestUrl += searchKeyword;
+        requestUrl += WWW.EscapeURL(searchKeyword);
         if (!string.IsNullOrEmpty(pageIndex)) {
             requestUrl = requestUrl + "&pageindex=" + pageIndex;
         }
@@ -155,10 +155,15 @@ public class SearchResultListController : MonoBehaviourSingleton<SearchResultLis
                     ParseSearchResultList (resultJsonString);
             }
             else if (ret == ResourceManager.HttpResponseCode.R_NET_WORK_ERR) {
-                totalItemNum = 0;
                 GUIMessageCenter.GetInstance().PostGUIMessage(new MessagePopNotification(MessageType.POP_NOTIFICATION_TIPS, LocalStrings.Instance().Get(51351), 3));
-                reloadSearchResult();
+                // A later page that fails leaves the rows already loaded in place.
+                if (reloadFromBeginning) {
+                    totalItemNum = 0;
+                    reloadSearchResult();
+                }
             }
+            // A failed request lets the next scroll ask for its page again.
+            myScroller.ScrollPause = false;
 			});
 	}
 

@@ -193,7 +193,7 @@ public class SolvodexControllerScroll : PosterWindow, IEnhancedScrollerDelegate
         }
         else
         {
-            _offset = DayDreamControllerAdaptor.dayDreamState == DayDreamConnectionState.Connected ? 1 : 0;
+            _offset = DayDreamControllerAdaptor.dayDreamState == DayDreamConnectionState.Connected || DayDreamControllerAdaptor.dayDreamState == DayDreamConnectionState.Connecting ? 1 : 0;
 
             // Room for up to 50 devices; the native call then returns how many it wrote.
             _appnum = 50;

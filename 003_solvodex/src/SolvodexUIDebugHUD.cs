@@ -11,15 +11,15 @@ public class SolvodexUIDebugHUD : MonoBehaviour {
 
 	void Awake() {
 		_instance = this;
+		// Set here, before OnEnable adds the log handler that writes to it.
+		_outputText = new ComRef<Text> (()=>{
+			return transform.Find ("bg/Output").GetComponent<Text>();
+		});
 	}
 	
 	void Start () {
 		_fpsText = new ComRef<Text> (()=> {
 			return transform.Find("bg/FPS").GetComponent<Text>();	
-		});
-		
-		_outputText = new ComRef<Text> (()=>{
-			return transform.Find ("bg/Output").GetComponent<Text>();
 		});
 	}
 	

@@ -62,6 +62,16 @@ public class HomeTests : IDisposable
         Assert.Equal(0, PopupManager.Instance.PopupCount);
         Assert.True(closed);
         Assert.False(popup);
+
+        // Back while closing is blocked leaves the popup open, and its close step does not run.
+        bool blockedClosed = false;
+        LauncherApp.Instance.OpenModalPopup(template, true, () => blockedClosed = true);
+        PlayerLoop.RunFrames(2);
+        LauncherApp.Instance.SetBlockClosePop(true);
+        LauncherStart.RunCommand("key Escape");
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, PopupManager.Instance.PopupCount);
+        Assert.False(blockedClosed);
     }
 
     [Fact]

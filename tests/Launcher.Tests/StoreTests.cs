@@ -112,6 +112,16 @@ public class StoreTests : IDisposable
         Assert.Equal("http://m.api.vrstore.example/rom/getAppInfo?id=5", popup.GetComponent<AppInfoWindow>().appInfoUrl);
         PlayerLoop.RunFrame();
         Assert.Equal(LocalStrings.Instance().Get(51225), popup.transform.Find("AppInfoLayout/DetailButton").GetComponent<solvodex.SolvodexUISimpleButton>().LabelText);
+
+        // The comments tab tapped twice lists the app's two comments once: there is no further page to turn to.
+        Func<string, object> field = name => typeof(AppInfoWindow).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup.GetComponent<AppInfoWindow>());
+        for (int i = 0; i < 2; i++)
+        {
+            LauncherStart.RunCommand("click " + Menu + "AppInfoWindow(Clone)/AppInfoLayout/CommentButton");
+            Assert.True(Loop.RunUntil(() => ((ResourceManager.StringRequest)field("_commentDataReq")).Completed));
+        }
+        LauncherStart.RunCommand("click " + Menu + "AppInfoWindow(Clone)/AppInfoLayout/PageDown");
+        Assert.Equal(0, field("CurrentCommentatorIndex"));
     }
 
     [Fact]
@@ -152,14 +162,17 @@ public class StoreTests : IDisposable
         Assert.Null(GameObject.Find(Menu + "Video"));
         Assert.NotNull(GameObject.Find(Menu + "Search/SearchPage"));
 
+        // The keyword holds a space, which the request carries encoded.
         LauncherStart.RunCommand("type vr");
+        LauncherStart.RunCommand("click " + Menu + "Search/Keyboard/SpecialKeys/Space");
+        LauncherStart.RunCommand("type show");
         LauncherStart.RunCommand("click " + Menu + "Search/Keyboard/SpecialKeys/Enter");
         GameObject results = GameObject.Find(Menu + "Search/ResultPage/ResultList");
         Assert.NotNull(results);
         Assert.Null(GameObject.Find(Menu + "Search/SearchPage"));
         Loop.RunUntil(() => Shown(results).Count == 4);
         Assert.Equal(new[] { "VR 1", "VR 2", "VR 3", "VR 4" }, Shown(results));
-        Assert.Equal("\"vr\"4" + LocalStrings.Instance().Get(51449),
+        Assert.Equal("\"vr show\"4" + LocalStrings.Instance().Get(51449),
             GameObject.Find(Menu + "Search/ResultPage/ResultInformationBar/Text").GetComponent<solvodex.SolvodexUIText>().TextString);
     }
 
